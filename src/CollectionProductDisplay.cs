@@ -1,4 +1,5 @@
 using UnityEngine;
+using FENVIBEX.Common;
 using System.Collections.Generic;
 
 /// <summary>

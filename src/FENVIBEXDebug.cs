@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using System.Diagnostics;
+using Debug = UnityEngine.Debug;
 
 /// <summary>
 /// Log and warning overloads are marked Conditional on LOG_ALL. Error and exception methods have no

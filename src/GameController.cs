@@ -204,8 +204,8 @@ public class GameController : SingletonBehaviour<GameController>
         get
         {
             return ( !MoM_Globals.IsShowingMessage &&
-                     !( MoM_NodeMonster.IsVisible && MoM_NodeMonster.IsItemSelected ) &&
-                     !( MoM_NodeItem.IsVisible && MoM_NodeItem.IsItemSelected ) );
+                     !( MoM_MenuViewManager<MoM_NodeMonster>.IsVisible && MoM_MenuViewManager<MoM_NodeMonster>.IsItemSelected ) &&
+                     !( MoM_MenuViewManager<MoM_NodeItem>.IsVisible && MoM_MenuViewManager<MoM_NodeItem>.IsItemSelected ) );
         }
     }
        

@@ -152,7 +152,7 @@ public class GameData : SingletonBehaviour<GameData>
 	public static void SaveGameData()
 	{
 		// Update model
-		s_model.ClientVersion = FENVIBEX.Common.Version.AppVersion;
+		s_model.ClientVersion = global::Version.AppVersion;
 
 		if (s_model.GameScenario != null)
 		{

@@ -1,4 +1,5 @@
 using System;
+using BitStrap;
 using UnityEngine;
 
 /// <summary>

@@ -1,4 +1,5 @@
 using System;
+using BitStrap;
 
 [Serializable]
 public class ItemModel : FeatureModel

@@ -58,6 +58,8 @@ public abstract class SingletonBehaviour<T> : MonoBehaviour where T : Component
     }
 
     // accessors
+    public static SingletonBehaviour<T> Instance { get { return s_instance; } }
+
     protected static bool InstanceExists
     {
         get

@@ -129,7 +129,7 @@ public class UICommandLine : MonoBehaviour
                         // asset name. The optional third argument is passed on to SpawnMonster.
                         if ( int.TryParse( args[1], out id ) )
                         {
-                            model = MoMDBManager.CollectionManager.GetMonster( id );
+                            model = MoMDBManager.CollectionManager.GetMonster( id, true );
 
                             if ( model == null )
                             {
@@ -138,7 +138,7 @@ public class UICommandLine : MonoBehaviour
                         }
                         else
                         {
-                            model = MoMDBManager.CollectionManager.GetMonster( args[1] );
+                            model = MoMDBManager.CollectionManager.GetMonster( args[1], true );
 
                             if ( model == null )
                             {

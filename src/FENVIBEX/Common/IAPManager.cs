@@ -14,7 +14,7 @@ namespace FENVIBEX.Common
 {
     public class IAPManager : MonoBehaviour, IDetailedStoreListener
     {
-        public delegate void PurchaseFailedDescriptionDelegate( Product p, Extension.PurchaseFailureDescription failDesc );
+        public delegate void PurchaseFailedDescriptionDelegate( Product p, UnityEngine.Purchasing.Extension.PurchaseFailureDescription failDesc );
         public delegate void PurchaseProcessFailedDelegate( Product p, PurchaseFailureReason error );
         public delegate void PurchaseProcessFinishedDelegate( string sku );
         public event PurchaseProcessFinishedDelegate PurchaseProcessFinished;
@@ -366,7 +366,7 @@ namespace FENVIBEX.Common
             }
         }
 
-		public void OnPurchaseFailed( Product p, Extension.PurchaseFailureDescription failureDesc )
+		public void OnPurchaseFailed( Product p, UnityEngine.Purchasing.Extension.PurchaseFailureDescription failureDesc )
         {
             if( PurchaseFailedDescription != null )
             {

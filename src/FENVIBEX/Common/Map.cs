@@ -1,4 +1,3 @@
-using FENVIBEX.switchTables;
 using UnityEngine;
 
 namespace FENVIBEX.Common

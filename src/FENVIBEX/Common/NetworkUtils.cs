@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.Networking;
-using FENVIBEX.MoM.Client;
 using Steamworks;
 
 namespace FENVIBEX.Common

@@ -260,7 +260,7 @@ namespace FENVIBEX.Common
         /// <returns>The load scenario scenes.</returns>
         private IEnumerator CoroutineLoadScenarioScenes()
         {
-            List<string> scenarioScenes = MoM_AssetLoader.GetAllScenarioAssetBundleNames();
+            string[] scenarioScenes = MoM_AssetLoader.GetAllScenarioAssetBundleNames();
 
 			MoM_AssetLoader.StartBackgroundDownloading(scenarioScenes, false);
 
@@ -285,7 +285,7 @@ namespace FENVIBEX.Common
         private IEnumerator CoroutineLoadLocalization()
         {
 			// For each language to be supported, load appropriate Localization assets
-			List<string> assetNames = MoM_AssetLoader.GetAllLocalizationAssetBundleNames();
+			string[] assetNames = MoM_AssetLoader.GetAllLocalizationAssetBundleNames();
 
 			MoM_AssetLoader.StartBackgroundDownloading(assetNames, false);
 
@@ -323,7 +323,7 @@ namespace FENVIBEX.Common
 			List<string> assetNames = new List<string>();
 			assetNames.Add("localization/languages");
 			
-			MoM_AssetLoader.StartBackgroundDownloading(assetNames, false);
+			MoM_AssetLoader.StartBackgroundDownloading(assetNames.ToArray(), false);
 
 			float startTime = Time.realtimeSinceStartup;
 			// After a timeout, scenarios keep their default language support and nothing is

@@ -12,7 +12,8 @@ namespace FENVIBEX.Common
 		{
 			Porthole,
 			Center,
-			OutsideIcon
+			OutsideIcon,
+			InsideIcon
 		}
 
 		/// <summary>

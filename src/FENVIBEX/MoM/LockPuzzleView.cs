@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using FENVIBEXTools = FENVIBEX.Common.FENVIBEXTools;
 
 namespace FENVIBEX.MoM
 {

@@ -347,7 +347,7 @@ namespace FENVIBEX.MoM
 			// one; a missing stored version also counts as different.
 			if( MainMenuController.DisplayNewPromo ) {
 				String lastKnownVersion = FENVIBEXPlayerPrefs.GetString("PREF_LASTKNOWNVERSION", null);
-				string appVersion = FENVIBEX.Common.Version.AppVersion;
+				string appVersion = global::Version.AppVersion;
 				return (lastKnownVersion != appVersion);
 			}
 			return false;
@@ -462,7 +462,7 @@ namespace FENVIBEX.MoM
 			InputBlocker.SetActive( false );
 			// The version is stored after the reveal, so the content update notice shows once per
 			// new app version.
-			FENVIBEXPlayerPrefs.SetString( "PREF_LASTKNOWNVERSION", FENVIBEX.Common.Version.AppVersion );
+			FENVIBEXPlayerPrefs.SetString( "PREF_LASTKNOWNVERSION", global::Version.AppVersion );
 		}
 
 		public void HideNewContentPromo() {

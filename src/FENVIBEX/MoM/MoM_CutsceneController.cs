@@ -65,7 +65,7 @@ namespace FENVIBEX.MoM
             _delayStartTime = Time.realtimeSinceStartup;
             CutsceneBG.SetActive(true);
 
-            if(cutsceneID == Cutscene.Invalid)
+            if(cutsceneID == Cutscene.INVALID)
             {
                 cutsceneID = Cutscene.All_InvestigatorDeath;
                 DebugBehaviour.LogError("Cutscene provided was INVALID - showing InvestigatorDeath cutscene instead.");

@@ -186,8 +186,8 @@ namespace FENVIBEX.MoM
 			// does not end up with duplicates.
 			Manager<MoM_NodeMonster>.RemoveAll(true);
 			Manager<MoM_NodeItem>.RemoveAll(true);
-			MoM_MapTileManager.ClearTiles();
-			MoM_RoomManager.ClearRooms();
+			MoM_MapTileManager.ClearTiles(false);
+			MoM_RoomManager.ClearRooms(false);
 			MoM_MythosManager.ClearStoryQueue();
 		}
 

@@ -1,6 +1,5 @@
 using FENVIBEX.Common;
 using FENVIBEX.MoM;
-using MoM;
 using System.Collections;
 using UnityEngine;
 

@@ -4,7 +4,6 @@ using System.Linq;
 using FENVIBEX.Common;
 using HutongGames.PlayMaker;
 using UnityEngine;
-using FENVIBEX.JsonSchema;
 
 namespace FENVIBEX.MoM
 {

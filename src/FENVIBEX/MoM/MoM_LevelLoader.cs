@@ -157,7 +157,7 @@ namespace FENVIBEX.MoM
 			MoM_AudioController.StopAmbient();
 			// Runtime assets and serializer state are reset only after the title screen has loaded
 			// and one more frame has passed.
-			yield return StartCoroutine(CoroutineLoadScene("TitleScreen", true));
+			yield return StartCoroutine(CoroutineLoadScene("TitleScreen", true, null));
 
 			yield return null;
 
@@ -179,7 +179,7 @@ namespace FENVIBEX.MoM
 			MasterMessageCache.IsLogStreamOpen = false;
 
 			MoM_AudioController.StopAmbient();
-			yield return StartCoroutine(CoroutineLoadScene("TitleScreen", true));
+			yield return StartCoroutine(CoroutineLoadScene("TitleScreen", true, null));
 
 			yield return null;
 

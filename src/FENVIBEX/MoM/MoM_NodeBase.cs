@@ -1,4 +1,5 @@
 using UnityEngine;
+using FENVIBEX.Common;
 
 namespace FENVIBEX.MoM
 {

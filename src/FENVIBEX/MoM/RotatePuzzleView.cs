@@ -69,7 +69,7 @@ namespace FENVIBEX.MoM
             base.Show();
 
             gameObject.SetActive( true );
-			FENVIBEX.Common.FENVIBEXTools.ResetPlayForward(ViewTween);
+			FENVIBEXTools.ResetPlayForward(ViewTween);
         }
 
         public override void Hide()

@@ -17,7 +17,7 @@ namespace FENVIBEX.MoM.Actions
         {
             int delta = (Delta != null) ? Delta.Value : 0;
 
-            var monsters = MoM_NodeMonster.FindItems(m => m != null);
+            var monsters = MoM_MonsterManager.FindItems(m => m != null);
             if (monsters != null)
             {
                 foreach (var monster in monsters)

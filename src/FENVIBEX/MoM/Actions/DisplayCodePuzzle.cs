@@ -2,7 +2,6 @@ using UnityEngine;
 using HutongGames.PlayMaker;
 using System.Collections.Generic;
 using FENVIBEX.Common.Actions;
-using FENVIBEX.Common.Localization;
 
 namespace FENVIBEX.MoM.Actions
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using HutongGames.PlayMaker;
 using System.Collections.Generic;
-using FENVIBEX.Common.Localization;
 using FENVIBEX.Common.Actions;
 
 namespace FENVIBEX.MoM.Actions

@@ -1,7 +1,6 @@
 using HutongGames.PlayMaker;
 using FENVIBEX.Common;
 using UnityEngine;
-using FENVIBEX.BlackTemple.UI;
 using System;
 
 namespace FENVIBEX.MoM.Actions

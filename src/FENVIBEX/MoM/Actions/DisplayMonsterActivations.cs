@@ -4,6 +4,7 @@ using System.Collections;
 using FENVIBEX.Common;
 using System.Collections.Generic;
 using FENVIBEX.Common.Actions;
+using HutongGames.PlayMaker.Actions;
 
 namespace FENVIBEX.MoM.Actions
 {

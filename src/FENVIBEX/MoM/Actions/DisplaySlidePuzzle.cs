@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using HutongGames.PlayMaker;
 using FENVIBEX.Common;
-using MoMDB;
 
 namespace FENVIBEX.MoM.Actions
 {

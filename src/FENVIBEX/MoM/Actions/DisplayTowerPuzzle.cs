@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using HutongGames.PlayMaker;
 using FENVIBEX.Common;
-using MoMDB;
 
 namespace FENVIBEX.MoM.Actions
 {

@@ -35,7 +35,7 @@ namespace FENVIBEX.MoM.Actions
             {
                 // Asks the tile manager for the reveal record, so a tile that was revealed and
                 // later hidden still counts as explored.
-                if(MoM_MapTileManager.HasTileBeenRevealed(_tile) == true)
+                if(MoM_MapTileManager.HasTileBeenRevealed(_tile, false) == true)
                 {
                     Fsm.Event(TrueEvent);
                 }

@@ -23,11 +23,11 @@ namespace FENVIBEX.MoM.Actions
                 // Any MenuType other than Monster goes to the item manager.
                 if(Menu == MenuType.Monster)
                 {
-                    MoM_MonsterManager.IsLocked = Locked.Value;
+                    MoM_MenuViewManager<MoM_NodeMonster>.IsLocked = Locked.Value;
                 }
                 else
                 {
-                    MoM_ItemManager.IsLocked = Locked.Value;
+                    MoM_MenuViewManager<MoM_NodeItem>.IsLocked = Locked.Value;
                 }
             }
 

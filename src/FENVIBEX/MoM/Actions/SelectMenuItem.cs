@@ -32,17 +32,17 @@ namespace FENVIBEX.MoM.Actions
                 {
                     // A node of the wrong type turns into null when cast, so Select receives null.
                     if(tmpNode != null)
-                        MoM_MonsterManager.Select(tmpNode as MoM_NodeMonster);
+                        MoM_MenuViewManager<MoM_NodeMonster>.Select(tmpNode as MoM_NodeMonster);
                     else 
-                        MoM_MonsterManager.Select(MenuItem.Value as MoM_NodeMonster);
+                        MoM_MenuViewManager<MoM_NodeMonster>.Select(MenuItem.Value as MoM_NodeMonster);
                 }
                 else
                 {
                     // Every non-Monster menu goes through the item manager.
                     if(tmpNode != null)
-                        MoM_ItemManager.Select(tmpNode as MoM_NodeItem);
+                        MoM_MenuViewManager<MoM_NodeItem>.Select(tmpNode as MoM_NodeItem);
                     else 
-                        MoM_ItemManager.Select(MenuItem.Value as MoM_NodeItem);
+                        MoM_MenuViewManager<MoM_NodeItem>.Select(MenuItem.Value as MoM_NodeItem);
                 }
             }
 

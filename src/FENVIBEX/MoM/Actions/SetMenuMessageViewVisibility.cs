@@ -21,11 +21,11 @@ namespace FENVIBEX.MoM.Actions
                 // Any menu other than Monster is sent to the item manager.
                 if(Menu == MenuType.Monster)
                 {
-                    MoM_MonsterManager.SetMessageViewVisibility(IsVisible.Value);
+                    MoM_MenuViewManager<MoM_NodeMonster>.SetMessageViewVisibility(IsVisible.Value);
                 }
                 else
                 {
-                    MoM_ItemManager.SetMessageViewVisibility(IsVisible.Value);
+                    MoM_MenuViewManager<MoM_NodeItem>.SetMessageViewVisibility(IsVisible.Value);
                 }
             }
 

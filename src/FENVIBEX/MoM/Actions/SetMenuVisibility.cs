@@ -24,22 +24,22 @@ namespace FENVIBEX.MoM.Actions
                     // item menu.
                     if(Menu == MenuType.Monster)
                     {
-                        MoM_MonsterManager.Show();
+                        MoM_MenuViewManager<MoM_NodeMonster>.Show();
                     }
                     else
                     {
-                        MoM_ItemManager.Show();
+                        MoM_MenuViewManager<MoM_NodeItem>.Show();
                     }
                 }
                 else
                 {
                     if(Menu == MenuType.Monster)
                     {
-                        MoM_MonsterManager.Hide();
+                        MoM_MenuViewManager<MoM_NodeMonster>.Hide();
                     }
                     else
                     {
-                        MoM_ItemManager.Hide();
+                        MoM_MenuViewManager<MoM_NodeItem>.Hide();
                     }
                 }
             }

@@ -32,22 +32,22 @@ namespace FENVIBEX.MoM.Actions
 
             if(Menu == MenuType.Monster)
             {
-                MoM_MonsterManager.ShowMessage(Message, OnProgress);
+                MoM_MenuViewManager<MoM_NodeMonster>.ShowMessage(Message, OnProgress);
 
                 // The lock is set after the message is shown and lasts until OnProgress releases
                 // it.
                 if(LockMenu == true)
                 {
-                    MoM_MonsterManager.IsLocked = true;
+                    MoM_MenuViewManager<MoM_NodeMonster>.IsLocked = true;
                 }
             }
             else
             {
-                MoM_ItemManager.ShowMessage(Message, OnProgress);
+                MoM_MenuViewManager<MoM_NodeItem>.ShowMessage(Message, OnProgress);
 
                 if(LockMenu == true)
                 {
-                    MoM_ItemManager.IsLocked = true;
+                    MoM_MenuViewManager<MoM_NodeItem>.IsLocked = true;
                 }
             }
         }
@@ -75,11 +75,11 @@ namespace FENVIBEX.MoM.Actions
         {
             if(Menu == MenuType.Monster)
             {
-                MoM_MonsterManager.IsLocked = false;
+                MoM_MenuViewManager<MoM_NodeMonster>.IsLocked = false;
             }
             else
             {
-                MoM_ItemManager.IsLocked = false;
+                MoM_MenuViewManager<MoM_NodeItem>.IsLocked = false;
             }
         }
     }

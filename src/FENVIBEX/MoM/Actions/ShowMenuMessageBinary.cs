@@ -25,7 +25,7 @@ namespace FENVIBEX.MoM.Actions
             if (Message != null)
                 Message.LocalizedValue = Message.ResolveLocalization();
 
-            if (Menu == MoM_MenuViewManager.MenuType.Monster)
+            if (Menu == MenuType.Monster)
             {
                 // OptionB is passed first because it is the confirm side: a true decision maps to
                 // OptionB and EventB.

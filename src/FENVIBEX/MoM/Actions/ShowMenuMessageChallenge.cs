@@ -28,7 +28,7 @@ namespace FENVIBEX.MoM.Actions
             if (Message != null)
                 Message.LocalizedValue = Message.ResolveLocalization();
 
-            if (Menu == MoM_MenuViewManager.MenuType.Monster)
+            if (Menu == MenuType.Monster)
             {
                 MoM_MenuViewManager<MoM_NodeMonster>.ShowChallengeMessage(Message,OnSubmit, OnValueChanged);
                 if (LockMenu)

@@ -30,7 +30,7 @@ namespace FENVIBEX.MoM.Actions
             if (Message != null)
                 Message.LocalizedValue = Message.ResolveLocalization();
 
-            if (Menu == MoM_MenuViewManager.MenuType.Monster)
+            if (Menu == MenuType.Monster)
             {
                 MoM_MenuViewManager<MoM_NodeMonster>.ShowMultipleChoiceMessage(Message,Choices, CancelChoice,OnChoice);
                 if (LockMenu)

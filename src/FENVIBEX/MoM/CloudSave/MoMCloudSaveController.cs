@@ -321,7 +321,7 @@ namespace FENVIBEX.MoM.CloudSave {
 
             // The game-data path does not depend on the slot index; it is uploaded under every
             // slot's GUID.
-            var gameData = MoMGameData.GameDataPath;
+            var gameData = GameData.GameDataPath;
             if (File.Exists(gameData)) {
                 StartCoroutine(CoroutineUploadFileToS3Bucket(gameData, slotIndex, slotGUID));
             }

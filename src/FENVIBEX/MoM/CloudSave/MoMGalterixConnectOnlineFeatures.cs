@@ -19,7 +19,7 @@ namespace FENVIBEX.MoM.CloudSave
         public static void SyncDLCs() {
             if(CloudSaveController.HasInternetAndLoggedToGalterixConnect)
             {
-                foreach (Scenario each in MoMDBManager.DB.GetAvailableScenarios()) {
+                foreach (Scenario each in MoMDBManager.DB.GetAvailableScenarios(false)) {
                     if (each.IsIAP) {
                         if (!HasTag(kdlcTag + each.Id.ToString())) {
                             if (FENVIBEX.Common.PersistantGameObject.Instance != null && FENVIBEX.Common.PersistantGameObject.Instance.IAPManager != null) {

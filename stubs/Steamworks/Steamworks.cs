@@ -1,0 +1,179 @@
+// Stand-in for Steamworks.NET (the Steam client cannot be had here): a local Steam that starts, owns no DLC and records overlay calls.
+using System;
+using System.Collections.Generic;
+
+namespace Steamworks
+{
+    public struct AppId_t : IEquatable<AppId_t>
+    {
+        public uint m_AppId;
+        public AppId_t(uint value) { m_AppId = value; }
+        public bool Equals(AppId_t other) { return m_AppId == other.m_AppId; }
+        public override bool Equals(object obj) { return obj is AppId_t && Equals((AppId_t)obj); }
+        public override int GetHashCode() { return m_AppId.GetHashCode(); }
+        public override string ToString() { return m_AppId.ToString(); }
+        public static bool operator ==(AppId_t a, AppId_t b) { return a.m_AppId == b.m_AppId; }
+        public static bool operator !=(AppId_t a, AppId_t b) { return a.m_AppId != b.m_AppId; }
+    }
+
+    public struct CSteamID : IEquatable<CSteamID>
+    {
+        public ulong m_SteamID;
+        public CSteamID(ulong id) { m_SteamID = id; }
+        public bool Equals(CSteamID other) { return m_SteamID == other.m_SteamID; }
+        public override bool Equals(object obj) { return obj is CSteamID && Equals((CSteamID)obj); }
+        public override int GetHashCode() { return m_SteamID.GetHashCode(); }
+        public override string ToString() { return m_SteamID.ToString(); }
+    }
+
+    public struct HAuthTicket
+    {
+        public static readonly HAuthTicket Invalid = new HAuthTicket(0);
+        public uint m_HAuthTicket;
+        public HAuthTicket(uint value) { m_HAuthTicket = value; }
+    }
+
+    public enum EBeginAuthSessionResult
+    {
+        k_EBeginAuthSessionResultOK = 0,
+        k_EBeginAuthSessionResultInvalidTicket = 1,
+        k_EBeginAuthSessionResultDuplicateRequest = 2,
+        k_EBeginAuthSessionResultInvalidVersion = 3,
+        k_EBeginAuthSessionResultGameMismatch = 4,
+        k_EBeginAuthSessionResultExpiredTicket = 5,
+    }
+
+    public enum EOverlayToStoreFlag
+    {
+        k_EOverlayToStoreFlag_None = 0,
+        k_EOverlayToStoreFlag_AddToCart = 1,
+        k_EOverlayToStoreFlag_AddToCartAndShow = 2,
+    }
+
+    /// <summary>Sent when the user gains a DLC.</summary>
+    public struct DlcInstalled_t
+    {
+        public AppId_t m_nAppID;
+    }
+
+    /// <summary>A registered handler for the Steam callback of type T.</summary>
+    public class Callback<T> : IDisposable
+    {
+        public delegate void DispatchDelegate(T param);
+
+        private static readonly List<Callback<T>> s_Registered = new List<Callback<T>>();
+        private DispatchDelegate m_Func;
+
+        private Callback(DispatchDelegate func) { m_Func = func; }
+
+        public static Callback<T> Create(DispatchDelegate func)
+        {
+            if (func == null) throw new ArgumentNullException(nameof(func));
+            var cb = new Callback<T>(func);
+            s_Registered.Add(cb);
+            return cb;
+        }
+
+        public void Unregister() { s_Registered.Remove(this); }
+        public void Dispose() { Unregister(); m_Func = null; }
+
+        internal static void Dispatch(T param)
+        {
+            foreach (Callback<T> cb in s_Registered.ToArray())
+            {
+                if (cb.m_Func != null) cb.m_Func(param);
+            }
+        }
+
+        internal static void ClearAll() { s_Registered.Clear(); }
+    }
+
+    public static class SteamApps
+    {
+        private static readonly HashSet<uint> s_Installed = new HashSet<uint>();
+
+        /// <summary>False unless a test's own call marked the DLC installed.</summary>
+        public static bool BIsDlcInstalled(AppId_t appID) { return s_Installed.Contains(appID.m_AppId); }
+
+        /// <summary>Test hook: marks the DLC installed and fires the registered DlcInstalled_t callbacks.</summary>
+        public static void SetDlcInstalledForTest(AppId_t appID)
+        {
+            s_Installed.Add(appID.m_AppId);
+            Callback<DlcInstalled_t>.Dispatch(new DlcInstalled_t { m_nAppID = appID });
+        }
+
+        /// <summary>Test hook: no DLC installed, no callbacks registered.</summary>
+        public static void ResetForTest()
+        {
+            s_Installed.Clear();
+            Callback<DlcInstalled_t>.ClearAll();
+        }
+    }
+
+    public static class SteamUser
+    {
+        // The local user of this stand-in Steam.
+        private static readonly CSteamID s_LocalUser = new CSteamID(76561197960265729UL);
+        private static readonly Dictionary<uint, byte[]> s_Tickets = new Dictionary<uint, byte[]>();
+        private static readonly HashSet<ulong> s_Sessions = new HashSet<ulong>();
+        private static uint s_NextTicket = 1;
+        private static readonly Random s_Random = new Random();
+
+        public static CSteamID GetSteamID() { return s_LocalUser; }
+
+        /// <summary>Writes a fresh ticket into pTicket (at most cbMaxTicket bytes) and remembers it.</summary>
+        public static HAuthTicket GetAuthSessionTicket(byte[] pTicket, int cbMaxTicket, out uint pcbTicket)
+        {
+            int size = Math.Min(Math.Min(cbMaxTicket, pTicket == null ? 0 : pTicket.Length), 240);
+            if (size <= 0) { pcbTicket = 0; return HAuthTicket.Invalid; }
+            var bytes = new byte[size];
+            s_Random.NextBytes(bytes);
+            Array.Copy(bytes, pTicket, size);
+            uint handle = s_NextTicket++;
+            s_Tickets[handle] = bytes;
+            pcbTicket = (uint)size;
+            return new HAuthTicket(handle);
+        }
+
+        public static EBeginAuthSessionResult BeginAuthSession(byte[] pAuthTicket, int cbAuthTicket, CSteamID steamID)
+        {
+            if (pAuthTicket == null || cbAuthTicket <= 0 || cbAuthTicket > pAuthTicket.Length)
+                return EBeginAuthSessionResult.k_EBeginAuthSessionResultInvalidTicket;
+            bool known = false;
+            foreach (byte[] t in s_Tickets.Values)
+            {
+                if (t.Length != cbAuthTicket) continue;
+                bool same = true;
+                for (int i = 0; i < cbAuthTicket && same; ++i) same = t[i] == pAuthTicket[i];
+                if (same) { known = true; break; }
+            }
+            if (!known) return EBeginAuthSessionResult.k_EBeginAuthSessionResultInvalidTicket;
+            if (!s_Sessions.Add(steamID.m_SteamID)) return EBeginAuthSessionResult.k_EBeginAuthSessionResultDuplicateRequest;
+            return EBeginAuthSessionResult.k_EBeginAuthSessionResultOK;
+        }
+
+        public static void EndAuthSession(CSteamID steamID) { s_Sessions.Remove(steamID.m_SteamID); }
+    }
+
+    public static class SteamUtils
+    {
+        private static bool s_OverlayEnabled;
+
+        /// <summary>No overlay runs here, so false unless a test's own call enables it.</summary>
+        public static bool IsOverlayEnabled() { return s_OverlayEnabled; }
+
+        /// <summary>Test hook.</summary>
+        public static void SetOverlayEnabledForTest(bool enabled) { s_OverlayEnabled = enabled; }
+    }
+
+    public static class SteamFriends
+    {
+        /// <summary>Every store page the game asked the overlay to show (recorded, not followed).</summary>
+        public static readonly List<AppId_t> OverlayStoreRequests = new List<AppId_t>();
+
+        public static void ActivateGameOverlayToStore(AppId_t nAppID, EOverlayToStoreFlag eFlag)
+        {
+            OverlayStoreRequests.Add(nAppID);
+        }
+    }
+}

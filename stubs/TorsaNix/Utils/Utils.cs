@@ -1,0 +1,153 @@
+// Stand-in for the TorsaNix client's utilities (the platform's client core cannot be had here): its logger, toasters, email check and input field helper.
+using System;
+using System.Collections.Generic;
+using System.Text.RegularExpressions;
+using TMPro;
+using UnityEngine;
+
+namespace TorsaNix.Utils
+{
+	/// <summary>Logs "[module] message" to the engine's log by severity; messages under MinimumSeverity are dropped.</summary>
+	public static class GalterixLogger
+	{
+		public enum Severity
+		{
+			Trace,
+			Debug,
+			Info,
+			Warning,
+			Error,
+			Fatal,
+		}
+
+		public delegate string LazyString();
+
+		public static Severity MinimumSeverity { get; set; } = Severity.Debug;
+
+		/// <summary>A debug build shows toasters for errors; set by TORSANIX_DEBUG_BUILD=1 or by a host.</summary>
+		public static bool IsDebugBuild { get; set; } = Environment.GetEnvironmentVariable("TORSANIX_DEBUG_BUILD") == "1";
+
+		public static void Debug(string module, string message)
+		{
+			Log(Severity.Debug, module, message, null);
+		}
+
+		public static void Info(string module, string message)
+		{
+			Log(Severity.Info, module, message, null);
+		}
+
+		public static void Warning(string module, string message)
+		{
+			Log(Severity.Warning, module, message, null);
+		}
+
+		public static void Error(string module, string message)
+		{
+			Log(Severity.Error, module, message, null);
+		}
+
+		public static void Log(Severity severity, string module, string message, UnityEngine.Object context = null)
+		{
+			if (severity < MinimumSeverity)
+				return;
+			string line = string.Format("[{0}] {1}", module, message);
+			if (severity >= Severity.Error)
+				UnityEngine.Debug.LogError(line);
+			else if (severity == Severity.Warning)
+				UnityEngine.Debug.LogWarning(line);
+			else
+				UnityEngine.Debug.Log(line);
+		}
+	}
+
+	/// <summary>A short message shown in a screen corner; it closes itself after Duration unless it is sticky.</summary>
+	public class ToasterController : MonoBehaviour
+	{
+		public enum Anchor
+		{
+			TopLeft,
+			TopCenter,
+			TopRight,
+			BottomLeft,
+			BottomCenter,
+			BottomRight,
+		}
+
+		static readonly List<ToasterController> _shown = new List<ToasterController>();
+
+		/// <summary>The toasters on screen, oldest first.</summary>
+		public static IReadOnlyList<ToasterController> Shown => _shown;
+
+		public string Title { get; private set; }
+		public string Message { get; private set; }
+		public bool IsError { get; private set; }
+		public bool IsSticky { get; private set; }
+		public Anchor Position { get; private set; }
+		public float Duration = 5f;
+
+		float _elapsed;
+
+		public static ToasterController InstantiateToaster(string title, string message, bool isError, bool isSticky, Anchor anchor)
+		{
+			var go = new GameObject("Toaster");
+			var toaster = go.AddComponent<ToasterController>();
+			toaster.Title = title;
+			toaster.Message = message;
+			toaster.IsError = isError;
+			toaster.IsSticky = isSticky;
+			toaster.Position = anchor;
+			_shown.Add(toaster);
+			return toaster;
+		}
+
+		public void Close()
+		{
+			_shown.Remove(this);
+			Destroy(gameObject);
+		}
+
+		protected virtual void Update()
+		{
+			if (IsSticky)
+				return;
+			_elapsed += Time.deltaTime;
+			if (_elapsed >= Duration)
+				Close();
+		}
+
+		protected virtual void OnDestroy()
+		{
+			_shown.Remove(this);
+		}
+	}
+
+	public static class EmailFormatValidator
+	{
+		static readonly Regex _email = new Regex(@"^[^@\s]+@[^@\s]+\.[^@\s.]{2,}$", RegexOptions.CultureInvariant);
+
+		public static bool IsValidEmail(string email)
+		{
+			return !string.IsNullOrEmpty(email) && _email.IsMatch(email.Trim());
+		}
+	}
+
+	/// <summary>
+	/// Keeps the text of an input field when editing ends by leaving the field (Escape or focus loss), so
+	/// that a typed value is not rolled back.
+	/// </summary>
+	public class ModifyInputFieldOnEndEditBehaviour : MonoBehaviour
+	{
+		public TMP_InputField InputField { get; private set; }
+
+		public static void ModifyBehaviour(TMP_InputField inputField)
+		{
+			if (inputField == null)
+				return;
+			var behaviour = inputField.gameObject.GetComponent<ModifyInputFieldOnEndEditBehaviour>();
+			if (behaviour == null)
+				behaviour = inputField.gameObject.AddComponent<ModifyInputFieldOnEndEditBehaviour>();
+			behaviour.InputField = inputField;
+		}
+	}
+}

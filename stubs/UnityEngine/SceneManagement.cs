@@ -1,0 +1,94 @@
+// Stand-in for UnityEngine.SceneManagement: scenes are built by whoever registered the name with Engine.RegisterScene; unknown scenes load empty.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.SceneManagement
+{
+	public enum LoadSceneMode { Single = 0, Additive = 1 }
+	public enum UnloadSceneOptions { None = 0, UnloadAllEmbeddedSceneObjects = 1 }
+
+	public struct Scene : IEquatable<Scene>
+	{
+		readonly string m_Name;
+		internal Scene(string name) { m_Name = name ?? ""; }
+		public string name { get { return m_Name ?? ""; } }
+		public string path { get { return "Assets/Scenes/" + name + ".unity"; } }
+		public int buildIndex { get { return -1; } }
+		public bool isLoaded { get { return Engine.s_LoadedScenes.Contains(name); } }
+		public bool IsValid() { return !string.IsNullOrEmpty(m_Name); }
+		public int rootCount { get { return GetRootGameObjects().Length; } }
+		public GameObject[] GetRootGameObjects()
+		{
+			List<GameObject> l = new List<GameObject>();
+			foreach (GameObject go in Engine.RootObjects()) if (go.m_Scene == name) l.Add(go);
+			return l.ToArray();
+		}
+		public static bool operator ==(Scene a, Scene b) { return a.name == b.name; }
+		public static bool operator !=(Scene a, Scene b) { return a.name != b.name; }
+		public bool Equals(Scene o) { return name == o.name; }
+		public override bool Equals(object o) { return o is Scene s && Equals(s); }
+		public override int GetHashCode() { return name.GetHashCode(); }
+	}
+
+	public static class SceneManager
+	{
+		public static event Action<Scene, LoadSceneMode> sceneLoaded;
+		public static event Action<Scene> sceneUnloaded;
+		public static event Action<Scene, Scene> activeSceneChanged;
+
+		static readonly List<KeyValuePair<string, LoadSceneMode>> s_Pending = new List<KeyValuePair<string, LoadSceneMode>>();
+
+		public static int sceneCount { get { return Engine.s_LoadedScenes.Count; } }
+		public static Scene GetActiveScene() { return new Scene(Engine.s_ActiveScene); }
+		public static bool SetActiveScene(Scene scene) { if (!scene.isLoaded) return false; Scene old = GetActiveScene(); Engine.s_ActiveScene = scene.name; activeSceneChanged?.Invoke(old, scene); return true; }
+		public static Scene GetSceneByName(string name) { return Engine.s_LoadedScenes.Contains(name) ? new Scene(name) : default(Scene); }
+		public static Scene GetSceneAt(int index) { return new Scene(Engine.s_LoadedScenes[index]); }
+
+		/// <summary>Loads at the end of the current frame, or at once when called between frames.</summary>
+		public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
+		public static void LoadScene(string sceneName, LoadSceneMode mode)
+		{
+			if (Engine.InFrame) s_Pending.Add(new KeyValuePair<string, LoadSceneMode>(sceneName, mode));
+			else Load(sceneName, mode);
+		}
+		public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
+		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
+		{
+			return new AsyncOperation(() => Load(sceneName, mode));
+		}
+		public static AsyncOperation UnloadSceneAsync(string sceneName)
+		{
+			return new AsyncOperation(() => Unload(sceneName));
+		}
+		public static AsyncOperation UnloadSceneAsync(Scene scene) { return UnloadSceneAsync(scene.name); }
+
+		static void Load(string name, LoadSceneMode mode)
+		{
+			Scene old = GetActiveScene();
+			Engine.LoadSceneNow(name, mode == LoadSceneMode.Additive);
+			Scene s = new Scene(name);
+			Action<Scene, LoadSceneMode> h = sceneLoaded;
+			if (h != null) Engine.Guard(() => h(s, mode));
+			if (mode == LoadSceneMode.Single && activeSceneChanged != null) { Action<Scene, Scene> a = activeSceneChanged; Engine.Guard(() => a(old, s)); }
+		}
+
+		static void Unload(string name)
+		{
+			Engine.UnloadSceneNow(name);
+			Action<Scene> h = sceneUnloaded;
+			if (h != null) Engine.Guard(() => h(new Scene(name)));
+		}
+
+		internal static void ProcessPending()
+		{
+			while (s_Pending.Count > 0)
+			{
+				KeyValuePair<string, LoadSceneMode> p = s_Pending[0];
+				s_Pending.RemoveAt(0);
+				Load(p.Key, p.Value);
+			}
+		}
+
+		internal static void ResetState() { s_Pending.Clear(); sceneLoaded = null; sceneUnloaded = null; activeSceneChanged = null; }
+	}
+}
