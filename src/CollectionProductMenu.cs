@@ -145,14 +145,14 @@ public class CollectionProductMenu : MonoBehaviour
 		{
 			if(InvestigatorsLabels[i] == null)
 				return;
-			InvestigatorsLabels[i].text = Localization.Get(_curModel.Investigators[i].name);
+			InvestigatorsLabels[i].text = Localization.Get(_curModel.Investigators[i].Name.Key);
 		}
 
 		for(var i = 0; i<_curModel.Monsters.Count; i++)
 		{
 			if(MonstersLabels[i] == null)
 				return;
-			MonstersLabels[i].text = Localization.Get((_curModel.Monsters[i].monster.name));
+			MonstersLabels[i].text = Localization.Get(_curModel.Monsters[i].monster.Name.Key);
 		}
 
 		// Don't need to wait a frame. 

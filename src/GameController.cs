@@ -50,6 +50,7 @@ public class GameController : SingletonBehaviour<GameController>
             if ( gameController != null )
             {
                 gameController._isWinEnabled = value;
+                MoM_InGameMenuManager.EnableWinCondition( value, gameController._curWinCutscene );
             }
         }
     }

@@ -165,6 +165,7 @@ namespace HutongGames.PlayMaker
 		private bool initialized;
 		private int loopCount;
 		private int eventDepth;
+		private bool exiting;
 
 		public string Name { get; set; }
 		/// <summary>The component that runs the machine (for sub-machines, the host's component).</summary>
@@ -443,7 +444,8 @@ namespace HutongGames.PlayMaker
 		/// <summary>Handles an event at once; returns true when a transition was taken.</summary>
 		public bool ProcessEvent(FsmEvent fsmEvent)
 		{
-			if (fsmEvent == null || !Started || Finished) return false;
+			// Events sent from OnExit while a state is being left are dropped.
+			if (fsmEvent == null || !Started || Finished || exiting) return false;
 
 			FsmTransition transition = null;
 			if (ActiveState != null)
@@ -517,11 +519,19 @@ namespace HutongGames.PlayMaker
 			delayedEvents.Clear();
 			PreviousActiveState = state;
 			ActiveState = null;
-			foreach (FsmStateAction action in state.Actions)
+			exiting = true;
+			try
 			{
-				if (action == null || !action.Enabled) continue;
-				action.Active = false;
-				action.OnExit();
+				foreach (FsmStateAction action in state.Actions)
+				{
+					if (action == null || !action.Enabled) continue;
+					action.Active = false;
+					action.OnExit();
+				}
+			}
+			finally
+			{
+				exiting = false;
 			}
 		}
 

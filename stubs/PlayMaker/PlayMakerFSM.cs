@@ -40,7 +40,7 @@ public class PlayMakerFSM : MonoBehaviour
 		fsm.Event(eventName);
 	}
 
-	/// <summary>Replaces the machine by a fresh copy of the template's (the component's FSM name is kept if it has one).</summary>
+	/// <summary>Replaces the machine by a fresh copy of the template's.</summary>
 	public void SetFsmTemplate(FsmTemplate template)
 	{
 		fsmTemplate = template;
@@ -54,13 +54,13 @@ public class PlayMakerFSM : MonoBehaviour
 		SetFsm(FsmJson.Load(json));
 	}
 
-	/// <summary>Replaces the machine (a running one is stopped first).</summary>
+	/// <summary>Replaces the machine (a running one is stopped first). A name already given to the component's machine is kept.</summary>
 	public void SetFsm(Fsm newFsm)
 	{
 		if (newFsm == null) return;
 		string oldName = fsm != null ? fsm.Name : null;
 		if (fsm != null && fsm.Started) fsm.Stop();
-		if (!string.IsNullOrEmpty(oldName) && oldName != "FSM" && (string.IsNullOrEmpty(newFsm.Name) || newFsm.Name == "FSM"))
+		if (!string.IsNullOrEmpty(oldName) && oldName != "FSM")
 		{
 			newFsm.Name = oldName;
 		}

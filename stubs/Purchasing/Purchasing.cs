@@ -46,9 +46,20 @@ namespace UnityEngine.Purchasing
         public Product[] all { get { return m_All.ToArray(); } }
     }
 
+    public interface IPurchasingModule { }
+
+    /// <summary>The store module; here the local store below.</summary>
+    public class StandardPurchasingModule : IPurchasingModule
+    {
+        private static readonly StandardPurchasingModule s_Instance = new StandardPurchasingModule();
+        public static StandardPurchasingModule Instance() { return s_Instance; }
+    }
+
     /// <summary>Collects the product definitions the store is initialized with.</summary>
     public class ConfigurationBuilder
     {
+        public static ConfigurationBuilder Instance(IPurchasingModule first, params IPurchasingModule[] rest) { return new ConfigurationBuilder(); }
+
         public HashSet<ProductDefinition> products { get; } = new HashSet<ProductDefinition>();
 
         public ConfigurationBuilder AddProduct(string id, ProductType type)

@@ -152,6 +152,8 @@ namespace UnityEngine
 			if (o != null) s_Cache[key] = o;
 			return o;
 		}
+		/// <summary>Host hook, as RegisterScene for scenes: prefabs are not written, so the host gives the object a prefab at this path would hold (keep it under an inactive parent so it does not run).</summary>
+		public static void RegisterPrefab(string path, GameObject prefab) { s_Cache[typeof(GameObject).FullName + "|" + path] = prefab; }
 		public static ResourceRequest LoadAsync(string path) { return LoadAsync(path, typeof(Object)); }
 		public static ResourceRequest LoadAsync<T>(string path) where T : Object { return LoadAsync(path, typeof(T)); }
 		public static ResourceRequest LoadAsync(string path, Type type) { return new ResourceRequest(() => Load(path, type)); }
@@ -329,7 +331,8 @@ namespace UnityEngine
 		}
 		public AssetBundleRequest LoadAssetAsync(string name) { return LoadAssetAsync(name, typeof(Object)); }
 		public AssetBundleRequest LoadAssetAsync<T>(string name) where T : Object { return LoadAssetAsync(name, typeof(T)); }
-		public AssetBundleRequest LoadAssetAsync(string name, Type type) { return new AssetBundleRequest(() => LoadAsset(name, type)); }
+		public AssetBundleRequest LoadAssetAsync(string name, Type type) { AssetBundleRequest r = new AssetBundleRequest(() => LoadAsset(name, type)); m_Pending.Add(r); return r; }
+		readonly List<AssetBundleRequest> m_Pending = new List<AssetBundleRequest>();
 		public Object[] LoadAllAssets() { return LoadAllAssets(typeof(Object)); }
 		public T[] LoadAllAssets<T>() where T : Object { List<T> l = new List<T>(); foreach (Object o in LoadAllAssets(typeof(T))) l.Add((T)o); return l.ToArray(); }
 		public Object[] LoadAllAssets(Type type)
@@ -361,6 +364,9 @@ namespace UnityEngine
 		}
 		public void Unload(bool unloadAllLoadedObjects)
 		{
+			// as Unity does, loads still pending on the bundle are completed first
+			foreach (AssetBundleRequest r in m_Pending) r.Tick();
+			m_Pending.Clear();
 			s_Loaded.Remove(this);
 			m_Destroyed = true;
 		}

@@ -1,4 +1,4 @@
-// Stand-in for the engine's player loop (no Unity equivalent API): the host entry that runs frames, messages, coroutines, Invoke, destruction and scenes.
+// Stand-in for the engine's player loop (no Unity equivalent API): the host entry that runs frames, messages, coroutines, awaits resumed on the main thread, Invoke, destruction and scenes.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -28,6 +28,15 @@ namespace UnityEngine
 
 		class InvokeEntry { public MonoBehaviour owner; public string method; public float time; public float repeat; }
 
+		/// <summary>The main thread's synchronization context, as the engine's: an await begun in a frame resumes on the main thread in a later frame's update.</summary>
+		sealed class MainThreadContext : System.Threading.SynchronizationContext
+		{
+			internal readonly System.Collections.Concurrent.ConcurrentQueue<KeyValuePair<System.Threading.SendOrPostCallback, object>> Posted = new System.Collections.Concurrent.ConcurrentQueue<KeyValuePair<System.Threading.SendOrPostCallback, object>>();
+			public override void Post(System.Threading.SendOrPostCallback d, object state) { Posted.Enqueue(new KeyValuePair<System.Threading.SendOrPostCallback, object>(d, state)); }
+			public override System.Threading.SynchronizationContext CreateCopy() { return this; }
+		}
+		static readonly MainThreadContext s_Context = new MainThreadContext();
+
 		/// <summary>True while a frame is being run.</summary>
 		public static bool InFrame { get { return s_InFrame; } }
 		internal static string CurrentSceneForNewObjects { get { return s_BuildingScene ?? s_ActiveScene; } }
@@ -53,6 +62,8 @@ namespace UnityEngine
 		{
 			if (s_InFrame) throw new InvalidOperationException("Engine.Step called from inside a frame");
 			s_InFrame = true;
+			System.Threading.SynchronizationContext previousContext = System.Threading.SynchronizationContext.Current;
+			System.Threading.SynchronizationContext.SetSynchronizationContext(s_Context);
 			try
 			{
 				ProcessDestroys();
@@ -65,6 +76,7 @@ namespace UnityEngine
 					if (b.m_Started && b.isActiveAndEnabled) CallMessage(b, "FixedUpdate");
 				foreach (MonoBehaviour b in s_Behaviours.ToArray())
 					if (b.m_Started && b.isActiveAndEnabled) CallMessage(b, "Update");
+				for (int n = s_Context.Posted.Count; n > 0 && s_Context.Posted.TryDequeue(out var posted); n--) Guard(() => posted.Key(posted.Value));
 				RunInvokes();
 				RunCoroutines(false);
 				TickOperations();
@@ -79,18 +91,23 @@ namespace UnityEngine
 			{
 				Input.EndFrame();
 				s_InFrame = false;
+				System.Threading.SynchronizationContext.SetSynchronizationContext(previousContext);
 			}
 		}
 
 		/// <summary>Destroys everything, forgets scenes, coroutines and time (for tests).</summary>
 		public static void Reset()
 		{
-			foreach (GameObject go in s_Objects.ToArray()) if (go.m_Transform.m_Parent == null) DestroyNow(go);
+			// OnDisable/OnDestroy may create objects while everything goes (a singleton reached again): those go too.
+			for (int pass = 0; pass < 8 && s_Objects.Exists(go => go.m_Transform.m_Parent == null); pass++)
+				foreach (GameObject go in s_Objects.ToArray()) if (go.m_Transform.m_Parent == null) DestroyNow(go);
 			s_Objects.Clear(); s_Behaviours.Clear(); s_Coroutines.Clear(); s_Invokes.Clear();
 			s_DestroyPending.Clear(); s_DestroyTimed.Clear(); s_Operations.Clear(); s_EndOfFrameActions.Clear();
+			while (s_Context.Posted.TryDequeue(out _)) { }
 			s_Scenes.Clear(); s_LoadedScenes.Clear(); s_ActiveScene = ""; s_BuildingScene = null;
 			SceneManagement.SceneManager.ResetState();
 			Time.ResetState();
+			Random.InitState(0);
 			Input.ResetState();
 			PlayerPrefs.ResetCache();
 			Resources.ClearCache();
@@ -101,10 +118,11 @@ namespace UnityEngine
 			s_InFrame = false;
 		}
 
-		/// <summary>Calls OnApplicationQuit on every live behaviour.</summary>
+		/// <summary>Calls OnApplicationQuit on every live behaviour, then writes PlayerPrefs to disk (as the engine does on quit).</summary>
 		public static void Quit()
 		{
 			foreach (MonoBehaviour b in s_Behaviours.ToArray()) if (!b.m_Destroyed) CallMessage(b, "OnApplicationQuit");
+			PlayerPrefs.Save();
 		}
 
 		/// <summary>Sends OnApplicationFocus/OnApplicationPause(bool) to every live behaviour.</summary>

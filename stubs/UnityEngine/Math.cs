@@ -482,7 +482,7 @@ namespace UnityEngine
 
 	public static class Random
 	{
-		static System.Random s_Rng = new System.Random();
+		static System.Random s_Rng = new System.Random(0);
 		public static int seed { set { s_Rng = new System.Random(value); } }
 		public static float value { get { return (float)s_Rng.NextDouble(); } }
 		public static int Range(int min, int max) { return max <= min ? min : s_Rng.Next(min, max); }

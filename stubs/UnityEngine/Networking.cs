@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Networking: UnityWebRequest doing real HTTP through HttpClient (file:// URLs read files), finished by the frame loop.
+// Stand-in for UnityEngine.Networking: UnityWebRequest doing real HTTP through HttpClient (file:// URLs read files; a request to Cognito's public host goes where AWS_ENDPOINT_URL_COGNITO_IDENTITY points, when set), finished by the frame loop.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -175,7 +175,7 @@ namespace UnityEngine.Networking
 			if (m_Op != null) throw new InvalidOperationException("UnityWebRequest has already been sent.");
 			m_Cancel = new CancellationTokenSource();
 			if (timeout > 0) m_Cancel.CancelAfter(TimeSpan.FromSeconds(timeout));
-			string u = url; string m = method ?? kHttpVerbGET;
+			string u = Amazon.CognitoIdentity.CognitoServiceUrl.Redirect(url); string m = method ?? kHttpVerbGET;
 			byte[] body = uploadHandler?.data;
 			string ctype = uploadHandler?.contentType;
 			Dictionary<string, string> headers = new Dictionary<string, string>(m_RequestHeaders, StringComparer.OrdinalIgnoreCase);

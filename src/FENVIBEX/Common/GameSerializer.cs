@@ -326,10 +326,11 @@ namespace FENVIBEX.Common
 			{
 				saveData.SaveGUID = guid;
 				GameDataModel gameData = GameData.ReadGameDataFromDisk(GameData.GameDataPath);
+				Scenario scenario = (gameData != null) ? MoMDBManager.DB.GetScenario(gameData.ScenarioId) : null;
 				//Get Nice Scenario Name
-				if (gameData != null && gameData.GameScenario != null)
+				if (scenario != null)
 				{
-					saveData.ScenarioName = Localization.Get(GameData.Scenario.Name.Key, true);
+					saveData.ScenarioName = Localization.Get(scenario.Name.Key, true);
 				}
 				else
 				{
@@ -349,7 +350,7 @@ namespace FENVIBEX.Common
 			if (filepath == "")
 				filepath = kFilePath;
 			
-			if (DoesSaveFileExist())
+			if (File.Exists(filepath))
 			{
 				GameSerializer.SerializedGame saveData;
 				using (FileStream fileStream = File.OpenRead(filepath))
@@ -368,7 +369,7 @@ namespace FENVIBEX.Common
 			if (filepath == "")
 				filepath = kFilePath;
 
-			if (DoesSaveFileExist())
+			if (File.Exists(filepath))
 			{
 				GameSerializer.SerializedGame saveData;
 				using (FileStream fileStream = File.OpenRead(filepath))
@@ -387,7 +388,7 @@ namespace FENVIBEX.Common
 			if (filepath == "")
 				filepath = kFilePath;
 
-			if (DoesSaveFileExist())
+			if (File.Exists(filepath))
 			{
 				GameSerializer.SerializedGame saveData;
 				using (FileStream fileStream = File.OpenRead(filepath))

@@ -35,6 +35,9 @@ namespace FENVIBEX.Common
         public void Initialize( IEnumerable<string> productSKUs )
         {
             m_PurchasedSKUs = new List<string>( 4 );
+            m_Builder = ConfigurationBuilder.Instance( StandardPurchasingModule.Instance() );
+            foreach( string sku in productSKUs ) m_Builder.AddProduct( sku, ProductType.NonConsumable );
+            UnityPurchasing.Initialize( this, m_Builder );
             StartCoroutine( CoroutineInitializeSteam( productSKUs ) );            
         }
 

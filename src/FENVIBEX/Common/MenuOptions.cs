@@ -435,6 +435,9 @@ namespace FENVIBEX.Common
         {
             UIRoot.LocalizeAllLabels();
             UIRoot.LocalizeAllTextures(languageCode);
+            // Listeners are told even while hidden (the main menu is, while options are open).
+            foreach (MonoBehaviour behaviour in FindObjectsOfType<MonoBehaviour>(true))
+                (behaviour as MoM.ILanguageChangedListener)?.OnLanguageChanged(languageCode);
 
             // The message cache is reloaded only while a game with a scenario is running.
             if (GameController.Instance != null && GameData.Scenario != null)

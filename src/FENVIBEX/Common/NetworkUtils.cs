@@ -8,7 +8,8 @@ namespace FENVIBEX.Common
 {
     public class NetworkUtils : SingletonBehaviour<NetworkUtils>
     {
-        const string echoServer = @"https://asset-bundles.example/game/AssetBundlesTest/";
+        // The probe's address is a setting (MOM_NETWORK_PROBE_URL), on this machine by default.
+        static string echoServer { get { return Environment.GetEnvironmentVariable("MOM_NETWORK_PROBE_URL") ?? "http://127.0.0.1:8790/"; } }
         public const int TIMEOUT = 5;
         public static bool _latestNetworkStatus = false;
 
@@ -52,6 +53,7 @@ namespace FENVIBEX.Common
 
         void Start()
         {
+            CheckInternetConnection(TIMEOUT, () => { }, () => { });
         }
 
         // Update is called once per frame

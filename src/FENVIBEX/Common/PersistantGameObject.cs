@@ -66,7 +66,7 @@ namespace FENVIBEX.Common
 			
 
 			// Set defaults for Text Size and Animation Speed
-			if (FENVIBEXPlayerPrefs.GetString("PREF_FONT", null) == "")
+			if (string.IsNullOrEmpty(FENVIBEXPlayerPrefs.GetString("PREF_FONT", null)))
 			{
 				Debug.Log("Setting pref to default size");
 				FENVIBEXPlayerPrefs.SetString("PREF_FONT", "UI_DEFAULT_TEXTSIZE");

@@ -129,10 +129,11 @@ public class InvestigatorSelectionManager : MonoBehaviour
 		currentPage.Reposition();
 		_pageGrid.Reposition();
 		InvPageIndicator.Initialize(ScrollViewChildren.Count);
+		_curNumSelected = 0;
 		InvestigatorPartySlot[] partyInvestigators = PartyInvestigators;
 		foreach (InvestigatorPartySlot investigatorPartySlot in partyInvestigators)
 		{
-			// Empties every seat on rebuild; the selection count is not reset here.
+			// Empties every seat on rebuild, so the selection count starts again from zero.
 			investigatorPartySlot.Unload();
 			RegisterPartySlot(investigatorPartySlot);
 		}
@@ -266,20 +267,13 @@ public class InvestigatorSelectionManager : MonoBehaviour
 			return;
 		}
 		AudioController.PlaySound(SoundID.UI_Button2);
-		// The count rises even when every seat is already full and the investigator is not placed.
-		_curNumSelected++;
-		if (_curNumSelected >= 2)
-		{
-			ButtonNext.isEnabled = true;
-		}
-		else
-		{
-			ButtonNext.isEnabled = false;
-		}
 		for (int i = 0; i < PartyInvestigators.Length; i++)
 		{
 			if (!PartyInvestigators[i].isSelected)
 			{
+				// Counted only when a seat takes the investigator.
+				_curNumSelected++;
+				ButtonNext.isEnabled = _curNumSelected >= 2;
 				PartyInvestigators[i].Load(newInvestigator);
 				// Dimmed to 30% to show the portrait is taken; Unload restores it.
 				newInvestigator.InvestigatorPortrait.color = new Color(0.3f, 0.3f, 0.3f);

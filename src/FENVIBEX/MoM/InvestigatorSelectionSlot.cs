@@ -59,8 +59,7 @@ public class InvestigatorSelectionSlot : MonoBehaviour
 		_investigatorImage = investigator.LoadImage();
 		_investigatorIcon = investigator.LoadIcon();
 		InvestigatorPortrait.mainTexture = _investigatorImage;
-		// The label shows the model's name field as it stands.
-		LabelName.text = investigator.name;
+		LabelName.text = Localization.Get(investigator.Name.Key);
 	}
 
 	public void OnClicked()

@@ -146,12 +146,9 @@ namespace FENVIBEX.MoM
                     LockPuzzlePiece newGoalPiece = CreateNewPuzzlePiece(puzzlePieces[i], i);
                     newGoalPiece.IsGoalPiece = true;
                     newGoalPiece.PuzzleSprite.spriteName = string.Format("Piece_{0}_Key", _puzzleData.PuzzleSkin);
-                    // CreateNewPuzzlePiece already adds the piece to _puzzlePieces, so this Add
-                    // puts it in the list a second time.
-                    _puzzlePieces.Add(newGoalPiece);
                     continue;
                 }
-                _puzzlePieces.Add(CreateNewPuzzlePiece(puzzlePieces[i], i));
+                CreateNewPuzzlePiece(puzzlePieces[i], i);
             }
         }
 
@@ -208,13 +205,12 @@ namespace FENVIBEX.MoM
         }
 
         /// <summary>
-        /// Returns null on bad position, bad length or a prefab without LockPuzzlePiece; the caller
-        /// adds that null to the list.
+        /// Returns null on bad position, bad length or a prefab without LockPuzzlePiece; only a
+        /// piece it creates is added to the list.
         /// </summary>
         private LockPuzzlePiece CreateNewPuzzlePiece(LockPuzzlePiece.PuzzlePieceData pieceData, int pieceNum)
         {
-            // Only values above 6 are rejected here; a position of exactly 6 passes this check.
-            if (pieceData.PiecePosX > kGridWidth || pieceData.PiecePosY > kGridHeight)
+            if (pieceData.PiecePosX >= kGridWidth || pieceData.PiecePosY >= kGridHeight)
             {
                 DebugBehaviour.LogError("Puzzle piece location larger than grid: (" + pieceData.PiecePosX + "," + pieceData.PiecePosY + ").");
                 return null;

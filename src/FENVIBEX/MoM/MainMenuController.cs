@@ -21,16 +21,16 @@ namespace FENVIBEX.MoM
 		public static bool DisplayNewPromo = false;
 		public TweenAlpha CompanionAlpha;
 		public TweenScale CompanionScale;
-		bool _companionReminderDone = false;
+		bool _companionReminderDone = true;
 
 		public ParticleSystem[] NewContentFX;
 		public TweenAlpha ContentUpdateAlpha;
 		public TweenScale ContentUpdateScale;
-		bool _contentUpdateDone = false;
+		bool _contentUpdateDone = true;
 
 		public TweenScale GalterixConnectIntroScale;
 		public TweenAlpha GalterixConnectIntroAlpha;
-		bool _galterixConnectDone = false;
+		bool _galterixConnectDone = true;
 		
 		public UIPanel PanelMainMenu;
 

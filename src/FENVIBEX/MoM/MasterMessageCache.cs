@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Runtime.Serialization;
 using System.Text;
 using FENVIBEX.Common;
@@ -298,9 +299,9 @@ namespace FENVIBEX.MoM
             }
 
             s_sb.Length = 0;
-            // The count written is UniqueArgCount, but inserts that are null or unused are
-            // skipped, so the count can exceed the groups written.
-            s_sb.AppendFormat("[{0}|{1}|{2}|{3}", index, extraInfo, messagePacket.Key, messagePacket.UniqueArgCount);
+            // The count written is the number of insert groups written below (null or unused inserts are skipped).
+            int writtenArgCount = messagePacket.Inserts.Take(messagePacket.UniqueArgCount).Count(insert => insert != null && insert.IsUsed);
+            s_sb.AppendFormat("[{0}|{1}|{2}|{3}", index, extraInfo, messagePacket.Key, writtenArgCount);
 
             if (messagePacket.UniqueArgCount > 0)
             {
@@ -398,12 +399,15 @@ namespace FENVIBEX.MoM
 
             using (StreamReader reader = new StreamReader(filePath))
             {
-                // Each line becomes one message; a blank line makes DecompressMessage return null
-                // and the next dereference throws.
+                // Each line becomes one message; a blank line gives no entry and is skipped.
                 while (reader.Peek() >= 0)
                 {
                     string message = reader.ReadLine();
                     entryInfo = DecompressMessage(message);
+                    if (entryInfo == null)
+                    {
+                        continue;
+                    }
                     string translatedMessage = entryInfo.ResolveLocalization();
 
                     if (!messages.ContainsKey(entryInfo.Index))

@@ -81,6 +81,7 @@ namespace FENVIBEX.MoM
 				s_MoMData.CurrentObjectiveKey = GameController.CurrentObjective.Key;
 			}
 			s_MoMData.WinCutsceneId = (int)GameController.CurrentWinCutscene;
+			s_MoMData.IsWinEnabled = GameController.IsWinEnabled;
 			s_MoMData.MythosData = s_mythosSerializer.Save();
 			s_MoMData.PuzzleData = MoM_PuzzleManager.Save();
 
@@ -174,6 +175,7 @@ namespace FENVIBEX.MoM
 			}
 
 			GameController.CurrentWinCutscene = (Cutscene)momData.WinCutsceneId;
+			GameController.IsWinEnabled = momData.IsWinEnabled;
 		}
 
 		/// <summary>

@@ -19,9 +19,8 @@ namespace FENVIBEX.MoM
 
 				if (scenario.BlacklistedMythosEvents != null)
 				{
-					// Blacklisted events are moved to the discard pile rather than taken out of
-					// the deck, so any later step that brings discards back into the draw pile
-					// would return them to play.
+					// Blacklisted events are moved to the discard pile; RefillDrawPile leaves them there.
+					_blacklistedEvents = scenario.BlacklistedMythosEvents;
 					List<MythosEventModel> drawnCards = this._mythosEventDeck.GetDrawCards();
 
 					for (int i = 0; i < scenario.BlacklistedMythosEvents.Length; i++)
@@ -95,6 +94,11 @@ namespace FENVIBEX.MoM
 
 		public MythosEventModel PickEvent()
 		{
+			if (_mythosEventDeck.GetDrawCount() == 0)
+			{
+				RefillDrawPile();
+			}
+
 			IEnumerable<MythosEventModel> cards = _mythosEventDeck.GetDrawCards();
 			if (cards == null)
 			{
@@ -150,10 +154,26 @@ namespace FENVIBEX.MoM
 			}
 			
 			// The picked card is discarded straight away, so it cannot be drawn again until the
-			// discard pile is brought back into the draw pile.
+			// draw pile runs out and the discards are brought back.
 			_mythosEventDeck.MoveCardFromDrawToDiscard(result, 0);
 
 			return result;
+		}
+
+		/// <summary>
+		/// Brings the discarded events, but not the blacklisted ones, back into the draw pile and
+		/// shuffles it.
+		/// </summary>
+		private void RefillDrawPile()
+		{
+			foreach (MythosEventModel card in _mythosEventDeck.GetDiscardCards())
+			{
+				if (_blacklistedEvents == null || System.Array.IndexOf(_blacklistedEvents, card) < 0)
+				{
+					_mythosEventDeck.MoveCardFromDiscardToDraw(card, 0);
+				}
+			}
+			_mythosEventDeck.ShuffleDraw();
 		}
 
 		/// <summary>
@@ -232,10 +252,8 @@ namespace FENVIBEX.MoM
 				return false;
 			}
 
-			// Note the inverted sense: when this monster is still available in the collection, the
-			// event is rejected.
 			if (model.RequiredAvailableMonsterInCollection != null &&
-				MoMDBManager.CollectionManager.GetAvailableCount(model.RequiredAvailableMonsterInCollection) > 0)
+				MoMDBManager.CollectionManager.GetAvailableCount(model.RequiredAvailableMonsterInCollection) <= 0)
 			{
 				return false;
 			}
@@ -287,5 +305,7 @@ namespace FENVIBEX.MoM
 		}
 
 		public List<MythosEventTypeModel> _mythosEventTypes = new List<MythosEventTypeModel>();
+
+		private MythosEventModel[] _blacklistedEvents;
 	}
 }

@@ -105,7 +105,6 @@ namespace FENVIBEX.MoM
 
         /// <summary>
         /// Copies live state from each action into its record before the records are returned.
-        /// Tower records get only their base fields as stored.
         /// </summary>
         private SavedPuzzle[] ImplSave()
         {
@@ -145,6 +144,35 @@ namespace FENVIBEX.MoM
                     savedData.Completed = codePuzzle.Completed;
                     savedData.Solution = codePuzzle.Solution;
                     savedData.GuessHistory = codePuzzle.GuessHistory;
+                }
+                else if (entry.Key is Actions.DisplayTowerPuzzle)
+                {
+                    Actions.DisplayTowerPuzzle towerPuzzle = entry.Key as Actions.DisplayTowerPuzzle;
+                    SavedTowerPuzzle savedData = entry.Value as SavedTowerPuzzle;
+
+                    savedData.TotalMoves = towerPuzzle.TotalMoves;
+                    savedData.Completed = towerPuzzle.Completed;
+                    savedData.CurrentLayout = towerPuzzle.CurrentLayout;
+                }
+                else if (entry.Key is Actions.DisplayPipePuzzle)
+                {
+                    Actions.DisplayPipePuzzle pipePuzzle = entry.Key as Actions.DisplayPipePuzzle;
+                    SavedPuzzlePipe savedData = entry.Value as SavedPuzzlePipe;
+
+                    savedData.TotalMoves = pipePuzzle.TotalMoves;
+                    savedData.Completed = pipePuzzle.Completed;
+                    savedData.CurrentLayout = pipePuzzle.CurrentLayout;
+                    savedData.Start_Left = pipePuzzle.StartLeft;
+                    savedData.Exit_Right = pipePuzzle.ExitRight;
+                }
+                else if (entry.Key is Actions.DisplayRotatePuzzle)
+                {
+                    Actions.DisplayRotatePuzzle rotatePuzzle = entry.Key as Actions.DisplayRotatePuzzle;
+                    SavedPuzzleRotate savedData = entry.Value as SavedPuzzleRotate;
+
+                    savedData.TotalMoves = rotatePuzzle.TotalMoves;
+                    savedData.Completed = rotatePuzzle.Completed;
+                    savedData.CurrentLayout = rotatePuzzle.CurrentLayout;
                 }
                 else
                 {
@@ -207,13 +235,9 @@ namespace FENVIBEX.MoM
                 }
 
 
-                // Uses the first enabled slide, lock or code action in the state; tower actions
-                // are not restored here.
+                // Uses the first enabled puzzle action in the state.
                 puzzleAction = foundState.Actions.FirstOrDefault((HutongGames.PlayMaker.FsmStateAction action) =>
-                        action.Enabled
-                        && (action is Actions.DisplaySlidePuzzle
-                            || action is Actions.DisplayLockPuzzle
-                            || action is Actions.DisplayCodePuzzle)) as Actions.DisplayPuzzleBase;
+                        action.Enabled && action is Actions.DisplayPuzzleBase) as Actions.DisplayPuzzleBase;
 
                 if (puzzleAction == null)
                 {
@@ -232,6 +256,18 @@ namespace FENVIBEX.MoM
                 else if (puzzleAction is Actions.DisplayCodePuzzle)
                 {
                     (puzzleAction as Actions.DisplayCodePuzzle).InitializeData(savedPuzzleData[i] as SavedPuzzleCode);
+                }
+                else if (puzzleAction is Actions.DisplayTowerPuzzle)
+                {
+                    (puzzleAction as Actions.DisplayTowerPuzzle).InitializeData(savedPuzzleData[i] as SavedTowerPuzzle);
+                }
+                else if (puzzleAction is Actions.DisplayPipePuzzle)
+                {
+                    (puzzleAction as Actions.DisplayPipePuzzle).InitializeData(savedPuzzleData[i] as SavedPuzzlePipe);
+                }
+                else if (puzzleAction is Actions.DisplayRotatePuzzle)
+                {
+                    (puzzleAction as Actions.DisplayRotatePuzzle).InitializeData(savedPuzzleData[i] as SavedPuzzleRotate);
                 }
                 // Two records naming the same state would make this Add throw.
                 _allInProgressPuzzles.Add(puzzleAction, savedPuzzleData[i]);
@@ -272,6 +308,14 @@ namespace FENVIBEX.MoM
             else if (puzzle is Actions.DisplayTowerPuzzle)
             {
                 savedData = new SavedTowerPuzzle();
+            }
+            else if (puzzle is Actions.DisplayPipePuzzle)
+            {
+                savedData = new SavedPuzzlePipe();
+            }
+            else if (puzzle is Actions.DisplayRotatePuzzle)
+            {
+                savedData = new SavedPuzzleRotate();
             }
             else
             {

@@ -285,7 +285,7 @@ namespace FENVIBEX.MoM
 
                 if (LogExists(slotIndex))
                 {
-					localFileDataList.Add(new LocalFileData("Log.txt", GetLogFilePath(slotIndex), CloudSaveTools.GetFileChecksum(GetLogFilePath(slotIndex))));
+					localFileDataList.Add(new LocalFileData("Log", GetLogFilePath(slotIndex), CloudSaveTools.GetFileChecksum(GetLogFilePath(slotIndex))));
                 }
 
                 if (DataExists())

@@ -56,8 +56,8 @@ namespace FENVIBEX.MoM
         }
 
         /// <summary>
-        /// Keeps only non-null variants whose required additional products are all owned. The
-        /// result can be empty.
+        /// Keeps only non-null variants whose required additional products are all owned, with
+        /// equivalent codes accepted. The result can be empty.
         /// </summary>
         public List<ScenarioVariant> FindPossibleVariants(Scenario scenario)
         {
@@ -66,7 +66,7 @@ namespace FENVIBEX.MoM
             foreach (ScenarioVariant variant in scenario.Variants)
             {
 
-                if (variant != null && UserCollectionManager.IsAllOwned(variant.RequiredAdditionalProducts))
+                if (variant != null && UserCollectionManager.IsAllOwned(variant.RequiredAdditionalProducts, true))
                 {
                     possibleVariants.Add(variant);
                 }
@@ -128,6 +128,7 @@ namespace FENVIBEX.MoM
             if (PanelInvestigatorSelect == null || PanelInvestigatorSelect.PartyInvestigators == null)
             {
                 DebugBehaviour.LogError("Investigator Panel: Party Investigators invalid");
+                BlockInput.SetActive(false);
                 yield break;
             }
 
@@ -136,6 +137,7 @@ namespace FENVIBEX.MoM
             if (scenario == null)
             {
                 DebugBehaviour.LogError("Null scenario selected");
+                BlockInput.SetActive(false);
                 yield break;
             }
 
@@ -149,6 +151,7 @@ namespace FENVIBEX.MoM
                 if (variant == null)
                 {
                     DebugBehaviour.LogError("Null variant selected for scenario: " + scenario);
+                    BlockInput.SetActive(false);
                     yield break;
                 }
             }

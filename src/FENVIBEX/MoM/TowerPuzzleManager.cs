@@ -176,9 +176,9 @@ namespace FENVIBEX.MoM
 
         void OnLetGoPiece( TowerPuzzlePiece puzzlePiece )
         {
-            // A piece counts as moved only when it is dropped on a zone other than its own.
-            // Otherwise it just returns to rest.
-            if ( _curHoveredZone != null && _curHoveredZone != puzzlePiece.CurZone )
+            // A piece counts as moved only when it is dropped on a zone other than its own whose
+            // top piece is larger. Otherwise it just returns to rest.
+            if ( _curHoveredZone != null && _curHoveredZone != puzzlePiece.CurZone && _curHoveredZone.isValidZone( puzzlePiece ) )
             {
                 // The piece is removed from its old zone before it is added to the new one, so it
                 // is never listed in two zones at once.

@@ -10,5 +10,16 @@ namespace TorsaNix.Foundation
         {
             configuration.Dispose();
         }
+
+        protected override void InitAWSConfiguration(TorsaNix.Network.AWS.AWSConfiguration configuration, int userId)
+        {
+            configuration.Init(userId);
+        }
+
+        /// <summary>The game's sign-in screen, signing in through the OAuthGate.</summary>
+        public override void LaunchSignIn(System.Action onSuccess, System.Action onFailure)
+        {
+            TorsaNix.UserInterface.SSO.NGUI_SSOManager.InstantiateSSO(OAuthGate.Authenticate, () => onSuccess?.Invoke(), () => onFailure?.Invoke(), null);
+        }
     }
 }

@@ -117,6 +117,12 @@ namespace TorsaNix.Foundation
 
 		public abstract void DisposeAWS();
 
+		/// <summary>Opens the game's sign-in screen when a sign-in that is asked for is missing; the game's class overrides it.</summary>
+		public virtual void LaunchSignIn(Action onSuccess, Action onFailure)
+		{
+			onFailure?.Invoke();
+		}
+
 		protected virtual void Awake()
 		{
 			if (_current != null && _current != this)
@@ -183,7 +189,11 @@ namespace TorsaNix.Foundation
 		{
 			AWSConfiguration = new TAWSConfiguration();
 			var unused = CoreApplicationDelegate;
+			// Once a user is signed in, the client asks for that user's AWS (Cognito) identity.
+			OAuthGate.OnUserDetailsUpdated += user => InitAWSConfiguration(AWSConfiguration, user.UserId);
 		}
+
+		protected abstract void InitAWSConfiguration(TAWSConfiguration configuration, int userId);
 
 		/// <summary>Releases the AWS clients and starts a fresh configuration for the next user.</summary>
 		public override void DisposeAWS()

@@ -127,7 +127,8 @@ namespace TorsaNix.UserInterface
 
 		/// <summary>
 		/// Checks the given status (an OnlineStatus type) on a later frame and runs onSuccess or onFailure.
-		/// A failure that is not silent is also reported in the log.
+		/// A missing sign-in that is not silent opens the sign-in screen; another failure that is not
+		/// silent is reported in the log.
 		/// </summary>
 		public void RequireOnlineStatus(Type statusType, Action onSuccess, Action onFailure, bool silentFailure)
 		{
@@ -137,6 +138,11 @@ namespace TorsaNix.UserInterface
 				if (ok)
 				{
 					onSuccess?.Invoke();
+				}
+				else if (!silentFailure && statusType == typeof(InternetConnectionWithPrivateScopeTokenRequiredStatus) && AccountService.Online)
+				{
+					// Not signed in but the service answers: the client opens its sign-in screen.
+					CoreApplicationBase.Current.LaunchSignIn(onSuccess, onFailure);
 				}
 				else
 				{

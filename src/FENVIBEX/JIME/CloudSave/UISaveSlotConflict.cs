@@ -73,8 +73,8 @@ namespace FENVIBEX.JIME.CloudSave
 
             // Display local timestamp on LabelLocalLastModified first
             string lastModified = Localization.Get("CLOUD_LAST_MODIFIED");
-            // An unknown language name in the preference makes this constructor throw.
-            System.Globalization.CultureInfo culture = new System.Globalization.CultureInfo(FENVIBEXPlayerPrefs.GetString("PREF_LANGUAGE", "en"));
+            // Czech is stored as "cz"; its culture name is "cs".
+            System.Globalization.CultureInfo culture = new System.Globalization.CultureInfo(FENVIBEXPlayerPrefs.GetString("PREF_LANGUAGE", "en").Replace("cz", "cs"));
             // On equal timestamps the local save is labelled newer and the remote older, so
             // exactly one side says newer.
             string whichIsNewer = Localization.Get(localTimestamp >= remoteTimestamp ? "CLOUD_NEWER" : "CLOUD_OLDER");

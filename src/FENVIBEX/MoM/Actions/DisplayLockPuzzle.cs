@@ -87,10 +87,11 @@ namespace FENVIBEX.MoM.Actions
 					_data.PuzzleSkin = this.PuzzleSkin;
 
 					LockPuzzleModel puzzle = MoMDBManager.DB.GetRandomLockPuzzle(DifficultyMin, DifficultyMax);
-					// When no lock puzzle matches the difficulty range, the action reports failure
-					// and _data stays without pieces.
+					// When no lock puzzle is found, the action reports failure and drops _data, so
+					// the next entry looks again.
 					if (puzzle == null)
 					{
+						_data = null;
 						OnPuzzleClosed(false);
 						return;
 					}

@@ -25,6 +25,8 @@ namespace FENVIBEX.MoM.Actions
         public int TotalMoves { get { return (_data != null) ? _data.TotalMoves : 0; } }
         public bool Completed { get { return (_data != null) ? _data.Completed : false; } }
         public PipePuzzleManager.PuzzlePipeData.PipeTileData[] CurrentLayout { get { return (_data != null) ? _data.PuzzleLayout : null; } }
+        public PipePuzzleManager.PuzzlePipeData.PipePuzzleEdgeConnection StartLeft { get { return (_data != null) ? _data.Start_Left : default; } }
+        public PipePuzzleManager.PuzzlePipeData.PipePuzzleEdgeConnection ExitRight { get { return (_data != null) ? _data.Exit_Right : default; } }
 
         public void InitializeData(SavedPuzzlePipe savedPuzzle)
         {
@@ -61,6 +63,7 @@ namespace FENVIBEX.MoM.Actions
             if (puzzleModel == null)
             {
                 // fail puzzle
+                _data = null;
                 OnPuzzleClosed(false);
                 return;
             }

@@ -16,10 +16,14 @@ namespace FENVIBEX.MoM.Actions
 		protected abstract void StartPuzzle();
 		protected abstract void OnUnregisterPuzzle();
 
+		private bool _closed;
+
 		public override void OnEnter()
 		{
+			_closed = false;
 			InitializeData();
-			StartPuzzle();
+			if (!_closed)
+				StartPuzzle();
 		}
 
 		/// <summary>
@@ -28,6 +32,7 @@ namespace FENVIBEX.MoM.Actions
 		/// </summary>
 		protected void OnPuzzleClosed(bool completed)
 		{
+			_closed = true;
 			Input.multiTouchEnabled = true;
 			if (completed)
 			{

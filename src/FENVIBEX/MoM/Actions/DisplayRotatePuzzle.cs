@@ -70,6 +70,8 @@ namespace FENVIBEX.MoM.Actions
             _data.NumberOfSolutionsHidden = SolutionSymbolsHidden;
             _data.Difficulty = Difficulty;
             _data = RotatePuzzleManager.CreatePuzzleSolution(_data);
+
+            MoM_PuzzleManager.RegisterPuzzle(this);
         }
 
         protected override void StartPuzzle()

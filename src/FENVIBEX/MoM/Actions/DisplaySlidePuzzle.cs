@@ -69,6 +69,7 @@ namespace FENVIBEX.MoM.Actions
             if(puzzleModel == null)
             {
                 // fail puzzle
+                _data = null;
                 OnPuzzleClosed(false);
                 return;
             }

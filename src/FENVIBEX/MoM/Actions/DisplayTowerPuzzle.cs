@@ -67,6 +67,7 @@ namespace FENVIBEX.MoM.Actions
             if (puzzleModel == null)
             {
                 // fail puzzle
+                _data = null;
                 OnPuzzleClosed(false);
                 return;
             }

@@ -20,6 +20,7 @@ namespace FENVIBEX.MoM.Actions
             // popup is open.
             GameController.CurrentObjective = Objective;
             GameController.CurrentWinCutscene = WinCutscene;
+            GameController.IsWinEnabled = WinConditionEnabled;
 
             if(ShowMessage != null && ShowMessage.Value == true)
             {
@@ -41,8 +42,7 @@ namespace FENVIBEX.MoM.Actions
         }
 
         /// <summary>
-        /// WinConditionEnabled is checked only here, in the editor, to make sure a win cutscene is
-        /// set.
+        /// In the editor, a win condition must come with a win cutscene.
         /// </summary>
         public override string ErrorCheck()
         {

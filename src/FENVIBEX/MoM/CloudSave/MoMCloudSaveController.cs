@@ -284,7 +284,7 @@ namespace FENVIBEX.MoM.CloudSave {
                 // The save file name has no extension, so this branch always runs.
                 if (!Path.HasExtension(saveFile)) {
                     // Also delete the unzipped data, LogFile and GameData
-                    const string logFileName = "Log" + LOG_FILE_EXT;
+                    const string logFileName = "Log";
                     yield return CoroutineDeleteFileFromS3Bucket(cloudSlotData.SlotGUID, logFileName);
                     cloudSlotData.RemoveFileData(logFileName);
 

@@ -18,7 +18,8 @@ namespace FENVIBEX.MoM.CloudSave
         protected const string kLoginAcknowledged = "LOGIN_ACKNOWLEDGED";
 
         /// <summary>
-        /// Cached result of the account lookup; once true, further fetches are skipped until Reset.
+        /// Cached result of the account lookup, also set when the user answers; once true, further
+        /// fetches are skipped until Reset.
         /// </summary>
         public static bool LoginAcknowledged;
 
@@ -29,6 +30,7 @@ namespace FENVIBEX.MoM.CloudSave
         
         public static void SetLoginAcknowledgedToAccount(bool enabled) {
             SetUserSettingToAccount(kLoginAcknowledged, enabled);
+            LoginAcknowledged = enabled;
         }
         
         /// <summary>

@@ -217,7 +217,7 @@ namespace TorsaNix.Network.AWS
 				{
 					AccessKeyId = manualGetCredentialsForIdentityResponse.Credentials.AccessKeyId,
 					SecretKey = manualGetCredentialsForIdentityResponse.Credentials.SecretKey,
-					Expiration = new System.DateTime( manualGetCredentialsForIdentityResponse.Credentials.Expiration ),
+					Expiration = System.DateTimeOffset.FromUnixTimeSeconds( manualGetCredentialsForIdentityResponse.Credentials.Expiration ).UtcDateTime,
 					SessionToken = manualGetCredentialsForIdentityResponse.Credentials.SessionToken
 				};
 

@@ -471,12 +471,22 @@ namespace TorsaNix.UserInterface.SSO
             {
                 if (error == null)
                 {
-                    // The success callback runs before the acknowledgement check, so the session
-                    // already exists even if the user later cancels.
-                    _onSSOSucceed();
+                    // An unconfirmed account past its grace days must pass the validation popup;
+                    // closing it undoes the login.
+                    ValidatedAccountPopUp.CheckRequiredValidatedAccount((validated) =>
+                    {
+                        if (!validated)
+                        {
+                            OnCancelLoginAcknowledgement();
+                            return;
+                        }
+                        // The success callback runs before the acknowledgement check, so the session
+                        // already exists even if the user later cancels.
+                        _onSSOSucceed();
 
-                    // Start Request information Coroutine
-                    StartCoroutine(CoroutineLoginSuccessful());
+                        // Start Request information Coroutine
+                        StartCoroutine(CoroutineLoginSuccessful());
+                    });
                 }
                 else
                 {

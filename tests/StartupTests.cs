@@ -1,0 +1,94 @@
+using System;
+using System.IO;
+using FENVIBEX.Common;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>
+	/// The start-up as the player runs it: the Start scene's PersistantGameObject (with the asset
+	/// loader and level loader beside it) runs to the title screen through the frame loop.
+	/// </summary>
+	public class StartupTests
+	{
+		/// <summary>Engine reset, a fresh persistent-data folder, and the bundle source setting.</summary>
+		internal static void ResetWorld(string bundleServer = null)
+		{
+			Engine.Reset();
+			string dir = Path.Combine(Path.GetTempPath(), "startup-tests-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(dir);
+			Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", dir);
+			// The bundle server named in the code is never asked: the setting points at this machine.
+			Environment.SetEnvironmentVariable(AssetBundles.AssetBundleManager.kServerOverrideVariable, bundleServer ?? Application.streamingAssetsPath);
+			// NGUI's Localization is static: start from an empty table so only this run fills it.
+			Localization.LoadCSV("KEY,English\n", false);
+			Localization.language = null;
+		}
+
+		/// <summary>The Start scene as player/Program.cs builds it.</summary>
+		internal static void RunStartUp(int maxFrames = 200)
+		{
+			Engine.RegisterScene("Start", () =>
+			{
+				GameObject go = new GameObject("PersistantGameObject");
+				go.AddComponent<MoM_AssetLoader>();
+				go.AddComponent<FENVIBEX.MoM.MoM_LevelLoader>();
+				go.AddComponent<FENVIBEX.MoM.MoM_GameSerializer>();
+				go.AddComponent<UserCollectionManager>();
+				go.AddComponent<NetworkUtils>();
+				go.AddComponent<PersistantGameObject>().DBReference = Resources.Load<MoMDatabase>("Database/Database");
+			});
+			SceneManager.LoadScene("Start");
+			Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "TitleScreen", maxFrames), "TitleScreen not reached");
+		}
+
+		[Fact]
+		public void StartUpReachesTitleScreenWithDatabaseAndLocalization()
+		{
+			ResetWorld();
+			RunStartUp();
+
+			Assert.True(MoMDBManager.IsInitialized);
+			Assert.Equal("New Game", Localization.Get("UI_NEW_GAME"));
+			Assert.Equal("English", Localization.language);
+			Assert.NotNull(PersistantGameObject.Instance.IAPManager);
+			// language support read from localization/languages: ARCHIVE's database entry has no
+			// French, its bundle asset has.
+			Assert.True(MoMDBManager.DB.GetScenario(2).IsLanguageTextSupported("fr"));
+		}
+
+		// A second run: the stored language is merged over English, a legacy PlayerPrefs save is
+		// moved to GameData.dat, and the text-size default is stored (PREF_FONT was compared with ""
+		// while an absent key reads null, so it never was).
+		[Fact]
+		public void StoredLanguageAndLegacySaveAreReadBackAndFontDefaultIsStored()
+		{
+			ResetWorld();
+			PlayerPrefs.SetString("PREF_LANGUAGE", "fr");
+			PlayerPrefs.SetString("PREF_KEY_SCENARIO", "SCENARIO_VIGIL");
+			PlayerPrefs.SetString("PREF_KEY_SCENARIO_VARIANT", "VIGIL_V2");
+			RunStartUp();
+
+			Assert.Equal("French", Localization.language);
+			Assert.Equal("Nouvelle partie", Localization.Get("UI_NEW_GAME"));
+			Assert.Equal("UI_DEFAULT_TEXTSIZE", PlayerPrefs.GetString("PREF_FONT", null));
+			GameDataModel upgraded = GameData.ReadGameDataFromDisk(GameData.GameDataPath);
+			Assert.Equal(1, upgraded.ScenarioId);
+			Assert.Equal("VIGIL_V2", upgraded.VariantName);
+		}
+
+		// When the bundle server gives no manifest, start-up waits 10 s and falls back to the
+		// manifest installed in StreamingAssets, and still localizes.
+		[Fact]
+		public void UnreachableBundleServerFallsBackToInstalledManifest()
+		{
+			ResetWorld(Path.Combine(Path.GetTempPath(), "no-bundle-server-" + Guid.NewGuid().ToString("N")));
+			RunStartUp(500);
+
+			Assert.Contains(Debug.Lines, l => l.Contains("falling back to install manifest"));
+			Assert.Equal("New Game", Localization.Get("UI_NEW_GAME"));
+		}
+	}
+}
