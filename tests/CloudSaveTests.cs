@@ -319,6 +319,11 @@ namespace Tests
 				admin.PutObjectAsync(new PutObjectRequest { BucketName = _servers.Bucket, Key = key, InputStream = new MemoryStream(content) }).Wait();
 		}
 
+		static bool Logged(Func<string, bool> line)
+		{
+			lock (UnityEngine.Debug.Lines) return UnityEngine.Debug.Lines.Any(line);
+		}
+
 		static string Md5(byte[] bytes)
 		{
 			return BitConverter.ToString(MD5.HashData(bytes)).Replace("-", "").ToLowerInvariant();
@@ -429,6 +434,62 @@ namespace Tests
 				Assert.True(Run(() => m.NoConnection.gameObject.activeInHierarchy, 30));
 			}
 			CloudServersFixture.PointAt(_servers.Moto.Url);
+		}
+
+		// Job: GameManagerSample's buttons upload its zip under the identity (title metadata), list
+		// it, download it (unzipped; cover, song and lyrics loaded into its UI) and delete it. Its
+		// folders are relative to the working folder, whose Assets folder is the data path as in the
+		// editor.
+		[Fact]
+		public void SampleUploadsListsDownloadsAndDeletesItsZip()
+		{
+			var m = SignedInMenu();
+			string key = m.IdentityId + "/save.zip";
+			string dataPath = Environment.GetEnvironmentVariable("UNITY_DATA_PATH");
+			if (Directory.Exists("_TestData")) Directory.Delete("_TestData", true);
+			Directory.CreateDirectory("_TestData");
+			try
+			{
+				using (var zip = System.IO.Compression.ZipFile.Open("_TestData/save.zip", System.IO.Compression.ZipArchiveMode.Create))
+				{
+					foreach (var entry in new[] { ("cover.jpg", new byte[] { 0xFF, 0xD8, 0xFF, 0xE0, 0, 0x10, 0x4A, 0x46, 0x49, 0x46, 0, 1, 1, 0, 0, 1, 0, 1, 0, 0, 0xFF, 0xD9, 0, 0 }), ("song.mp3", new byte[] { 0x49, 0x44, 0x33, 3 }), ("lyrics.txt", System.Text.Encoding.UTF8.GetBytes("la la la")) })
+						using (var s = zip.CreateEntry(entry.Item1).Open()) s.Write(entry.Item2);
+				}
+				var go = new GameObject("GameManagerSample");
+				var sample = go.AddComponent<GameManagerSample>();
+				sample.albumCover = Child<UnityEngine.UI.Image>(go, "AlbumCover");
+				sample.song = Child<AudioSource>(go, "Song");
+				sample.songLyrics = Child<TMPro.TextMeshProUGUI>(go, "Lyrics");
+				var buttons = new Dictionary<UnityEngine.Events.UnityAction, UnityEngine.UI.Button>();
+				foreach (var handler in new UnityEngine.Events.UnityAction[] { sample.WriteSaveFile, sample.ListSaveFiles, sample.ReadSaveFile, sample.DeleteSaveFile })
+					(buttons[handler] = Child<UnityEngine.UI.Button>(go, handler.Method.Name)).onClick.AddListener(handler);
+				Environment.SetEnvironmentVariable("UNITY_DATA_PATH", Path.Combine(Directory.GetCurrentDirectory(), "Assets"));
+				Engine.Step();
+				Environment.SetEnvironmentVariable("UNITY_DATA_PATH", dataPath);
+
+				buttons[sample.WriteSaveFile].Press();
+				Run(() => CloudObjects().ContainsKey(key));
+				Assert.Equal(Md5(File.ReadAllBytes("_TestData/save.zip")), CloudObjects()[key]);
+				using (var admin = _servers.Admin())
+					Assert.Equal("Asmotest", admin.GetObjectMetadataAsync(_servers.Bucket, key).Result.Metadata["x-amz-meta-title"]);
+
+				buttons[sample.ListSaveFiles].Press();
+				Run(() => Logged(l => l.EndsWith(key + " : " + new FileInfo("_TestData/save.zip").Length + " bytes")));
+				Assert.True(Logged(l => l == "[Game Manager Sample] 1 file(s) found on S3 bucket '" + _servers.Bucket + "'"));
+
+				buttons[sample.ReadSaveFile].Press();
+				Run(() => sample.songLyrics.text == "la la la" && sample.song.isPlaying && sample.albumCover.sprite != null);
+				Assert.Equal("song", sample.song.clip.name);
+
+				buttons[sample.DeleteSaveFile].Press();
+				Run(() => Logged(l => l == "[Game Manager Sample] File has been deleted from S3 server"));
+				Assert.Empty(CloudObjects());
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("UNITY_DATA_PATH", dataPath);
+				Directory.Delete("_TestData", true);
+			}
 		}
 
 		// Fault: the credentials' expiry is Cognito's epoch seconds, not DateTime ticks (year 1).

@@ -173,6 +173,160 @@ namespace Tests
 	
 		// ---- job 2: options ----
 
+		/// <summary>The options widgets MenuOptions.Show reads (language and text-size popups with their labels).</summary>
+		static FENVIBEX_UIPopupList OptionsPopups(MenuOptions options)
+		{
+			GameObject o = options.gameObject;
+			Set(options, "PopupLanguage", Child<FENVIBEX_UIPopupList>(o, "PopupLanguage"));
+			Set(options, "LabelSelectedLanguage", Child<UILabel>(o, "LabelLanguage"));
+			FENVIBEX_UIPopupList font = Child<FENVIBEX_UIPopupList>(o, "PopupFont");
+			font.onChange.Add(new EventDelegate(options, "OnPopupFontChanged"));
+			Set(options, "PopupFont", font);
+			Set(options, "LabelSelectedFont", Child<UILabel>(o, "LabelFont"));
+			return font;
+		}
+
+		sealed class GraphicsPanel
+		{
+			public MoM_GraphicSettings Panel;
+			public UIButton Open, Back;
+			public UIToggle Fullscreen;
+			public UIScrollablePopupList Resolution;
+			public FENVIBEX_UIPopupList Quality;
+			public UILabel LabelResolution, LabelQuality;
+		}
+
+		/// <summary>
+		/// The TitleScreen's graphics part: GraphicSettings on the UI Root, the options' Graphics
+		/// button, and the graphics panel (hidden) with its widgets wired as the inspector would.
+		/// </summary>
+		static GraphicsPanel AddGraphics(TitleScreen t)
+		{
+			var g = new GraphicsPanel();
+			t.Menu.transform.parent.gameObject.AddComponent<GraphicSettings>();
+			GameObject o = t.Options.gameObject;
+			GameObject p = new GameObject("GraphicSettings");
+			p.transform.parent = o.transform;
+			p.SetActive(false);
+			g.Panel = p.AddComponent<MoM_GraphicSettings>();
+			g.Fullscreen = Child<UIToggle>(p, "ToggleFullScreen");
+			g.Fullscreen.onChange.Add(new EventDelegate(g.Panel, "OnToggleFullscreenChanged"));
+			g.Resolution = Child<UIScrollablePopupList>(p, "PopupResolution");
+			g.Resolution.onChange.Add(new EventDelegate(g.Panel, "OnPopupResolutionChanged"));
+			g.Quality = Child<FENVIBEX_UIPopupList>(p, "PopupQuality");
+			g.Quality.onChange.Add(new EventDelegate(g.Panel, "OnPopupQualityChanged"));
+			UIToggle vsync = Child<UIToggle>(p, "ToggleVSync");
+			vsync.onChange.Add(new EventDelegate(g.Panel, "OnToggleVSyncChanged"));
+			Set(g.Panel, "ToggleFullScreen", g.Fullscreen);
+			Set(g.Panel, "ScrollablePopupResolution", g.Resolution);
+			Set(g.Panel, "LabelSelectedResolution", g.LabelResolution = Child<UILabel>(p, "LabelResolution"));
+			Set(g.Panel, "PopupQuality", g.Quality);
+			Set(g.Panel, "LabelSelectedQuality", g.LabelQuality = Child<UILabel>(p, "LabelQuality"));
+			Set(g.Panel, "ToggleVSync", vsync);
+			g.Back = Button(p, "Back", g.Panel, "OnBackButtonClicked");
+			g.Open = Button(o, "ButtonGraphics", t.Options, "OnGraphicsButtonClicked");
+			Set(t.Options, "GraphicsButton", g.Open);
+			Set(t.Options, "DialogGraphicSettings", g.Panel);
+			OptionsPopups(t.Options);
+			return g;
+		}
+
+		// Graphics: a smaller resolution and the lowest quality chosen in the panel are applied to
+		// the screen (windowed) and stored; on the next start-up, with the same data folder, the
+		// panel reads them back; going fullscreen again takes the display's own size.
+		[Fact]
+		public void GraphicSettingsAreStoredAndReadBackOnTheNextStart()
+		{
+			try
+			{
+				StartupTests.ResetWorld();
+				StartupTests.RunStartUp();
+				TitleScreen t = BuildTitleScreen();
+				GraphicsPanel g = AddGraphics(t);
+				t.Menu.ShowOptions();
+				Engine.Step();
+				UICamera.Click(g.Open.gameObject);
+				Engine.Run(10);
+				Assert.True(g.Panel.IsVisible());
+				Assert.Equal("1920 x 1080", g.LabelResolution.text);
+				Assert.True(g.Resolution.Choose("1280 x 720"));
+				Assert.Equal(1280, Screen.width);
+				Assert.False(Screen.fullScreen);
+				Assert.False(g.Fullscreen.value);
+				Assert.True(g.Quality.Choose(g.Quality.items[0]));
+				Assert.Equal(0, QualitySettings.GetQualityLevel());
+				UICamera.Click(g.Back.gameObject);
+				Engine.Run(10);
+				t.Options.Hide();
+				Engine.Quit();
+
+				Engine.Reset();
+				StartupTests.RunStartUp();
+				t = BuildTitleScreen();
+				g = AddGraphics(t);
+				t.Menu.ShowOptions();
+				Engine.Step();
+				UICamera.Click(g.Open.gameObject);
+				Engine.Run(10);
+				Assert.False(g.Fullscreen.value);
+				Assert.Equal("1280 x 720", g.LabelResolution.text);
+				Assert.Equal(g.Quality.items[0], g.LabelQuality.text);
+				UICamera.Click(g.Fullscreen.gameObject);
+				Assert.True(Screen.fullScreen);
+				Assert.Equal(1920, Screen.width);
+				Assert.Equal("1920 x 1080", g.LabelResolution.text);
+			}
+			finally
+			{
+				// The screen and quality level outlive the engine's reset, as a display does: put them back.
+				Screen.SetResolution(1920, 1080, false);
+				QualitySettings.SetQualityLevel(2);
+			}
+		}
+
+		// Text size: the size chosen in the options reaches the in-game UI root's controller, which
+		// sets both message views' font size and width (Large: 28 and 825), and is stored.
+		[Fact]
+		public void TextSizeChosenInOptionsReachesTheMessageViews()
+		{
+			StartupTests.ResetWorld();
+			StartupTests.RunStartUp();
+			GameObject root = new GameObject("UI Root");
+			root.tag = "UIRoot";
+			root.SetActive(false);
+			MoM_UIController ui = root.AddComponent<MoM_UIController>();
+			MoM_MessagePopup popup = Child<MoM_MessagePopup>(root, "MessagePopup");
+			MoM_MonsterMenuViewManager monsters = Child<MoM_MonsterMenuViewManager>(root, "MonsterMenu");
+			monsters.MessageView = Child<MoM_MenuMessageView>(monsters.gameObject, "MessageView");
+			foreach (MoM_MessagePopup view in new[] { popup, monsters.MessageView })
+			{
+				Set(view, "_textLabel", Child<UILabel>(view.gameObject, "Text"));
+				FieldInfo background = typeof(MoM_MessagePopup).GetField("_widgetBackground", BindingFlags.Instance | BindingFlags.NonPublic);
+				background.SetValue(view, Child<UIWidget>(view.gameObject, "Background"));
+			}
+			Set(ui, "MessagePopup", popup);
+			Set(ui, "MonsterPanel", monsters);
+			Set(ui, "InGameMenu", Child<MoM_InGameMenuManager>(root, "InGameMenu"));
+			GameObject optionsGo = new GameObject("Options");
+			optionsGo.transform.parent = root.transform;
+			optionsGo.SetActive(false);
+			MenuOptions options = optionsGo.AddComponent<MenuOptions>();
+			FENVIBEX_UIPopupList font = OptionsPopups(options);
+			root.SetActive(true);
+			Engine.Step();
+
+			options.Show();
+			Engine.Step();
+			Assert.Equal("Default", font.value);
+			Assert.True(font.Choose("Large"));
+			Assert.Equal("UI_LARGE_TEXTSIZE", PlayerPrefs.GetString("PREF_FONT", null));
+			foreach (MoM_MessagePopup view in new[] { popup, monsters.MessageView })
+			{
+				Assert.Equal(28, Get<UILabel>(view, "_textLabel").fontSize);
+				Assert.Equal(825, view.transform.Find("Background").GetComponent<UIWidget>().width);
+			}
+		}
+
 		// From the main menu: a sound toggle is stored, French is chosen, asked to confirm, its CSV
 		// loaded and the labels relocalized, the code stored; closing returns to the menu.
 		[Fact]

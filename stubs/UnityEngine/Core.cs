@@ -336,7 +336,8 @@ namespace UnityEngine
 		public static FullScreenMode fullScreenMode { get; set; } = FullScreenMode.Windowed;
 		public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
 		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
-		public static Resolution currentResolution { get { return new Resolution { width = s_Width, height = s_Height, refreshRate = 60 }; } }
+		/// <summary>The display's (desktop's) size, which SetResolution of the window does not change.</summary>
+		public static Resolution currentResolution { get { return new Resolution { width = 1920, height = 1080, refreshRate = 60 }; } }
 		public static Resolution[] resolutions
 		{
 			get

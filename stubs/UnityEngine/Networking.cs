@@ -195,7 +195,8 @@ namespace UnityEngine.Networking
 			{
 				if (url != null && url.StartsWith("file:", StringComparison.OrdinalIgnoreCase))
 				{
-					string path = new Uri(url).LocalPath;
+					// "file:///" + an absolute Unix path has four slashes: the engine reads that local file, .NET's Uri takes it as UNC.
+					string path = url.StartsWith("file:////") && Path.DirectorySeparatorChar == '/' ? url.Substring(8) : new Uri(url).LocalPath;
 					if (!File.Exists(path)) { o.result = Result.ConnectionError; o.error = "Cannot connect to destination host"; return o; }
 					o.body = method == kHttpVerbHEAD ? new byte[0] : File.ReadAllBytes(path);
 					o.code = 0; o.result = Result.Success; o.headers = new Dictionary<string, string>();
