@@ -69,7 +69,7 @@ public class UIDraggableCameraNew : MonoBehaviour
 		return CameraController.ConstrainToBounds(immediate);
 	}
 
-	public void Press ( bool isPressed )
+	public void OnPress ( bool isPressed )
 	{
 		if ( !InputEnabled )
 			return;
@@ -88,7 +88,7 @@ public class UIDraggableCameraNew : MonoBehaviour
 		}
 	}
 
-	public void Drag ( Vector2 delta )
+	public void OnDrag ( Vector2 delta )
 	{
 		if ( mPinching || !InputEnabled )
 			return;
@@ -119,7 +119,7 @@ public class UIDraggableCameraNew : MonoBehaviour
 		}
 	}
 
-	public void Scroll ( float delta )
+	public void OnScroll ( float delta )
 	{
 		if ( !base.enabled || !NGUITools.GetActive ( base.gameObject ) )
 			return;
@@ -187,7 +187,7 @@ public class UIDraggableCameraNew : MonoBehaviour
 			float previousDistance = ( secondTouch.pos - secondTouch.delta - ( firstTouch.pos - firstTouch.delta ) ).magnitude;
 			float delta = ( secondTouch.pos - firstTouch.pos ).magnitude - previousDistance;
 			// Pixel change in finger distance, scaled down to scroll units.
-			Scroll ( delta * 0.001f );
+			OnScroll ( delta * 0.001f );
 		}
 		return true;
 	}
@@ -227,15 +227,15 @@ public class UIDraggableCameraNew : MonoBehaviour
 		zoom = Mathf.Clamp(zoom, -1, 1);
 		if (vertical != 0 || horizontal != 0)
 		{
-			// Goes through Drag, so the same gates, smooth-start skip and momentum apply as for
+			// Goes through OnDrag, so the same gates, smooth-start skip and momentum apply as for
 			// mouse drags.
-			Drag(new Vector2(-4 * horizontal, -4 * vertical));
+			OnDrag(new Vector2(-4 * horizontal, -4 * vertical));
 		}
 		if (zoom != 0)
 		{
 			// Zoom speed is tied to frame time so holding the key zooms at the same rate on any
 			// frame rate.
-			Scroll(deltaTime * (float)zoom);
+			OnScroll(deltaTime * (float)zoom);
 		}
 	}
 }

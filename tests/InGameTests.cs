@@ -102,10 +102,12 @@ namespace Tests
 		}
 
 		// Job 2: the story reveals the hall and the door node (highlighted while the story stays in
-		// that state). A click on the door during Setup is ignored; in the investigator phase it
-		// sends NODE CLICKED to the door's FSM, which reveals the library, moves the door onto the
-		// library's spawn point, flares the library room and finds the library explored. The next
-		// round keeps the library as explored and flared, but no longer as current.
+		// that state). The mouse clicks the screen's centre, where the camera sees the door: through
+		// InputController, the camera's ray and the door's collider. During Setup the click is
+		// ignored; in the investigator phase it sends NODE CLICKED to the door's FSM, which reveals
+		// the library, moves the door onto the library's spawn point, flares the library room and
+		// finds the library explored. The next round keeps the library as explored and flared, but
+		// no longer as current.
 		[Fact]
 		public void NodeClickExploresTheMap()
 		{
@@ -115,15 +117,16 @@ namespace Tests
 				{'name':'Idle','transitions':[{'event':'BEGIN SCENARIO','to':'Setup'}]},
 				{'name':'Setup','actions':[{'type':'RevealTile','fields':{'Tile':'Map/Tile_Hall','FocusCamera':false}},
 					{'type':'RevealNode','fields':{'Node':'Map/Tile_Hall/Door','Highlight':true}}]}]}",
-				s => door = InGameSceneHelper.AddNode<MoM_NodeFeature>(s, "Hall", "Door", @"{'name':'Door','states':[
+				s => { InGameSceneHelper.AddCameraRig(); door = InGameSceneHelper.AddNode<MoM_NodeFeature>(s, "Hall", "Door", @"{'name':'Door','states':[
 					{'name':'Closed','transitions':[{'event':'NODE CLICKED','to':'Open'}]},
 					{'name':'Open','actions':[{'type':'RevealTile','fields':{'Tile':'Map/Tile_Library','FocusCamera':false}},
 						{'type':'MoveNode','fields':{'Node':'Map/Tile_Hall/Door','SpawnPoint':'Map/Tile_Library/Spawn_Library'}},
 						{'type':'SetRoomFlare'},
 						{'type':'IsTileExplored','fields':{'Tile':'Map/Tile_Library','HasEver':true,'TrueEvent':'EXPLORED','FalseEvent':'UNEXPLORED'}}],
 					 'transitions':[{'event':'EXPLORED','to':'Explored'},{'event':'UNEXPLORED','to':'Lost'}]},
-					{'name':'Explored'},{'name':'Lost'}]}"));
+					{'name':'Explored'},{'name':'Lost'}]}"); });
 			InGameSceneHelper.StartGame(scene);
+			Vector3 centre = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
 			PlayMakerFSM doorFsm = door.GetComponent<PlayMakerFSM>();
 			RoomModel library = MoMDBManager.DB.GetRoomByName("ROOM_LIBRARY");
 			doorFsm.Fsm.GetState("Open").Actions.OfType<FENVIBEX.MoM.Actions.SetRoomFlare>().Single().Room = library;
@@ -134,11 +137,11 @@ namespace Tests
 			Assert.True(door.IsVisible);
 			Assert.Equal(door.OriginalSortingOrder + 2, door.SortingOrder);
 
-			door.Click();
+			InGameSceneHelper.MouseClick(centre, centre);
 			Assert.Equal("Closed", doorFsm.ActiveStateName);
 
 			GameController.EndCurrentPhase(false);
-			door.Click();
+			InGameSceneHelper.MouseClick(centre, centre);
 			Engine.Run(40);
 
 			Assert.Equal("Explored", doorFsm.ActiveStateName);

@@ -3,7 +3,7 @@ using System.Threading.Tasks;
 
 namespace Unity.Services.Core
 {
-    public enum ServicesInitializationState { Uninitialized, Initializing, Initialized }
+    public enum ServicesInitializationState { Uninitialized, Initialized }
 
     public static class UnityServices
     {

@@ -1,22 +1,9 @@
-// Stand-in for NGUI's controls (UIButton, UIToggle, UIProgressBar, UISlider, UIPopupList, UIInput, UIEventTrigger; the library cannot be had here): they hold their value and run their EventDelegate lists when the host clicks or changes them.
+// Stand-in for NGUI's controls (UIButton, UIToggle, UIProgressBar, UIPopupList, UIInput, UIEventTrigger; the library cannot be had here): they hold their value and run their EventDelegate lists when the host clicks or changes them.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-public class UIWidgetContainer : MonoBehaviour { }
-
-public class UIButtonColor : UIWidgetContainer
-{
-	public enum State { Normal, Hover, Pressed, Disabled }
-
-	[NonSerialized] protected State mState = State.Normal;
-
-	public State state { get { return mState; } set { SetState(value, false); } }
-
-	public virtual void SetState(State state, bool immediate) { mState = state; }
-}
-
-public class UIButton : UIButtonColor
+public class UIButton : MonoBehaviour
 {
 	/// <summary>The button whose onClick is running.</summary>
 	public static UIButton current;
@@ -34,14 +21,7 @@ public class UIButton : UIButtonColor
 			mIsEnabled = value;
 			Collider col = GetComponent<Collider>();
 			if (col != null) col.enabled = value;
-			SetState(value ? State.Normal : State.Disabled, false);
 		}
-	}
-
-	void OnPress(bool isPressed)
-	{
-		if (!isEnabled) return;
-		SetState(isPressed ? State.Pressed : State.Normal, false);
 	}
 
 	void OnClick()
@@ -53,10 +33,9 @@ public class UIButton : UIButtonColor
 	}
 }
 
-public class UIToggle : UIWidgetContainer
+public class UIToggle : MonoBehaviour
 {
 	public static List<UIToggle> list = new List<UIToggle>();
-	public static UIToggle current;
 
 	/// <summary>Toggles of the same non-zero group act as radio buttons.</summary>
 	public int group = 0;
@@ -133,20 +112,11 @@ public class UIToggle : UIWidgetContainer
 		return false;
 	}
 
-	void Notify()
-	{
-		UIToggle prev = current;
-		current = this;
-		try { EventDelegate.Execute(onChange); }
-		finally { current = prev; }
-	}
+	void Notify() { EventDelegate.Execute(onChange); }
 }
 
-public class UIProgressBar : UIWidgetContainer
+public class UIProgressBar : MonoBehaviour
 {
-	public static UIProgressBar current;
-
-	public List<EventDelegate> onChange = new List<EventDelegate>();
 	/// <summary>0 = continuous; otherwise the value snaps to this many steps.</summary>
 	public int numberOfSteps = 0;
 
@@ -159,32 +129,12 @@ public class UIProgressBar : UIWidgetContainer
 			if (numberOfSteps > 1) return Mathf.Round(mValue * (numberOfSteps - 1)) / (numberOfSteps - 1);
 			return mValue;
 		}
-		set { Set(value, true); }
-	}
-
-	public void Set(float val, bool notify)
-	{
-		val = Mathf.Clamp01(val);
-		if (mValue == val) return;
-		mValue = val;
-		if (notify && current == null)
-		{
-			current = this;
-			try { EventDelegate.Execute(onChange); }
-			finally { current = null; }
-		}
+		set { mValue = Mathf.Clamp01(value); }
 	}
 }
 
-public class UISlider : UIProgressBar
+public class UIPopupList : MonoBehaviour
 {
-	public float sliderValue { get { return value; } set { this.value = value; } }
-}
-
-public class UIPopupList : UIWidgetContainer
-{
-	public static UIPopupList current;
-
 	public List<string> items = new List<string>();
 	public List<object> itemData = new List<object>();
 	public List<EventDelegate> onChange = new List<EventDelegate>();
@@ -215,37 +165,7 @@ public class UIPopupList : UIWidgetContainer
 	{
 		if (mSelectedItem == value) return;
 		mSelectedItem = value;
-		if (notify && mSelectedItem != null)
-		{
-			UIPopupList prev = current;
-			current = this;
-			try { EventDelegate.Execute(onChange); }
-			finally { current = prev; }
-		}
-	}
-
-	public void AddItem(string text) { AddItem(text, null); }
-
-	public void AddItem(string text, object data)
-	{
-		if (itemData == null) itemData = new List<object>();
-		while (itemData.Count < items.Count) itemData.Add(null);
-		items.Add(text);
-		itemData.Add(data);
-	}
-
-	public void RemoveItem(string text)
-	{
-		int index = items.IndexOf(text);
-		if (index < 0) return;
-		items.RemoveAt(index);
-		if (itemData != null && index < itemData.Count) itemData.RemoveAt(index);
-	}
-
-	public void Clear()
-	{
-		items.Clear();
-		if (itemData != null) itemData.Clear();
+		if (notify && mSelectedItem != null) EventDelegate.Execute(onChange);
 	}
 
 	public virtual void Show() { if (enabled && items.Count > 0) mIsOpen = true; }
@@ -346,8 +266,6 @@ public class UIEventTrigger : MonoBehaviour
 {
 	public static UIEventTrigger current;
 
-	public List<EventDelegate> onPress = new List<EventDelegate>();
-	public List<EventDelegate> onRelease = new List<EventDelegate>();
 	public List<EventDelegate> onClick = new List<EventDelegate>();
 
 	void Run(List<EventDelegate> list)
@@ -358,6 +276,5 @@ public class UIEventTrigger : MonoBehaviour
 		finally { current = null; }
 	}
 
-	void OnPress(bool pressed) { Run(pressed ? onPress : onRelease); }
 	void OnClick() { Run(onClick); }
 }

@@ -13,15 +13,9 @@ public class EventDelegate
 	string mMethodName;
 	Callback mCachedCallback;
 
-	/// <summary>Set by Add(..., oneShot): removed from its list after it has run once.</summary>
-	public bool oneShot = false;
-
 	public EventDelegate() { }
 	public EventDelegate(Callback call) { Set(call); }
 	public EventDelegate(MonoBehaviour target, string methodName) { Set(target, methodName); }
-
-	public MonoBehaviour target { get { return mTarget; } set { mTarget = value; mCachedCallback = null; } }
-	public string methodName { get { return mMethodName; } set { mMethodName = value; mCachedCallback = null; } }
 
 	public bool isValid
 	{
@@ -29,20 +23,6 @@ public class EventDelegate
 		{
 			if (mCachedCallback != null) return true;
 			return (object)mTarget != null && mTarget != null && !string.IsNullOrEmpty(mMethodName);
-		}
-	}
-
-	public bool isEnabled
-	{
-		get
-		{
-			if (mCachedCallback != null)
-			{
-				MonoBehaviour mb = mCachedCallback.Target as MonoBehaviour;
-				if ((object)mb != null) return mb != null && mb.enabled;
-				return true;
-			}
-			return mTarget != null && mTarget.enabled;
 		}
 	}
 
@@ -126,7 +106,7 @@ public class EventDelegate
 		return mMethodName ?? "[delegate]";
 	}
 
-	/// <summary>Runs every delegate of the list in order; one-shot ones are removed after running.</summary>
+	/// <summary>Runs every delegate of the list in order.</summary>
 	public static void Execute(List<EventDelegate> list)
 	{
 		if (list == null) return;
@@ -138,7 +118,6 @@ public class EventDelegate
 				del.Execute();
 				if (i >= list.Count) break;
 				if (list[i] != del) continue;
-				if (del.oneShot) { list.RemoveAt(i); continue; }
 			}
 			++i;
 		}
@@ -167,47 +146,21 @@ public class EventDelegate
 		list.Add(del);
 	}
 
-	public static EventDelegate Add(List<EventDelegate> list, Callback callback) { return Add(list, callback, false); }
-
-	public static EventDelegate Add(List<EventDelegate> list, Callback callback, bool oneShot)
+	public static EventDelegate Add(List<EventDelegate> list, Callback callback)
 	{
 		if (list == null) return null;
 		foreach (EventDelegate existing in list)
 			if (existing != null && existing.Equals(callback)) return existing;
 		EventDelegate del = new EventDelegate(callback);
-		del.oneShot = oneShot;
 		list.Add(del);
 		return del;
 	}
 
-	public static void Add(List<EventDelegate> list, EventDelegate ev) { Add(list, ev, ev != null && ev.oneShot); }
-
-	public static void Add(List<EventDelegate> list, EventDelegate ev, bool oneShot)
+	public static void Add(List<EventDelegate> list, EventDelegate ev)
 	{
 		if (list == null || ev == null) return;
 		foreach (EventDelegate existing in list)
 			if (existing != null && existing.Equals(ev)) return;
-		ev.oneShot = oneShot;
 		list.Add(ev);
-	}
-
-	public static bool Remove(List<EventDelegate> list, Callback callback)
-	{
-		if (list == null) return false;
-		for (int i = 0; i < list.Count; ++i)
-		{
-			if (list[i] != null && list[i].Equals(callback)) { list.RemoveAt(i); return true; }
-		}
-		return false;
-	}
-
-	public static bool Remove(List<EventDelegate> list, EventDelegate ev)
-	{
-		if (list == null) return false;
-		for (int i = 0; i < list.Count; ++i)
-		{
-			if (list[i] != null && list[i].Equals(ev)) { list.RemoveAt(i); return true; }
-		}
-		return false;
 	}
 }

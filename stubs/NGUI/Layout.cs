@@ -3,9 +3,8 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-public class UIGrid : UIWidgetContainer
+public class UIGrid : MonoBehaviour
 {
-	public delegate void OnReposition();
 	public enum Arrangement { Horizontal, Vertical }
 
 	public Arrangement arrangement = Arrangement.Horizontal;
@@ -13,7 +12,6 @@ public class UIGrid : UIWidgetContainer
 	public float cellWidth = 200f;
 	public float cellHeight = 200f;
 	public bool hideInactive = false;
-	public OnReposition onReposition;
 
 	/// <summary>Set to have the grid reposition on its next Update.</summary>
 	public bool repositionNow = false;
@@ -69,13 +67,11 @@ public class UIGrid : UIWidgetContainer
 				: new Vector3(cellWidth * y, -cellHeight * x, depth);
 			if (++x >= maxPerLine && maxPerLine > 0) { x = 0; ++y; }
 		}
-		if (onReposition != null) onReposition();
 	}
 }
 
-public class UITable : UIWidgetContainer
+public class UITable : MonoBehaviour
 {
-	public delegate void OnReposition();
 	public enum Direction { Down, Up }
 
 	/// <summary>Children per row; 0 puts every child on one row.</summary>
@@ -83,7 +79,6 @@ public class UITable : UIWidgetContainer
 	public Direction direction = Direction.Down;
 	public Vector2 padding = Vector2.zero;
 	public bool hideInactive = true;
-	public OnReposition onReposition;
 
 	/// <summary>Set to have the table reposition on its next Update.</summary>
 	public bool repositionNow = false;
@@ -113,7 +108,7 @@ public class UITable : UIWidgetContainer
 		repositionNow = false;
 		List<Transform> children = GetChildList();
 		int count = children.Count;
-		if (count == 0) { if (onReposition != null) onReposition(); return; }
+		if (count == 0) return;
 
 		int cols = columns > 0 ? columns : count;
 		int rows = (count + cols - 1) / cols;
@@ -148,7 +143,6 @@ public class UITable : UIWidgetContainer
 			}
 			yOffset += rowHeight[r] + padding.y * 2f;
 		}
-		if (onReposition != null) onReposition();
 	}
 }
 
@@ -184,14 +178,9 @@ public class UIScrollView : MonoBehaviour
 {
 	public enum Movement { Horizontal, Vertical, Unrestricted, Custom }
 	public Movement movement = Movement.Horizontal;
-	public float scrollWheelFactor = 0.25f;
 
 	/// <summary>Set by the host while a drag is in progress.</summary>
 	[NonSerialized] public bool isDragging;
-	/// <summary>Times ResetPosition was called.</summary>
-	[NonSerialized] public int resetCount;
-	/// <summary>Scroll wheel movement received and not yet applied.</summary>
-	[NonSerialized] public float pendingScroll;
 
 	Vector3 mStartPosition;
 	bool mStartKnown;
@@ -202,20 +191,13 @@ public class UIScrollView : MonoBehaviour
 	/// <summary>Returns the view to where it started, clearing the panel's clip offset.</summary>
 	public void ResetPosition()
 	{
-		resetCount++;
 		if (mStartKnown) transform.localPosition = mStartPosition;
 		UIPanel p = panel;
 		if (p != null) p.clipOffset = Vector2.zero;
-		pendingScroll = 0f;
 	}
 
-	public void Scroll(float delta) { Scroll(delta, false); }
-
-	/// <summary>Records a scroll wheel movement.</summary>
-	public void Scroll(float delta, bool force)
-	{
-		if (enabled && (force || gameObject.activeInHierarchy)) pendingScroll += delta * scrollWheelFactor;
-	}
+	/// <summary>A scroll wheel movement: the view does not move for it.</summary>
+	public void Scroll(float delta, bool force) { }
 
 	public void MoveRelative(Vector3 relative)
 	{
@@ -263,7 +245,6 @@ public class UIDragObject : MonoBehaviour
 
 	public Transform target;
 	public Vector3 scale = Vector3.one;
-	public DragEffect dragEffect = DragEffect.MomentumAndSpring;
 
 	void OnDrag(Vector2 delta)
 	{
@@ -276,12 +257,7 @@ public class UICenterOnChild : MonoBehaviour
 {
 	public delegate void OnCenterCallback(GameObject centeredObject);
 
-	public float springStrength = 8f;
 	public OnCenterCallback onCenter;
-
-	GameObject mCenteredObject;
-
-	public GameObject centeredObject { get { return mCenteredObject; } }
 
 	/// <summary>Moves the scroll view so the target sits at its centre, and reports it.</summary>
 	public void CenterOn(Transform target)
@@ -304,7 +280,6 @@ public class UICenterOnChild : MonoBehaviour
 				sv.MoveRelative(move);
 			}
 		}
-		mCenteredObject = target.gameObject;
-		if (onCenter != null) onCenter(mCenteredObject);
+		if (onCenter != null) onCenter(target.gameObject);
 	}
 }

@@ -6,11 +6,6 @@ using UnityEngine;
 
 public static class Localization
 {
-	public delegate void OnLocalizeNotification();
-
-	/// <summary>Run after the language changes and the OnLocalize message has gone out.</summary>
-	public static OnLocalizeNotification onLocalize;
-
 	static Dictionary<string, string[]> mDictionary = new Dictionary<string, string[]>();
 	static string[] mLanguages = new string[0];
 	static int mLanguageIndex = -1;
@@ -37,11 +32,8 @@ public static class Localization
 			mLanguage = value;
 			mLanguageIndex = value != null ? Array.IndexOf(mLanguages, value) : -1;
 			UIRoot.LocalizeAllLabels();
-			if (onLocalize != null) onLocalize();
 		}
 	}
-
-	public static bool LoadCSV(TextAsset asset) { return LoadCSV(asset, false); }
 
 	public static bool LoadCSV(TextAsset asset, bool merge)
 	{

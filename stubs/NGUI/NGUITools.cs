@@ -23,8 +23,6 @@ public static class NGUITools
 		return go;
 	}
 
-	public static GameObject AddChild(GameObject parent) { return AddChild(parent, null); }
-
 	public static T AddMissingComponent<T>(this GameObject go) where T : Component
 	{
 		T comp = go.GetComponent<T>();
@@ -35,23 +33,6 @@ public static class NGUITools
 	public static bool GetActive(GameObject go) { return go != null && go.activeInHierarchy; }
 
 	public static bool GetActive(Behaviour mb) { return mb != null && mb.enabled && mb.gameObject.activeInHierarchy; }
-
-	public static void SetActive(GameObject go, bool state) { if (go != null) go.SetActive(state); }
-
-	public static void SetActiveChildren(GameObject go, bool state)
-	{
-		if (go == null) return;
-		Transform t = go.transform;
-		for (int i = 0; i < t.childCount; ++i) t.GetChild(i).gameObject.SetActive(state);
-	}
-
-	public static void Destroy(UnityEngine.Object obj)
-	{
-		if (obj == null) return;
-		GameObject go = obj as GameObject;
-		if (go != null) go.transform.SetParent(null);
-		UnityEngine.Object.Destroy(obj);
-	}
 
 	public static T FindInParents<T>(GameObject go) where T : Component
 	{

@@ -8,9 +8,6 @@ public abstract class UITweener : MonoBehaviour
 	public enum Method { Linear, EaseIn, EaseOut, EaseInOut }
 	public enum Style { Once, Loop, PingPong }
 
-	/// <summary>The tweener whose onFinished is running.</summary>
-	public static UITweener current;
-
 	public Method method = Method.Linear;
 	public Style style = Style.Once;
 	public bool ignoreTimeScale = true;
@@ -72,17 +69,9 @@ public abstract class UITweener : MonoBehaviour
 			mFactor = Mathf.Clamp01(mFactor);
 			Sample(mFactor, true);
 			enabled = false;
-			Finish();
+			EventDelegate.Execute(onFinished);
 		}
 		else Sample(mFactor, false);
-	}
-
-	void Finish()
-	{
-		if (current != null) { EventDelegate.Execute(onFinished); return; }
-		current = this;
-		try { EventDelegate.Execute(onFinished); }
-		finally { current = null; }
 	}
 
 	/// <summary>Applies the tween at the given factor, shaped by the method.</summary>
@@ -148,21 +137,6 @@ public abstract class UITweener : MonoBehaviour
 	}
 
 	public virtual void SetStartToCurrentValue() { }
-	public virtual void SetEndToCurrentValue() { }
-
-	/// <summary>Adds (or reuses) a tween of type T on the object, set to play forward from the start over the duration.</summary>
-	public static T Begin<T>(GameObject go, float duration) where T : UITweener
-	{
-		T comp = go.GetComponent<T>();
-		if (comp == null) comp = go.AddComponent<T>();
-		comp.mStarted = false;
-		comp.duration = duration;
-		comp.mFactor = 0f;
-		comp.mDirection = 1f;
-		comp.style = Style.Once;
-		comp.enabled = true;
-		return comp;
-	}
 }
 
 public class TweenAlpha : UITweener
@@ -191,7 +165,6 @@ public class TweenAlpha : UITweener
 	protected override void OnUpdate(float factor, bool isFinished) { value = Mathf.Lerp(from, to, factor); }
 
 	public override void SetStartToCurrentValue() { from = value; }
-	public override void SetEndToCurrentValue() { to = value; }
 }
 
 public class TweenPosition : UITweener
@@ -210,7 +183,6 @@ public class TweenPosition : UITweener
 	protected override void OnUpdate(float factor, bool isFinished) { value = from * (1f - factor) + to * factor; }
 
 	public override void SetStartToCurrentValue() { from = value; }
-	public override void SetEndToCurrentValue() { to = value; }
 }
 
 public class TweenScale : UITweener
@@ -227,7 +199,6 @@ public class TweenScale : UITweener
 	protected override void OnUpdate(float factor, bool isFinished) { value = from * (1f - factor) + to * factor; }
 
 	public override void SetStartToCurrentValue() { from = value; }
-	public override void SetEndToCurrentValue() { to = value; }
 }
 
 public class TweenRotation : UITweener
@@ -251,5 +222,4 @@ public class TweenRotation : UITweener
 	}
 
 	public override void SetStartToCurrentValue() { from = value.eulerAngles; }
-	public override void SetEndToCurrentValue() { to = value.eulerAngles; }
 }

@@ -1,4 +1,4 @@
-// Stand-in for NGUI's UICamera (the library cannot be had here): the host clicks, presses, drags, hovers and scrolls GameObjects; handlers get NGUI's messages and read the static touch state.
+// Stand-in for NGUI's UICamera (the library cannot be had here): the host clicks, presses, drags and hovers GameObjects; handlers get NGUI's messages and read the static touch state.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -10,15 +10,12 @@ public class UICamera : MonoBehaviour
 	public class MouseOrTouch
 	{
 		public Vector2 pos;
-		public Vector2 lastPos;
 		public Vector2 delta;
 		public Vector2 totalDelta;
-		public GameObject current;
 		public GameObject pressed;
 		public GameObject dragged;
 		public bool dragStarted;
 		public ClickNotification clickNotification = ClickNotification.Always;
-		public float pressTime;
 	}
 
 	public static List<UICamera> list = new List<UICamera>();
@@ -99,26 +96,24 @@ public class UICamera : MonoBehaviour
 		if (go != null) Notify(go, "OnHover", true);
 	}
 
-	/// <summary>Presses (true) or releases (false) the pointer on the object. Release also ends a drag (OnDragEnd to the dragged object).</summary>
+	/// <summary>Presses (true) or releases (false) the pointer on the object (null: on empty space, which goes to fallThrough as in NGUI). Release also ends a drag (OnDragEnd to the dragged object).</summary>
 	public static void Press(GameObject go, bool pressed)
 	{
+		if (go == null) go = fallThrough;
 		MouseOrTouch touch = Begin(go);
 		try
 		{
 			if (pressed)
 			{
 				mHover = go;
-				touch.current = go;
 				touch.pressed = go;
 				touch.dragged = null;
 				touch.dragStarted = false;
 				touch.delta = Vector2.zero;
 				touch.totalDelta = Vector2.zero;
 				touch.clickNotification = ClickNotification.Always;
-				touch.pressTime = Time.realtimeSinceStartup;
 				Vector3 mp = Input.mousePosition;
 				touch.pos = new Vector2(mp.x, mp.y);
-				touch.lastPos = touch.pos;
 				if (go != null) lastWorldPosition = go.transform.position;
 				if (!activeTouches.Contains(touch)) activeTouches.Add(touch);
 				Notify(go, "OnPress", true);
@@ -157,7 +152,6 @@ public class UICamera : MonoBehaviour
 		{
 			GameObject target = go != null ? go : touch.pressed;
 			touch.delta = delta;
-			touch.lastPos = touch.pos;
 			touch.pos += delta;
 			touch.totalDelta += delta;
 			if (touch.clickNotification == ClickNotification.BasedOnDelta && touch.totalDelta.magnitude > mouseClickThreshold)
@@ -185,17 +179,5 @@ public class UICamera : MonoBehaviour
 			if (go != null) Notify(go, "OnDragOver", touch.dragged);
 		}
 		finally { End(); }
-	}
-
-	/// <summary>The scroll wheel turns over the object: OnScroll(delta).</summary>
-	public static void Scroll(GameObject go, float delta)
-	{
-		Notify(go, "OnScroll", delta);
-	}
-
-	/// <summary>The Enter key on the selected object: OnSubmit.</summary>
-	public static void Submit(GameObject go)
-	{
-		Notify(go, "OnSubmit", null);
 	}
 }

@@ -8,32 +8,20 @@ public abstract class UIRect : MonoBehaviour
 	[Serializable]
 	public class AnchorPoint
 	{
-		public Transform target;
-		public float relative = 0f;
 		public int absolute = 0;
 
 		public AnchorPoint() { }
-		public AnchorPoint(float relative) { this.relative = relative; }
-
 	}
 
-	public AnchorPoint leftAnchor = new AnchorPoint(0f);
-	public AnchorPoint rightAnchor = new AnchorPoint(1f);
-	public AnchorPoint bottomAnchor = new AnchorPoint(0f);
-	public AnchorPoint topAnchor = new AnchorPoint(1f);
-
-	/// <summary>Times the anchors were brought up to date (UpdateAnchors) and reset (ResetAnchors).</summary>
-	[NonSerialized] public int anchorUpdates;
-	[NonSerialized] public int anchorResets;
+	public AnchorPoint bottomAnchor = new AnchorPoint();
+	public AnchorPoint topAnchor = new AnchorPoint();
 
 	public abstract float alpha { get; set; }
 
 	public Transform cachedTransform { get { return transform; } }
-	public virtual void UpdateAnchors() { anchorUpdates++; }
+	public virtual void UpdateAnchors() { }
 
-	public void ResetAnchors() { anchorResets++; }
-
-	public virtual void MarkAsChanged() { }
+	public void ResetAnchors() { }
 }
 
 public class UIWidget : UIRect
@@ -49,22 +37,17 @@ public class UIWidget : UIRect
 
 	public bool autoResizeBoxCollider = false;
 
-	/// <summary>Counts MarkAsChanged calls (the widget would be redrawn).</summary>
-	[NonSerialized] public int changeCount;
-
 	public Color color
 	{
 		get { return mColor; }
-		set { if (mColor != value) { mColor = value; MarkAsChanged(); } }
+		set { mColor = value; }
 	}
 
 	public override float alpha
 	{
 		get { return mColor.a; }
-		set { if (mColor.a != value) { mColor.a = value; MarkAsChanged(); } }
+		set { mColor.a = value; }
 	}
-
-	public Pivot pivot { get { return mPivot; } set { mPivot = value; MarkAsChanged(); } }
 
 	public int depth { get { return mDepth; } set { mDepth = value; } }
 
@@ -99,7 +82,7 @@ public class UIWidget : UIRect
 	public virtual Texture mainTexture
 	{
 		get { return mTexture; }
-		set { if (mTexture != value) { mTexture = value; MarkAsChanged(); } }
+		set { mTexture = value; }
 	}
 
 	public void SetDimensions(int w, int h)
@@ -111,7 +94,6 @@ public class UIWidget : UIRect
 			mWidth = w;
 			mHeight = h;
 			if (autoResizeBoxCollider) ResizeCollider();
-			MarkAsChanged();
 		}
 	}
 
@@ -124,8 +106,6 @@ public class UIWidget : UIRect
 		box.center = new Vector3((0.5f - po.x) * mWidth, (0.5f - po.y) * mHeight, box.center.z);
 		box.size = new Vector3(mWidth, mHeight, box.size.z);
 	}
-
-	public override void MarkAsChanged() { changeCount++; }
 }
 
 public abstract class UIBasicSprite : UIWidget
@@ -134,7 +114,7 @@ public abstract class UIBasicSprite : UIWidget
 
 	[SerializeField] protected Flip mFlip = Flip.Nothing;
 
-	public Flip flip { get { return mFlip; } set { if (mFlip != value) { mFlip = value; MarkAsChanged(); } } }
+	public Flip flip { get { return mFlip; } set { mFlip = value; } }
 }
 
 public class UISprite : UIBasicSprite
@@ -144,7 +124,7 @@ public class UISprite : UIBasicSprite
 	public string spriteName
 	{
 		get { return mSpriteName; }
-		set { if (mSpriteName != value) { mSpriteName = value; MarkAsChanged(); } }
+		set { mSpriteName = value; }
 	}
 }
 
@@ -155,7 +135,7 @@ public class UITexture : UIBasicSprite
 	public Rect uvRect
 	{
 		get { return mRect; }
-		set { if (mRect != value) { mRect = value; MarkAsChanged(); } }
+		set { mRect = value; }
 	}
 }
 
@@ -166,7 +146,7 @@ public class UI2DSprite : UIBasicSprite
 	public Sprite sprite2D
 	{
 		get { return mSprite; }
-		set { if (mSprite != value) { mSprite = value; MarkAsChanged(); } }
+		set { mSprite = value; }
 	}
 
 	public override Texture mainTexture
@@ -191,23 +171,17 @@ public class UILabel : UIWidget
 	public string text
 	{
 		get { return mText; }
-		set
-		{
-			if (mText == value) return;
-			mText = value ?? "";
-			MarkAsChanged();
-		}
+		set { mText = value ?? ""; }
 	}
 
-	public int fontSize { get { return mFontSize; } set { value = Mathf.Clamp(value, 0, 256); if (mFontSize != value) { mFontSize = value; MarkAsChanged(); } } }
-	public int spacingY { get { return mSpacingY; } set { if (mSpacingY != value) { mSpacingY = value; MarkAsChanged(); } } }
-	public NGUIText.Alignment alignment { get { return mAlignment; } set { if (mAlignment != value) { mAlignment = value; MarkAsChanged(); } } }
+	public int fontSize { get { return mFontSize; } set { mFontSize = Mathf.Clamp(value, 0, 256); } }
+	public int spacingY { get { return mSpacingY; } set { mSpacingY = value; } }
+	public NGUIText.Alignment alignment { get { return mAlignment; } set { mAlignment = value; } }
 }
 
 public class UIPanel : UIRect
 {
 	[SerializeField] float mAlpha = 1f;
-	[SerializeField] int mDepth = 0;
 	[SerializeField] Vector2 mClipOffset = Vector2.zero;
 	[SerializeField] Vector4 mClipRange = new Vector4(0f, 0f, 300f, 200f);
 
@@ -217,12 +191,7 @@ public class UIPanel : UIRect
 		set { mAlpha = Mathf.Clamp01(value); }
 	}
 
-	public int depth { get { return mDepth; } set { mDepth = value; } }
-
 	public Vector2 clipOffset { get { return mClipOffset; } set { mClipOffset = value; } }
-
-	/// <summary>Centre and size of the clipping rectangle.</summary>
-	public Vector4 baseClipRegion { get { return mClipRange; } set { mClipRange = value; } }
 
 	/// <summary>The panel's size: the clipping rectangle's, or the screen's for an unclipped panel.</summary>
 	public float width { get { return mClipRange.z > 0f ? mClipRange.z : Screen.width; } }
@@ -231,9 +200,6 @@ public class UIPanel : UIRect
 
 public class UIRoot : MonoBehaviour
 {
-	/// <summary>The language code the localized textures were last switched to.</summary>
-	public static string textureLanguage;
-
 	/// <summary>Refreshes every active label that is localized: UILocalize gets OnLocalize, the game's own localizers get UpdateLocalization.</summary>
 	public static void LocalizeAllLabels()
 	{
@@ -244,7 +210,6 @@ public class UIRoot : MonoBehaviour
 	/// <summary>Switches localized textures to the language: each active behaviour with OnLocalizeTexture(string) gets it.</summary>
 	public static void LocalizeAllTextures(string languageCode)
 	{
-		textureLanguage = languageCode;
 		NGUIMessage.Broadcast("OnLocalizeTexture", languageCode, true);
 	}
 }

@@ -277,8 +277,8 @@ namespace HutongGames.PlayMaker
 	}
 
 	/// <summary>
-	/// Base of actions that run another machine inside their state: the sub-machine is started on
-	/// enter, updated with the host, and stopped when the state is left.
+	/// Base of actions that run another machine inside their state: the sub-machine is updated with
+	/// the host and stopped when the state is left.
 	/// </summary>
 	public abstract class RunFSMAction : FsmStateAction
 	{
@@ -287,18 +287,6 @@ namespace HutongGames.PlayMaker
 		public override void Reset()
 		{
 			runFsm = null;
-		}
-
-		public override void OnEnter()
-		{
-			if (runFsm == null)
-			{
-				Finish();
-				return;
-			}
-			runFsm.OnEnable();
-			if (!runFsm.Started) runFsm.Start();
-			CheckIfFinished();
 		}
 
 		public override void OnUpdate()
@@ -310,11 +298,6 @@ namespace HutongGames.PlayMaker
 			}
 			runFsm.Update();
 			CheckIfFinished();
-		}
-
-		public override void OnLateUpdate()
-		{
-			if (runFsm != null) runFsm.LateUpdate();
 		}
 
 		public override void OnExit()
@@ -343,7 +326,7 @@ namespace HutongGames.PlayMaker
 		}
 	}
 
-	/// <summary>Runs a copy of a template's machine; sends finishEvent when the copy finishes.</summary>
+	/// <summary>Makes a copy of a template's machine on Awake for its subclass to run; finishEvent is the event sent when it is done.</summary>
 	[ActionCategory("StateMachine")]
 	public class RunFSM : RunFSMAction
 	{
@@ -365,24 +348,5 @@ namespace HutongGames.PlayMaker
 			}
 		}
 
-		public override void OnEnter()
-		{
-			if (runFsm == null) Awake();
-			if (runFsm != null && fsmTemplateControl != null)
-			{
-				fsmTemplateControl.UpdateValues();
-				fsmTemplateControl.ApplyOverrides(runFsm);
-			}
-			base.OnEnter();
-		}
-
-		protected override void CheckIfFinished()
-		{
-			if (runFsm == null || runFsm.Finished)
-			{
-				Fsm.Event(finishEvent);
-				Finish();
-			}
-		}
 	}
 }

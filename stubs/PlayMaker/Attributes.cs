@@ -1,4 +1,4 @@
-// Stand-in for PlayMaker's editor attributes (the library cannot be had here): they only carry their values.
+// Stand-in for PlayMaker's editor attributes (the library cannot be had here): they take their arguments and keep nothing.
 using System;
 
 namespace HutongGames.PlayMaker
@@ -6,7 +6,6 @@ namespace HutongGames.PlayMaker
 	/// <summary>How the editor shows a field; kept for the attributes that name it.</summary>
 	public enum UIHint
 	{
-		None,
 		Variable,
 		FsmEvent,
 	}
@@ -14,15 +13,13 @@ namespace HutongGames.PlayMaker
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = false)]
 	public sealed class ActionCategoryAttribute : Attribute
 	{
-		public string Category { get; private set; }
-		public ActionCategoryAttribute(string category) { Category = category; }
+		public ActionCategoryAttribute(string category) { }
 	}
 
 	[AttributeUsage(AttributeTargets.All, AllowMultiple = false)]
 	public sealed class TooltipAttribute : Attribute
 	{
-		public string Text { get; private set; }
-		public TooltipAttribute(string text) { Text = text; }
+		public TooltipAttribute(string text) { }
 	}
 
 	[AttributeUsage(AttributeTargets.Field)]
@@ -33,36 +30,30 @@ namespace HutongGames.PlayMaker
 	[AttributeUsage(AttributeTargets.Field)]
 	public sealed class CheckForComponentAttribute : Attribute
 	{
-		public Type Type0 { get; private set; }
-		public CheckForComponentAttribute(Type type0) { Type0 = type0; }
+		public CheckForComponentAttribute(Type type0) { }
 	}
 
 	[AttributeUsage(AttributeTargets.All)]
 	public sealed class NoteAttribute : Attribute
 	{
-		public string Text { get; private set; }
-		public NoteAttribute(string text) { Text = text; }
+		public NoteAttribute(string text) { }
 	}
 
 	[AttributeUsage(AttributeTargets.Field)]
 	public sealed class UIHintAttribute : Attribute
 	{
-		public UIHint Hint { get; private set; }
-		public UIHintAttribute(UIHint hint) { Hint = hint; }
+		public UIHintAttribute(UIHint hint) { }
 	}
 
 	[AttributeUsage(AttributeTargets.Field)]
 	public sealed class HasFloatSliderAttribute : Attribute
 	{
-		public float MinValue { get; private set; }
-		public float MaxValue { get; private set; }
-		public HasFloatSliderAttribute(float minValue, float maxValue) { MinValue = minValue; MaxValue = maxValue; }
+		public HasFloatSliderAttribute(float minValue, float maxValue) { }
 	}
 
 	[AttributeUsage(AttributeTargets.Field)]
 	public sealed class ActionSectionAttribute : Attribute
 	{
-		public string Section { get; private set; }
-		public ActionSectionAttribute(string section) { Section = section; }
+		public ActionSectionAttribute(string section) { }
 	}
 }

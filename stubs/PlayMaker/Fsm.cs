@@ -6,7 +6,7 @@ using UnityEngine;
 namespace HutongGames.PlayMaker
 {
 	/// <summary>
-	/// The base of every action. Entering its state calls OnEnter; OnUpdate and OnLateUpdate run each
+	/// The base of every action. Entering its state calls OnEnter; OnUpdate runs each
 	/// frame until Finish is called; OnExit runs when the state is left.
 	/// </summary>
 	[Serializable]
@@ -14,12 +14,9 @@ namespace HutongGames.PlayMaker
 	{
 		private bool enabled = true;
 
-		public string Name { get; set; }
 		public bool Enabled { get { return enabled; } set { enabled = value; } }
 		/// <summary>True once the action has called Finish in the current visit of its state.</summary>
 		public bool Finished { get; internal set; }
-		/// <summary>True while the action's state is active and the action has not finished.</summary>
-		public bool Active { get; internal set; }
 
 		public Fsm Fsm { get; internal set; }
 		public FsmState State { get; internal set; }
@@ -38,8 +35,6 @@ namespace HutongGames.PlayMaker
 		public virtual void Awake() { }
 		public virtual void OnEnter() { }
 		public virtual void OnUpdate() { }
-		public virtual void OnLateUpdate() { }
-		public virtual void OnFixedUpdate() { }
 		public virtual void OnExit() { }
 		/// <summary>Returns a description of what is wrong with the setup, or an empty string.</summary>
 		public virtual string ErrorCheck() { return ""; }
@@ -48,10 +43,7 @@ namespace HutongGames.PlayMaker
 		public void Finish()
 		{
 			Finished = true;
-			Active = false;
 		}
-
-		internal FsmStateAction ShallowCopy() { return (FsmStateAction)MemberwiseClone(); }
 	}
 
 	/// <summary>A move to another state when an event arrives.</summary>
@@ -60,7 +52,6 @@ namespace HutongGames.PlayMaker
 	{
 		public FsmEvent FsmEvent { get; set; }
 		public string ToState { get; set; }
-		public string EventName { get { return FsmEvent != null ? FsmEvent.Name : ""; } }
 
 		public FsmTransition() { }
 		public FsmTransition(string eventName, string toState)
@@ -81,23 +72,11 @@ namespace HutongGames.PlayMaker
 		public Fsm Fsm { get; internal set; }
 		public FsmStateAction[] Actions { get { return actions; } set { actions = value ?? new FsmStateAction[0]; } }
 		public FsmTransition[] Transitions { get { return transitions; } set { transitions = value ?? new FsmTransition[0]; } }
-		public bool Active { get { return Fsm != null && Fsm.ActiveState == this; } }
 
 		/// <summary>Set once FINISHED has been fired in the current visit, so it fires only once.</summary>
 		internal bool FinishedFired;
 
-		public FsmState() { }
 		public FsmState(Fsm fsm) { Fsm = fsm; }
-
-		public FsmTransition AddTransition(string eventName, string toState)
-		{
-			FsmTransition t = new FsmTransition(eventName, toState);
-			FsmTransition[] list = new FsmTransition[transitions.Length + 1];
-			Array.Copy(transitions, list, transitions.Length);
-			list[transitions.Length] = t;
-			transitions = list;
-			return t;
-		}
 
 		internal bool AllActionsFinished()
 		{
@@ -159,7 +138,6 @@ namespace HutongGames.PlayMaker
 
 		private FsmState[] states = new FsmState[0];
 		private FsmTransition[] globalTransitions = new FsmTransition[0];
-		private FsmEvent[] events = new FsmEvent[0];
 		private FsmVariables variables = new FsmVariables();
 		private readonly List<DelayedEvent> delayedEvents = new List<DelayedEvent>();
 		private bool initialized;
@@ -176,15 +154,12 @@ namespace HutongGames.PlayMaker
 
 		public FsmState[] States { get { return states; } set { states = value ?? new FsmState[0]; initialized = false; } }
 		public FsmTransition[] GlobalTransitions { get { return globalTransitions; } set { globalTransitions = value ?? new FsmTransition[0]; } }
-		public FsmEvent[] Events { get { return events; } set { events = value ?? new FsmEvent[0]; } }
 		public FsmVariables Variables { get { return variables; } set { variables = value ?? new FsmVariables(); } }
 
 		/// <summary>The name of the state entered by Start.</summary>
 		public string StartState { get; set; }
 		public FsmState ActiveState { get; private set; }
 		public string ActiveStateName { get { return ActiveState != null ? ActiveState.Name : ""; } }
-		public FsmState PreviousActiveState { get; private set; }
-		public FsmEvent LastTransitionEvent { get; private set; }
 
 		public bool Started { get; private set; }
 		public bool Finished { get; private set; }
@@ -200,28 +175,6 @@ namespace HutongGames.PlayMaker
 				if (states[i] != null && states[i].Name == stateName) return states[i];
 			}
 			return null;
-		}
-
-		/// <summary>Adds a state holding these actions (the first state added is the start state unless set).</summary>
-		public FsmState AddState(string stateName, params FsmStateAction[] stateActions)
-		{
-			FsmState state = new FsmState(this) { Name = stateName, Actions = stateActions };
-			FsmState[] list = new FsmState[states.Length + 1];
-			Array.Copy(states, list, states.Length);
-			list[states.Length] = state;
-			States = list;
-			if (string.IsNullOrEmpty(StartState)) StartState = stateName;
-			return state;
-		}
-
-		public FsmTransition AddGlobalTransition(string eventName, string toState)
-		{
-			FsmTransition t = new FsmTransition(eventName, toState);
-			FsmTransition[] list = new FsmTransition[globalTransitions.Length + 1];
-			Array.Copy(globalTransitions, list, globalTransitions.Length);
-			list[globalTransitions.Length] = t;
-			globalTransitions = list;
-			return t;
 		}
 
 		/// <summary>Links states and actions to this machine and wakes the actions once.</summary>
@@ -299,24 +252,6 @@ namespace HutongGames.PlayMaker
 			}
 		}
 
-		public void OnDisable()
-		{
-		}
-
-		/// <summary>Puts the machine in the named state at once, leaving the active one.</summary>
-		public void SetState(string stateName)
-		{
-			FsmState state = GetState(stateName);
-			if (state == null) return;
-			InitData();
-			if (!Started)
-			{
-				Started = true;
-				Finished = false;
-			}
-			SwitchState(state);
-		}
-
 		/// <summary>One frame: delayed events, then OnUpdate of each unfinished action.</summary>
 		public void Update()
 		{
@@ -335,13 +270,6 @@ namespace HutongGames.PlayMaker
 			}
 
 			RunActions(ActiveState, a => a.OnUpdate());
-		}
-
-		/// <summary>OnLateUpdate of each unfinished action.</summary>
-		public void LateUpdate()
-		{
-			if (!Started || Finished || ActiveState == null) return;
-			RunActions(ActiveState, a => a.OnLateUpdate());
 		}
 
 		private void RunActions(FsmState state, Action<FsmStateAction> call)
@@ -472,7 +400,6 @@ namespace HutongGames.PlayMaker
 				return false;
 			}
 
-			LastTransitionEvent = fsmEvent;
 			eventDepth++;
 			try
 			{
@@ -517,7 +444,6 @@ namespace HutongGames.PlayMaker
 		private void ExitState(FsmState state)
 		{
 			delayedEvents.Clear();
-			PreviousActiveState = state;
 			ActiveState = null;
 			exiting = true;
 			try
@@ -525,7 +451,6 @@ namespace HutongGames.PlayMaker
 				foreach (FsmStateAction action in state.Actions)
 				{
 					if (action == null || !action.Enabled) continue;
-					action.Active = false;
 					action.OnExit();
 				}
 			}
@@ -543,7 +468,6 @@ namespace HutongGames.PlayMaker
 			{
 				if (action == null) continue;
 				action.Finished = false;
-				action.Active = action.Enabled;
 			}
 			foreach (FsmStateAction action in state.Actions)
 			{

@@ -16,7 +16,6 @@ public class PlayMakerFSM : MonoBehaviour
 	public static List<PlayMakerFSM> FsmList { get { return s_fsmList; } }
 
 	private Fsm fsm;
-	private FsmTemplate fsmTemplate;
 
 	public PlayMakerFSM()
 	{
@@ -25,12 +24,9 @@ public class PlayMakerFSM : MonoBehaviour
 	}
 
 	public Fsm Fsm { get { return fsm; } }
-	public FsmTemplate FsmTemplate { get { return fsmTemplate; } }
 
 	public string FsmName { get { return fsm.Name; } set { fsm.Name = value; } }
 	public FsmState[] FsmStates { get { return fsm.States; } }
-	public FsmEvent[] FsmEvents { get { return fsm.Events; } }
-	public FsmTransition[] FsmGlobalTransitions { get { return fsm.GlobalTransitions; } }
 	public FsmVariables FsmVariables { get { return fsm.Variables; } }
 	public string ActiveStateName { get { return fsm.ActiveStateName; } }
 
@@ -43,7 +39,6 @@ public class PlayMakerFSM : MonoBehaviour
 	/// <summary>Replaces the machine by a fresh copy of the template's.</summary>
 	public void SetFsmTemplate(FsmTemplate template)
 	{
-		fsmTemplate = template;
 		if (template == null || template.fsm == null) return;
 		SetFsm(FsmCopier.Copy(template.fsm));
 	}
@@ -99,15 +94,9 @@ public class PlayMakerFSM : MonoBehaviour
 		fsm.Update();
 	}
 
-	private void LateUpdate()
-	{
-		fsm.LateUpdate();
-	}
-
 	private void OnDisable()
 	{
 		s_fsmList.Remove(this);
-		fsm.OnDisable();
 	}
 
 	private void OnDestroy()
@@ -125,7 +114,7 @@ public class PlayMakerGlobals : ScriptableObject
 	private static PlayMakerGlobals s_instance;
 
 	private FsmVariables variables = new FsmVariables();
-	public FsmVariables Variables { get { return variables; } set { variables = value ?? new FsmVariables(); } }
+	public FsmVariables Variables { get { return variables; } }
 
 	/// <summary>The globals the game reads and writes by name (its globals asset holds them).</summary>
 	private static readonly string[] s_intGlobals = { "Round", "PlayerCount", "TotalThreat", "UnspentThreat", "MonsterCount", "Aggression" };
@@ -163,28 +152,13 @@ public class PlayMakerGlobals : ScriptableObject
 			return s_instance;
 		}
 	}
-
-	/// <summary>Drops the globals so the next use starts afresh (for tests).</summary>
-	public static void ResetInstance()
-	{
-		s_instance = null;
-	}
 }
 
 /// <summary>
 /// An FSM kept as an asset, copied into each PlayMakerFSM or RunFSM that uses it. As a resource it
-/// is a JSON file {"category":..,"fsm":{...}} with the fsm in FsmJson's form.
+/// is a JSON file {"fsm":{...}} with the fsm in FsmJson's form.
 /// </summary>
 public class FsmTemplate : ScriptableObject
 {
-	public string category;
 	public Fsm fsm;
-
-	/// <summary>Makes a template whose machine is read from FsmJson's form.</summary>
-	public static FsmTemplate FromJson(string fsmJson)
-	{
-		FsmTemplate template = ScriptableObject.CreateInstance<FsmTemplate>();
-		template.fsm = FsmJson.Load(fsmJson);
-		return template;
-	}
 }

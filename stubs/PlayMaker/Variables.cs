@@ -66,7 +66,6 @@ namespace HutongGames.PlayMaker
 	{
 		private float value;
 		public FsmFloat() { }
-		public FsmFloat(string name) : base(name) { }
 		public FsmFloat(FsmFloat source) { if (source != null) { name = source.name; useVariable = source.useVariable; value = source.value; } }
 		public float Value { get { return value; } set { this.value = value; } }
 		public override object RawValue { get { return value; } set { this.value = Convert.ToSingle(value); } }
@@ -80,13 +79,11 @@ namespace HutongGames.PlayMaker
 	{
 		private string value = "";
 		public FsmString() { }
-		public FsmString(string name) : base(name) { }
 		public FsmString(FsmString source) { if (source != null) { name = source.name; useVariable = source.useVariable; value = source.value; } }
 		public string Value { get { return value; } set { this.value = value; } }
 		public override object RawValue { get { return value; } set { this.value = value == null ? null : value.ToString(); } }
 		public override Type ValueType { get { return typeof(string); } }
 		public override NamedVariable Clone() { return new FsmString(this); }
-		public static implicit operator FsmString(string value) { return new FsmString { value = value }; }
 	}
 
 	[Serializable]
@@ -94,7 +91,6 @@ namespace HutongGames.PlayMaker
 	{
 		private GameObject value;
 		public FsmGameObject() { }
-		public FsmGameObject(string name) : base(name) { }
 		public FsmGameObject(FsmGameObject source) { if (source != null) { name = source.name; useVariable = source.useVariable; value = source.value; } }
 		public GameObject Value { get { return value; } set { this.value = value; } }
 		public override object RawValue { get { return value; } set { this.value = value as GameObject; } }
@@ -109,7 +105,6 @@ namespace HutongGames.PlayMaker
 		private UnityEngine.Object value;
 		private Type objectType = typeof(UnityEngine.Object);
 		public FsmObject() { }
-		public FsmObject(string name) : base(name) { }
 		public FsmObject(FsmObject source) { if (source != null) { name = source.name; useVariable = source.useVariable; value = source.value; objectType = source.objectType; } }
 		public UnityEngine.Object Value { get { return value; } set { this.value = value; } }
 		/// <summary>The type of object the variable is meant to hold.</summary>
@@ -117,7 +112,6 @@ namespace HutongGames.PlayMaker
 		public override object RawValue { get { return value; } set { this.value = value as UnityEngine.Object; } }
 		public override Type ValueType { get { return objectType; } }
 		public override NamedVariable Clone() { return new FsmObject(this); }
-		public static implicit operator FsmObject(UnityEngine.Object value) { return new FsmObject { value = value }; }
 	}
 
 	[Serializable]
@@ -125,13 +119,11 @@ namespace HutongGames.PlayMaker
 	{
 		private Vector3 value;
 		public FsmVector3() { }
-		public FsmVector3(string name) : base(name) { }
 		public FsmVector3(FsmVector3 source) { if (source != null) { name = source.name; useVariable = source.useVariable; value = source.value; } }
 		public Vector3 Value { get { return value; } set { this.value = value; } }
 		public override object RawValue { get { return value; } set { this.value = value is Vector3 ? (Vector3)value : default(Vector3); } }
 		public override Type ValueType { get { return typeof(Vector3); } }
 		public override NamedVariable Clone() { return new FsmVector3(this); }
-		public static implicit operator FsmVector3(Vector3 value) { return new FsmVector3 { value = value }; }
 	}
 
 	[Serializable]
@@ -139,7 +131,6 @@ namespace HutongGames.PlayMaker
 	{
 		private Color value;
 		public FsmColor() { }
-		public FsmColor(string name) : base(name) { }
 		public FsmColor(FsmColor source) { if (source != null) { name = source.name; useVariable = source.useVariable; value = source.value; } }
 		public Color Value { get { return value; } set { this.value = value; } }
 		public override object RawValue { get { return value; } set { this.value = value is Color ? (Color)value : default(Color); } }
@@ -231,14 +222,9 @@ namespace HutongGames.PlayMaker
 		/// <summary>The variables of PlayMakerGlobals, shared by every FSM.</summary>
 		public static FsmVariables GlobalVariables { get { return PlayMakerGlobals.Instance.Variables; } }
 
-		public FsmInt[] IntVariables { get { return intVariables; } set { intVariables = value ?? new FsmInt[0]; } }
-		public FsmBool[] BoolVariables { get { return boolVariables; } set { boolVariables = value ?? new FsmBool[0]; } }
-		public FsmFloat[] FloatVariables { get { return floatVariables; } set { floatVariables = value ?? new FsmFloat[0]; } }
-		public FsmString[] StringVariables { get { return stringVariables; } set { stringVariables = value ?? new FsmString[0]; } }
-		public FsmGameObject[] GameObjectVariables { get { return gameObjectVariables; } set { gameObjectVariables = value ?? new FsmGameObject[0]; } }
-		public FsmObject[] ObjectVariables { get { return objectVariables; } set { objectVariables = value ?? new FsmObject[0]; } }
-		public FsmVector3[] Vector3Variables { get { return vector3Variables; } set { vector3Variables = value ?? new FsmVector3[0]; } }
-		public FsmColor[] ColorVariables { get { return colorVariables; } set { colorVariables = value ?? new FsmColor[0]; } }
+		public FsmInt[] IntVariables { get { return intVariables; } }
+		public FsmBool[] BoolVariables { get { return boolVariables; } }
+		public FsmString[] StringVariables { get { return stringVariables; } }
 
 		/// <summary>Every variable of every kind.</summary>
 		public IEnumerable<NamedVariable> GetAllNamedVariables()
@@ -311,29 +297,10 @@ namespace HutongGames.PlayMaker
 
 		public FsmInt FindFsmInt(string name) { return Find(intVariables, name); }
 		public FsmBool FindFsmBool(string name) { return Find(boolVariables, name); }
-		public FsmFloat FindFsmFloat(string name) { return Find(floatVariables, name); }
 		public FsmString FindFsmString(string name) { return Find(stringVariables, name); }
-		public FsmGameObject FindFsmGameObject(string name) { return Find(gameObjectVariables, name); }
 		public FsmObject FindFsmObject(string name) { return Find(objectVariables, name); }
-		public FsmVector3 FindFsmVector3(string name) { return Find(vector3Variables, name); }
-		public FsmColor FindFsmColor(string name) { return Find(colorVariables, name); }
 
 		public FsmInt GetFsmInt(string name) { return Get(intVariables, name); }
 		public FsmBool GetFsmBool(string name) { return Get(boolVariables, name); }
-		public FsmFloat GetFsmFloat(string name) { return Get(floatVariables, name); }
-		public FsmString GetFsmString(string name) { return Get(stringVariables, name); }
-		public FsmGameObject GetFsmGameObject(string name) { return Get(gameObjectVariables, name); }
-		public FsmObject GetFsmObject(string name) { return Get(objectVariables, name); }
-
-		/// <summary>A copy holding new variables with the same names and values.</summary>
-		public FsmVariables Clone()
-		{
-			FsmVariables copy = new FsmVariables();
-			foreach (var v in GetAllNamedVariables())
-			{
-				if (v != null) copy.AddVariable(v.Clone());
-			}
-			return copy;
-		}
 	}
 }

@@ -1,29 +1,20 @@
-// Stand-in for Steamworks.NET (the Steam client cannot be had here): a local Steam that starts, owns no DLC and records overlay calls.
+// Stand-in for Steamworks.NET (the Steam client cannot be had here): a local Steam that starts, owns no DLC and has no overlay.
 using System;
 using System.Collections.Generic;
 
 namespace Steamworks
 {
-    public struct AppId_t : IEquatable<AppId_t>
+    public struct AppId_t
     {
         public uint m_AppId;
         public AppId_t(uint value) { m_AppId = value; }
-        public bool Equals(AppId_t other) { return m_AppId == other.m_AppId; }
-        public override bool Equals(object obj) { return obj is AppId_t && Equals((AppId_t)obj); }
-        public override int GetHashCode() { return m_AppId.GetHashCode(); }
         public override string ToString() { return m_AppId.ToString(); }
-        public static bool operator ==(AppId_t a, AppId_t b) { return a.m_AppId == b.m_AppId; }
-        public static bool operator !=(AppId_t a, AppId_t b) { return a.m_AppId != b.m_AppId; }
     }
 
-    public struct CSteamID : IEquatable<CSteamID>
+    public struct CSteamID
     {
         public ulong m_SteamID;
         public CSteamID(ulong id) { m_SteamID = id; }
-        public bool Equals(CSteamID other) { return m_SteamID == other.m_SteamID; }
-        public override bool Equals(object obj) { return obj is CSteamID && Equals((CSteamID)obj); }
-        public override int GetHashCode() { return m_SteamID.GetHashCode(); }
-        public override string ToString() { return m_SteamID.ToString(); }
     }
 
     public struct HAuthTicket
@@ -38,16 +29,11 @@ namespace Steamworks
         k_EBeginAuthSessionResultOK = 0,
         k_EBeginAuthSessionResultInvalidTicket = 1,
         k_EBeginAuthSessionResultDuplicateRequest = 2,
-        k_EBeginAuthSessionResultInvalidVersion = 3,
-        k_EBeginAuthSessionResultGameMismatch = 4,
-        k_EBeginAuthSessionResultExpiredTicket = 5,
     }
 
     public enum EOverlayToStoreFlag
     {
         k_EOverlayToStoreFlag_None = 0,
-        k_EOverlayToStoreFlag_AddToCart = 1,
-        k_EOverlayToStoreFlag_AddToCartAndShow = 2,
     }
 
     /// <summary>Sent when the user gains a DLC.</summary>
@@ -57,12 +43,12 @@ namespace Steamworks
     }
 
     /// <summary>A registered handler for the Steam callback of type T.</summary>
-    public class Callback<T> : IDisposable
+    public class Callback<T>
     {
         public delegate void DispatchDelegate(T param);
 
         private static readonly List<Callback<T>> s_Registered = new List<Callback<T>>();
-        private DispatchDelegate m_Func;
+        private readonly DispatchDelegate m_Func;
 
         private Callback(DispatchDelegate func) { m_Func = func; }
 
@@ -74,14 +60,11 @@ namespace Steamworks
             return cb;
         }
 
-        public void Unregister() { s_Registered.Remove(this); }
-        public void Dispose() { Unregister(); m_Func = null; }
-
         internal static void Dispatch(T param)
         {
             foreach (Callback<T> cb in s_Registered.ToArray())
             {
-                if (cb.m_Func != null) cb.m_Func(param);
+                cb.m_Func(param);
             }
         }
 
@@ -157,23 +140,15 @@ namespace Steamworks
 
     public static class SteamUtils
     {
-        private static bool s_OverlayEnabled;
-
-        /// <summary>No overlay runs here, so false unless a test's own call enables it.</summary>
-        public static bool IsOverlayEnabled() { return s_OverlayEnabled; }
-
-        /// <summary>Test hook.</summary>
-        public static void SetOverlayEnabledForTest(bool enabled) { s_OverlayEnabled = enabled; }
+        /// <summary>No overlay runs here.</summary>
+        public static bool IsOverlayEnabled() { return false; }
     }
 
     public static class SteamFriends
     {
-        /// <summary>Every store page the game asked the overlay to show (recorded, not followed).</summary>
-        public static readonly List<AppId_t> OverlayStoreRequests = new List<AppId_t>();
-
+        /// <summary>There is no overlay to show the store page in.</summary>
         public static void ActivateGameOverlayToStore(AppId_t nAppID, EOverlayToStoreFlag eFlag)
         {
-            OverlayStoreRequests.Add(nAppID);
         }
     }
 }

@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 
 namespace TMPro
@@ -26,32 +25,25 @@ namespace TMPro
 	{
 		public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
 
-		[Serializable] public class SubmitEvent : UnityEvent<string> { }
-		[Serializable] public class OnChangeEvent : UnityEvent<string> { }
-
 		[SerializeField] protected string m_Text = "";
 		[SerializeField] protected ContentType m_ContentType = ContentType.Standard;
 
 		/// <summary>The text object that shows the value (masked for a password).</summary>
 		public TMP_Text textComponent;
 
-		public SubmitEvent onEndEdit = new SubmitEvent();
-		public OnChangeEvent onValueChanged = new OnChangeEvent();
-
-		/// <summary>The value; setting a different one runs onValueChanged.</summary>
+		/// <summary>The value, shown on the text object.</summary>
 		public string text
 		{
 			get { return m_Text; }
-			set { SetText(value, true); }
+			set { SetText(value); }
 		}
 
-		void SetText(string value, bool notify)
+		void SetText(string value)
 		{
 			value = value ?? "";
 			if (m_Text == value) return;
 			m_Text = value;
 			ForceLabelUpdate();
-			if (notify) onValueChanged.Invoke(m_Text);
 		}
 
 		public ContentType contentType
@@ -76,12 +68,9 @@ namespace TMPro
 			[SerializeField] string m_Text;
 
 			public OptionData() { }
-			public OptionData(string text) { m_Text = text; }
 
 			public string text { get { return m_Text; } set { m_Text = value; } }
 		}
-
-		[Serializable] public class DropdownEvent : UnityEvent<int> { }
 
 		[SerializeField] List<OptionData> m_Options = new List<OptionData>();
 		[SerializeField] int m_Value;
@@ -89,28 +78,23 @@ namespace TMPro
 		/// <summary>Shows the chosen option's text.</summary>
 		public TMP_Text captionText;
 
-		public DropdownEvent onValueChanged = new DropdownEvent();
-
 		public List<OptionData> options
 		{
 			get { return m_Options; }
 			set { m_Options = value ?? new List<OptionData>(); RefreshShownValue(); }
 		}
 
-		/// <summary>The chosen option's index, kept within the options; a different one runs onValueChanged.</summary>
+		/// <summary>The chosen option's index, kept within the options.</summary>
 		public int value
 		{
 			get { return m_Value; }
-			set { Set(value, true); }
+			set { Set(value); }
 		}
 
-		void Set(int input, bool notify)
+		void Set(int input)
 		{
-			input = m_Options.Count > 0 ? Mathf.Clamp(input, 0, m_Options.Count - 1) : 0;
-			if (m_Value == input) { RefreshShownValue(); return; }
-			m_Value = input;
+			m_Value = m_Options.Count > 0 ? Mathf.Clamp(input, 0, m_Options.Count - 1) : 0;
 			RefreshShownValue();
-			if (notify) onValueChanged.Invoke(m_Value);
 		}
 
 		public void RefreshShownValue()

@@ -14,8 +14,6 @@ namespace UnityEngine
 	{
 		byte[] m_Bytes;
 		string m_Text;
-		public TextAsset() : this("") { }
-		public TextAsset(string text) { m_Text = text ?? ""; m_Bytes = Encoding.UTF8.GetBytes(m_Text); }
 		internal TextAsset(byte[] bytes, string name)
 		{
 			m_Bytes = bytes;
@@ -33,8 +31,6 @@ namespace UnityEngine
 				return m_Text;
 			}
 		}
-		public byte[] bytes { get { return m_Bytes; } }
-		public long dataSize { get { return m_Bytes.Length; } }
 		public override string ToString() { return text; }
 	}
 
@@ -154,26 +150,8 @@ namespace UnityEngine
 		}
 		/// <summary>Host hook, as RegisterScene for scenes: prefabs are not written, so the host gives the object a prefab at this path would hold (keep it under an inactive parent so it does not run).</summary>
 		public static void RegisterPrefab(string path, GameObject prefab) { s_Cache[typeof(GameObject).FullName + "|" + path] = prefab; }
-		public static ResourceRequest LoadAsync(string path) { return LoadAsync(path, typeof(Object)); }
 		public static ResourceRequest LoadAsync<T>(string path) where T : Object { return LoadAsync(path, typeof(T)); }
 		public static ResourceRequest LoadAsync(string path, Type type) { return new ResourceRequest(() => Load(path, type)); }
-		public static T[] LoadAll<T>(string path) where T : Object
-		{
-			List<T> list = new List<T>();
-			string dir = Path.Combine(RootFolder, path ?? "");
-			if (!Directory.Exists(dir)) return list.ToArray();
-			HashSet<string> seen = new HashSet<string>();
-			foreach (string f in Directory.GetFiles(dir, "*", SearchOption.AllDirectories))
-			{
-				string rel = Path.GetRelativePath(RootFolder, f).Replace('\\', '/');
-				string noExt = rel.Substring(0, rel.Length - Path.GetExtension(rel).Length);
-				if (!seen.Add(noExt)) continue;
-				T o = Load(noExt, typeof(T)) as T;
-				if (o != null) list.Add(o);
-			}
-			return list.ToArray();
-		}
-		public static Object[] LoadAll(string path) { return LoadAll<Object>(path); }
 		public static void UnloadAsset(Object assetToUnload)
 		{
 			foreach (KeyValuePair<string, Object> kv in new List<KeyValuePair<string, Object>>(s_Cache))
@@ -264,8 +242,6 @@ namespace UnityEngine
 		}
 
 		internal static void Populate(string json, object target) { JsonConvert.PopulateObject(json, target, Settings); }
-		internal static object Read(string json, Type type) { return JsonConvert.DeserializeObject(json, type, Settings); }
-		internal static string Write(object obj, bool pretty) { return JsonConvert.SerializeObject(obj, pretty ? Formatting.Indented : Formatting.None, Settings); }
 	}
 
 	public static class JsonUtility
@@ -279,9 +255,6 @@ namespace UnityEngine
 			UnityJson.Populate(json, o);
 			return o;
 		}
-		public static void FromJsonOverwrite(string json, object objectToOverwrite) { UnityJson.Populate(json, objectToOverwrite); }
-		public static string ToJson(object obj) { return ToJson(obj, false); }
-		public static string ToJson(object obj, bool prettyPrint) { return obj == null ? "" : UnityJson.Write(obj, prettyPrint); }
 	}
 
 	/// <summary>A bundle is a folder of asset files; LoadAsset reads "&lt;folder&gt;/&lt;assetName&gt;".</summary>
@@ -295,7 +268,6 @@ namespace UnityEngine
 		public string folder { get { return m_Folder; } }
 
 		public static AssetBundle LoadFromFile(string path) { return LoadFromFile(path, 0, 0); }
-		public static AssetBundle LoadFromFile(string path, uint crc) { return LoadFromFile(path, crc, 0); }
 		public static AssetBundle LoadFromFile(string path, uint crc, ulong offset)
 		{
 			if (string.IsNullOrEmpty(path) || !Directory.Exists(path)) { Debug.LogError("Unable to open archive file: " + path); return null; }
@@ -307,15 +279,11 @@ namespace UnityEngine
 			return ab;
 		}
 		public static AssetBundleCreateRequest LoadFromFileAsync(string path) { return new AssetBundleCreateRequest(() => LoadFromFile(path)); }
-		public static AssetBundleCreateRequest LoadFromFileAsync(string path, uint crc) { return LoadFromFileAsync(path); }
 		public static AssetBundle[] GetAllLoadedAssetBundles() { s_Loaded.RemoveAll(b => IsNullOrDead(b)); return s_Loaded.ToArray(); }
 		public static void UnloadAllAssetBundles(bool unloadAllObjects) { foreach (AssetBundle b in s_Loaded.ToArray()) b.Unload(unloadAllObjects); }
 
 		public bool isStreamedSceneAssetBundle { get { return GetAllScenePaths().Length > 0; } }
 
-		public bool Contains(string name) { return AssetFiles.FindFile(m_Folder, name, typeof(Object)) != null; }
-		public Object LoadAsset(string name) { return LoadAsset(name, typeof(Object)); }
-		public T LoadAsset<T>(string name) where T : Object { return (T)LoadAsset(name, typeof(T)); }
 		public Object LoadAsset(string name, Type type)
 		{
 			if (m_Destroyed) return null;
@@ -329,29 +297,10 @@ namespace UnityEngine
 			Object o = AssetFiles.Convert(file, name, type);
 			return o != null && type.IsInstanceOfType(o) ? o : null;
 		}
-		public AssetBundleRequest LoadAssetAsync(string name) { return LoadAssetAsync(name, typeof(Object)); }
-		public AssetBundleRequest LoadAssetAsync<T>(string name) where T : Object { return LoadAssetAsync(name, typeof(T)); }
 		public AssetBundleRequest LoadAssetAsync(string name, Type type) { AssetBundleRequest r = new AssetBundleRequest(() => LoadAsset(name, type)); m_Pending.Add(r); return r; }
 		readonly List<AssetBundleRequest> m_Pending = new List<AssetBundleRequest>();
-		public Object[] LoadAllAssets() { return LoadAllAssets(typeof(Object)); }
-		public T[] LoadAllAssets<T>() where T : Object { List<T> l = new List<T>(); foreach (Object o in LoadAllAssets(typeof(T))) l.Add((T)o); return l.ToArray(); }
-		public Object[] LoadAllAssets(Type type)
-		{
-			List<Object> l = new List<Object>();
-			foreach (string n in GetAllAssetNames()) { Object o = LoadAsset(n, type); if (o != null) l.Add(o); }
-			return l.ToArray();
-		}
 
 		/// <summary>Relative paths (lower case) of every file in the folder but scenes.</summary>
-		public string[] GetAllAssetNames()
-		{
-			List<string> l = new List<string>();
-			if (m_Folder == null || !Directory.Exists(m_Folder)) return l.ToArray();
-			foreach (string f in Directory.GetFiles(m_Folder, "*", SearchOption.AllDirectories))
-				if (!f.EndsWith(".unity", StringComparison.OrdinalIgnoreCase)) l.Add(Path.GetRelativePath(m_Folder, f).Replace('\\', '/').ToLowerInvariant());
-			l.Sort(StringComparer.Ordinal);
-			return l.ToArray();
-		}
 		/// <summary>Scenes are files named "&lt;Scene&gt;.unity" (contents unused: the scene is built by whoever registered its name).</summary>
 		public string[] GetAllScenePaths()
 		{
@@ -370,7 +319,6 @@ namespace UnityEngine
 			s_Loaded.Remove(this);
 			m_Destroyed = true;
 		}
-		public AsyncOperation UnloadAsync(bool unloadAllLoadedObjects) { Unload(unloadAllLoadedObjects); return new AsyncOperation(null); }
 	}
 
 	/// <summary>Read from a text file: a JSON array of bundle names, a JSON object {"AssetBundles":[...], "Dependencies":{name:[...]}}, or one name a line.</summary>
@@ -404,18 +352,5 @@ namespace UnityEngine
 		}
 
 		public string[] GetAllAssetBundles() { return m_Bundles.ToArray(); }
-		public string[] GetAllAssetBundlesWithVariant() { return new string[0]; }
-		public string[] GetAllDependencies(string assetBundleName) { string[] d; return m_Deps.TryGetValue(assetBundleName, out d) ? d : new string[0]; }
-		public string[] GetDirectDependencies(string assetBundleName) { return GetAllDependencies(assetBundleName); }
-		public Hash128 GetAssetBundleHash(string assetBundleName) { return new Hash128(assetBundleName); }
-	}
-
-	public struct Hash128
-	{
-		readonly string m_Value;
-		internal Hash128(string v) { m_Value = v; }
-		public bool isValid { get { return !string.IsNullOrEmpty(m_Value); } }
-		public static Hash128 Parse(string s) { return new Hash128(s); }
-		public override string ToString() { return m_Value ?? ""; }
 	}
 }

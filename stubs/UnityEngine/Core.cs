@@ -9,22 +9,13 @@ namespace UnityEngine
 	public static class Time
 	{
 		static float s_Time, s_Unscaled, s_Real, s_Delta, s_UnscaledDelta;
-		internal static float s_LevelLoadTime;
 		static int s_Frame;
 		public static float timeScale { get; set; } = 1f;
 		public static float time { get { return s_Time; } }
-		public static float unscaledTime { get { return s_Unscaled; } }
 		public static float deltaTime { get { return s_Delta; } }
 		public static float unscaledDeltaTime { get { return s_UnscaledDelta; } }
-		public static float smoothDeltaTime { get { return s_Delta; } }
 		public static float realtimeSinceStartup { get { return s_Real; } }
-		public static double realtimeSinceStartupAsDouble { get { return s_Real; } }
-		public static double timeAsDouble { get { return s_Time; } }
-		public static float timeSinceLevelLoad { get { return s_Time - s_LevelLoadTime; } }
 		public static int frameCount { get { return s_Frame; } }
-		public static float fixedDeltaTime { get; set; } = 0.02f;
-		public static float fixedTime { get { return s_Time; } }
-		public static float maximumDeltaTime { get; set; } = 0.3333333f;
 
 		internal static void Advance(float dt)
 		{
@@ -35,18 +26,16 @@ namespace UnityEngine
 			s_Unscaled += dt;
 			s_Real += dt;
 		}
-		internal static void ResetState() { s_Time = s_Unscaled = s_Real = s_Delta = s_UnscaledDelta = s_LevelLoadTime = 0f; s_Frame = 0; timeScale = 1f; }
+		internal static void ResetState() { s_Time = s_Unscaled = s_Real = s_Delta = s_UnscaledDelta = 0f; s_Frame = 0; timeScale = 1f; }
 	}
 
 	public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
-	public enum StackTraceLogType { None = 0, ScriptOnly = 1, Full = 2 }
+	public enum StackTraceLogType { ScriptOnly = 1, Full = 2 }
 
 	public static class Debug
 	{
 		/// <summary>Every line logged, for hosts and tests to read.</summary>
 		public static readonly List<string> Lines = new List<string>();
-		public static bool isDebugBuild { get { return true; } }
-		public static bool developerConsoleVisible { get; set; }
 
 		static void Write(LogType type, object message, Object context)
 		{
@@ -70,19 +59,10 @@ namespace UnityEngine
 		public static void LogErrorFormat(string format, params object[] args) { Write(LogType.Error, string.Format(format, args), null); }
 		public static void LogErrorFormat(Object context, string format, params object[] args) { Write(LogType.Error, string.Format(format, args), context); }
 		public static void LogException(Exception exception) { Write(LogType.Exception, exception, null); }
-		public static void LogException(Exception exception, Object context) { Write(LogType.Exception, exception, context); }
-		public static void LogAssertion(object message) { Write(LogType.Assert, message, null); }
-		public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed", null); }
-		public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, message, null); }
-		public static void DrawLine(Vector3 start, Vector3 end) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0f) { }
-		public static void DrawRay(Vector3 start, Vector3 dir) { }
-		public static void Break() { }
 	}
 
-	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17 }
-	public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
-	public enum SystemLanguage { English = 10, French = 14, German = 15, Italian = 21, Spanish = 34, Polish = 30, Portuguese = 31, Russian = 32, Chinese = 6, Japanese = 22, Korean = 23, Unknown = 42 }
+	public enum RuntimePlatform { IPhonePlayer = 8, LinuxPlayer = 13 }
+	public enum NetworkReachability { NotReachable = 0, ReachableViaLocalAreaNetwork = 2 }
 
 	public static class Application
 	{
@@ -136,7 +116,6 @@ namespace UnityEngine
 				return p.Replace('\\', '/');
 			}
 		}
-		public static string temporaryCachePath { get { string p = Path.Combine(Path.GetTempPath(), "unity-cache"); Directory.CreateDirectory(p); return p.Replace('\\', '/'); } }
 
 		public static void OpenURL(string url) { OpenedURLs.Add(url); Debug.Log("OpenURL: " + url); }
 		public static void Quit() { Quit(0); }
@@ -147,8 +126,6 @@ namespace UnityEngine
 			Action q = quitting; if (q != null) q();
 			Engine.Quit();
 		}
-		/// <summary>True once Application.Quit has been called (the host decides to stop).</summary>
-		public static bool QuitRequested { get { return s_Quit; } }
 
 		public static StackTraceLogType GetStackTraceLogType(LogType t) { StackTraceLogType v; return s_StackTrace.TryGetValue(t, out v) ? v : StackTraceLogType.ScriptOnly; }
 		public static void SetStackTraceLogType(LogType t, StackTraceLogType v) { s_StackTrace[t] = v; }
@@ -156,17 +133,7 @@ namespace UnityEngine
 		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 		public static bool isPlaying { get { return true; } }
 		public static bool isEditor { get { return false; } }
-		public static bool isMobilePlatform { get { return false; } }
-		public static bool isFocused { get { return true; } }
-		public static bool runInBackground { get; set; }
 		public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
-		public static string version { get; set; } = "1.0";
-		public static string productName { get; set; } = "Game";
-		public static string companyName { get; set; } = "Company";
-		public static string identifier { get; set; } = "com.company.game";
-		public static string unityVersion { get { return "stand-in"; } }
-		public static int targetFrameRate { get; set; } = -1;
-		public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
 	}
 
 	/// <summary>Preferences kept in a text file (prefs.json) under persistentDataPath.</summary>
@@ -209,17 +176,11 @@ namespace UnityEngine
 		internal static void ResetCache() { s_Values = null; s_LoadedFrom = null; }
 
 		public static void SetInt(string key, int value) { Values[key] = value; }
-		public static void SetFloat(string key, float value) { Values[key] = value; }
 		public static void SetString(string key, string value) { Values[key] = value ?? ""; }
-		public static int GetInt(string key) { return GetInt(key, 0); }
 		public static int GetInt(string key, int defaultValue) { object v; return Values.TryGetValue(key, out v) && v is int i ? i : defaultValue; }
-		public static float GetFloat(string key) { return GetFloat(key, 0f); }
-		public static float GetFloat(string key, float defaultValue) { object v; return Values.TryGetValue(key, out v) && v is float f ? f : defaultValue; }
-		public static string GetString(string key) { return GetString(key, ""); }
 		public static string GetString(string key, string defaultValue) { object v; return Values.TryGetValue(key, out v) && v is string s ? s : defaultValue; }
 		public static bool HasKey(string key) { return Values.ContainsKey(key); }
 		public static void DeleteKey(string key) { Values.Remove(key); }
-		public static void DeleteAll() { Values.Clear(); }
 		public static void Save()
 		{
 			Newtonsoft.Json.Linq.JObject o = new Newtonsoft.Json.Linq.JObject();
@@ -228,15 +189,12 @@ namespace UnityEngine
 		}
 	}
 
-	public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3, Canceled = 4 }
+	public enum TouchPhase { Began = 0, Ended = 3 }
 
 	public struct Touch
 	{
-		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
-		public Vector2 deltaPosition { get; set; }
 		public TouchPhase phase { get; set; }
-		public int tapCount { get; set; }
 	}
 
 	/// <summary>Input state set by the host (SetKey, SetMouseButton, SetMousePosition, SetTouches).</summary>
@@ -249,33 +207,15 @@ namespace UnityEngine
 		static readonly List<Touch> s_Touches = new List<Touch>();
 
 		public static bool multiTouchEnabled { get; set; } = true;
-		public static bool simulateMouseWithTouches { get; set; } = true;
-		public static bool touchSupported { get { return false; } }
-		public static bool mousePresent { get { return true; } }
 		public static Vector3 mousePosition { get { return s_Mouse; } }
-		public static Vector2 mouseScrollDelta { get; set; }
-		public static string inputString { get; set; } = "";
 		public static int touchCount { get { return s_Touches.Count; } }
-		public static Touch[] touches { get { return s_Touches.ToArray(); } }
 		public static Touch GetTouch(int index) { return s_Touches[index]; }
-		public static bool anyKey { get { return s_Held.Count > 0; } }
-		public static bool anyKeyDown { get { return s_Down.Count > 0; } }
 
 		public static bool GetKey(KeyCode key) { return s_Held.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return s_Down.Contains(key); }
 		public static bool GetKeyUp(KeyCode key) { return s_Up.Contains(key); }
-		public static bool GetKey(string name) { KeyCode k; return TryKey(name, out k) && GetKey(k); }
-		public static bool GetKeyDown(string name) { KeyCode k; return TryKey(name, out k) && GetKeyDown(k); }
-		public static bool GetKeyUp(string name) { KeyCode k; return TryKey(name, out k) && GetKeyUp(k); }
-		static bool TryKey(string name, out KeyCode k) { return Enum.TryParse(name.Replace(" ", ""), true, out k); }
-		public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
 		public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
 		public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
-		public static float GetAxis(string axisName) { return 0f; }
-		public static float GetAxisRaw(string axisName) { return 0f; }
-		public static bool GetButton(string buttonName) { return false; }
-		public static bool GetButtonDown(string buttonName) { return false; }
-		public static bool GetButtonUp(string buttonName) { return false; }
 
 		// ---- host side
 		public static void SetKey(KeyCode key, bool down)
@@ -285,7 +225,6 @@ namespace UnityEngine
 		}
 		public static void SetMouseButton(int button, bool down) { SetKey(KeyCode.Mouse0 + button, down); }
 		public static void SetMousePosition(Vector3 position) { s_Mouse = position; }
-		public static void SetTouches(params Touch[] touches) { s_Touches.Clear(); if (touches != null) s_Touches.AddRange(touches); }
 
 		internal static void BeginFrame()
 		{
@@ -299,19 +238,12 @@ namespace UnityEngine
 
 	public enum KeyCode
 	{
-		None = 0, Backspace = 8, Tab = 9, Clear = 12, Return = 13, Pause = 19, Escape = 27, Space = 32,
-		Exclaim = 33, DoubleQuote = 34, Hash = 35, Dollar = 36, Ampersand = 38, Quote = 39, LeftParen = 40, RightParen = 41, Asterisk = 42, Plus = 43, Comma = 44, Minus = 45, Period = 46, Slash = 47,
-		Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-		Colon = 58, Semicolon = 59, Less = 60, Equals = 61, Greater = 62, Question = 63, At = 64,
-		LeftBracket = 91, Backslash = 92, RightBracket = 93, Caret = 94, Underscore = 95, BackQuote = 96,
-		A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-		Delete = 127,
-		Keypad0 = 256, Keypad1, Keypad2, Keypad3, Keypad4, Keypad5, Keypad6, Keypad7, Keypad8, Keypad9,
-		KeypadPeriod = 266, KeypadDivide = 267, KeypadMultiply = 268, KeypadMinus = 269, KeypadPlus = 270, KeypadEnter = 271, KeypadEquals = 272,
-		UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276, Insert = 277, Home = 278, End = 279, PageUp = 280, PageDown = 281,
-		F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
-		RightShift = 303, LeftShift = 304, RightControl = 305, LeftControl = 306, RightAlt = 307, LeftAlt = 308, LeftCommand = 310, RightCommand = 309,
-		Mouse0 = 323, Mouse1 = 324, Mouse2 = 325, Mouse3 = 326, Mouse4 = 327, Mouse5 = 328, Mouse6 = 329
+		Tab = 9, Return = 13, Space = 32,
+		BackQuote = 96,
+		A = 97, D = 100, S = 115, W = 119, X = 120, Z = 122,
+		KeypadEnter = 271,
+		RightShift = 303, LeftShift = 304,
+		Mouse0 = 323
 	}
 
 	public struct Resolution
@@ -322,8 +254,7 @@ namespace UnityEngine
 		public override string ToString() { return width + " x " + height + " @ " + refreshRate + "Hz"; }
 	}
 
-	public enum FullScreenMode { ExclusiveFullScreen = 0, FullScreenWindow = 1, MaximizedWindow = 2, Windowed = 3 }
-	public enum ScreenOrientation { Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5 }
+	public enum FullScreenMode { FullScreenWindow = 1, Windowed = 3 }
 	public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
 
 	public static class Screen
@@ -331,11 +262,9 @@ namespace UnityEngine
 		static int s_Width = 1920, s_Height = 1080;
 		public static int width { get { return s_Width; } }
 		public static int height { get { return s_Height; } }
-		public static float dpi { get; set; } = 96f;
 		public static bool fullScreen { get; set; }
 		public static FullScreenMode fullScreenMode { get; set; } = FullScreenMode.Windowed;
 		public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
-		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
 		/// <summary>The display's (desktop's) size, which SetResolution of the window does not change.</summary>
 		public static Resolution currentResolution { get { return new Resolution { width = 1920, height = 1080, refreshRate = 60 }; } }
 		public static Resolution[] resolutions
@@ -346,7 +275,6 @@ namespace UnityEngine
 			}
 		}
 		public static void SetResolution(int width, int height, bool fullscreen) { s_Width = width; s_Height = height; fullScreen = fullscreen; }
-		public static void SetResolution(int width, int height, FullScreenMode mode) { s_Width = width; s_Height = height; fullScreenMode = mode; fullScreen = mode != FullScreenMode.Windowed; }
 	}
 
 	public static class QualitySettings
@@ -354,10 +282,8 @@ namespace UnityEngine
 		static int s_Level = 2;
 		public static string[] names { get { return new[] { "Low", "Medium", "High" }; } }
 		public static int vSyncCount { get; set; } = 1;
-		public static int antiAliasing { get; set; }
 		public static int GetQualityLevel() { return s_Level; }
 		public static void SetQualityLevel(int index) { s_Level = index; }
-		public static void SetQualityLevel(int index, bool applyExpensiveChanges) { s_Level = index; }
 	}
 
 	public static class GUIUtility
@@ -376,14 +302,5 @@ namespace UnityEngine
 				return id;
 			}
 		}
-		public static string deviceModel { get { return "stand-in"; } }
-		public static string deviceName { get { return Environment.MachineName; } }
-		public static string operatingSystem { get { return Environment.OSVersion.ToString(); } }
-		public static int systemMemorySize { get { return 8192; } }
-	}
-
-	public static class Handheld
-	{
-		public static void Vibrate() { }
 	}
 }

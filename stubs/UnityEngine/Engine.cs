@@ -1,4 +1,4 @@
-// Stand-in for the engine's player loop (no Unity equivalent API): the host entry that runs frames, messages, coroutines, awaits resumed on the main thread, Invoke, destruction and scenes.
+// Stand-in for the engine's player loop (no Unity equivalent API): the host entry that runs frames, messages, coroutines, awaits resumed on the main thread, destruction and scenes.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -13,7 +13,6 @@ namespace UnityEngine
 		static readonly List<GameObject> s_Objects = new List<GameObject>();
 		static readonly List<MonoBehaviour> s_Behaviours = new List<MonoBehaviour>();
 		static readonly List<Coroutine> s_Coroutines = new List<Coroutine>();
-		static readonly List<InvokeEntry> s_Invokes = new List<InvokeEntry>();
 		static readonly List<Object> s_DestroyPending = new List<Object>();
 		static readonly List<KeyValuePair<Object, float>> s_DestroyTimed = new List<KeyValuePair<Object, float>>();
 		static readonly List<AsyncOperation> s_Operations = new List<AsyncOperation>();
@@ -25,8 +24,6 @@ namespace UnityEngine
 		internal static string s_BuildingScene;
 		internal static readonly List<string> s_LoadedScenes = new List<string>();
 		static bool s_InFrame;
-
-		class InvokeEntry { public MonoBehaviour owner; public string method; public float time; public float repeat; }
 
 		/// <summary>The main thread's synchronization context, as the engine's: an await begun in a frame resumes on the main thread in a later frame's update.</summary>
 		sealed class MainThreadContext : System.Threading.SynchronizationContext
@@ -43,7 +40,6 @@ namespace UnityEngine
 
 		// ------------------------------------------------------------ host API
 		public static void RegisterScene(string name, Action build) { s_Scenes[name] = build; }
-		public static bool IsSceneRegistered(string name) { return s_Scenes.ContainsKey(name); }
 
 		public static void Run(int frames) { for (int i = 0; i < frames; i++) Step(); }
 
@@ -77,7 +73,6 @@ namespace UnityEngine
 				foreach (MonoBehaviour b in s_Behaviours.ToArray())
 					if (b.m_Started && b.isActiveAndEnabled) CallMessage(b, "Update");
 				for (int n = s_Context.Posted.Count; n > 0 && s_Context.Posted.TryDequeue(out var posted); n--) Guard(() => posted.Key(posted.Value));
-				RunInvokes();
 				RunCoroutines(false);
 				TickOperations();
 				foreach (MonoBehaviour b in s_Behaviours.ToArray())
@@ -101,7 +96,7 @@ namespace UnityEngine
 			// OnDisable/OnDestroy may create objects while everything goes (a singleton reached again): those go too.
 			for (int pass = 0; pass < 8 && s_Objects.Exists(go => go.m_Transform.m_Parent == null); pass++)
 				foreach (GameObject go in s_Objects.ToArray()) if (go.m_Transform.m_Parent == null) DestroyNow(go);
-			s_Objects.Clear(); s_Behaviours.Clear(); s_Coroutines.Clear(); s_Invokes.Clear();
+			s_Objects.Clear(); s_Behaviours.Clear(); s_Coroutines.Clear();
 			s_DestroyPending.Clear(); s_DestroyTimed.Clear(); s_Operations.Clear(); s_EndOfFrameActions.Clear();
 			while (s_Context.Posted.TryDequeue(out _)) { }
 			s_Scenes.Clear(); s_LoadedScenes.Clear(); s_ActiveScene = ""; s_BuildingScene = null;
@@ -125,27 +120,12 @@ namespace UnityEngine
 			PlayerPrefs.Save();
 		}
 
-		/// <summary>Sends OnApplicationFocus/OnApplicationPause(bool) to every live behaviour.</summary>
-		public static void SendApplicationMessage(string message, bool value)
-		{
-			foreach (MonoBehaviour b in s_Behaviours.ToArray()) if (!b.m_Destroyed) SendTo(b, message, value);
-		}
-
-		/// <summary>Runs an action at the end of the current (or next) frame.</summary>
-		public static void AtEndOfFrame(Action a) { s_EndOfFrameActions.Add(a); }
-
 		// ------------------------------------------------------------ registry
 		internal static void Register(GameObject go) { s_Objects.Add(go); }
 		internal static void Unregister(GameObject go) { s_Objects.Remove(go); go.m_DontDestroy = true; go.m_Scene = null; }
 		internal static IEnumerable<GameObject> AllGameObjects()
 		{
 			foreach (GameObject go in s_Objects.ToArray()) if (!go.m_Destroyed) yield return go;
-		}
-		public static GameObject[] RootObjects()
-		{
-			List<GameObject> l = new List<GameObject>();
-			foreach (GameObject go in AllGameObjects()) if (go.m_Transform.m_Parent == null) l.Add(go);
-			return l.ToArray();
 		}
 
 		internal static IEnumerable<Object> FindAll(Type type, bool includeInactive)
@@ -316,7 +296,6 @@ namespace UnityEngine
 			{
 				foreach (Coroutine co in mb.m_Coroutines.ToArray()) StopCoroutine(co);
 				s_Behaviours.Remove(mb);
-				s_Invokes.RemoveAll(e => e.owner == mb);
 			}
 		}
 
@@ -492,49 +471,12 @@ namespace UnityEngine
 			return null;
 		}
 
-		/// <summary>SendMessage semantics on one component: returns whether a receiver was found.</summary>
-		internal static bool SendTo(Component c, string name, object value)
-		{
-			MethodInfo mi = FindMethod(c.GetType(), name, 1, value?.GetType());
-			if (mi == null) return false;
-			object[] args = mi.GetParameters().Length == 1 ? new[] { value } : null;
-			object r = InvokeMethod(c, mi, args);
-			if (r is IEnumerator e && c is MonoBehaviour mb && !mb.m_Destroyed && mb.m_GameObject.activeInHierarchy) StartCoroutine(mb, e, name);
-			return true;
-		}
-
-		internal static object Invoke(Object target, string name, object[] args, bool logMissing)
-		{
-			MethodInfo mi = FindMethod(target.GetType(), name, args == null ? 0 : args.Length, args == null || args[0] == null ? null : args[0].GetType());
-			if (mi == null) { if (logMissing) Debug.LogError("Method " + name + " not found on " + target.GetType().Name); return null; }
-			return InvokeMethod(target, mi, mi.GetParameters().Length == 0 ? null : args);
-		}
-
-		// ------------------------------------------------------------ Invoke
-		internal static void AddInvoke(MonoBehaviour mb, string method, float delay, float repeat)
-		{
-			s_Invokes.Add(new InvokeEntry { owner = mb, method = method, time = Time.time + Math.Max(0f, delay), repeat = repeat });
-		}
-		internal static void CancelInvoke(MonoBehaviour mb, string method) { s_Invokes.RemoveAll(e => e.owner == mb && (method == null || e.method == method)); }
-		internal static bool IsInvoking(MonoBehaviour mb, string method) { return s_Invokes.Exists(e => e.owner == mb && (method == null || e.method == method)); }
-
-		static void RunInvokes()
-		{
-			foreach (InvokeEntry e in s_Invokes.ToArray())
-			{
-				if (!s_Invokes.Contains(e)) continue;
-				if (e.owner.m_Destroyed) { s_Invokes.Remove(e); continue; }
-				if (Time.time + 1e-5f < e.time) continue;
-				if (e.repeat > 0f) e.time += e.repeat; else s_Invokes.Remove(e);
-				if (e.owner.isActiveAndEnabled || e.repeat <= 0f) Invoke(e.owner, e.method, null, true);
-			}
-		}
 
 		// ------------------------------------------------------------ coroutines
 		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
 		{
 			Coroutine c = new Coroutine();
-			c.m_Owner = owner; c.m_Root = routine; c.m_MethodName = methodName;
+			c.m_Owner = owner;
 			c.m_Stack.Push(routine);
 			owner.m_Coroutines.Add(c);
 			s_Coroutines.Add(c);
@@ -633,7 +575,6 @@ namespace UnityEngine
 					if (go.m_Transform.m_Parent == null && !go.m_DontDestroy && !go.m_Destroyed) DestroyNow(go);
 				s_LoadedScenes.Clear();
 				s_ActiveScene = name;
-				Time.s_LevelLoadTime = Time.time;
 			}
 			if (!s_LoadedScenes.Contains(name)) s_LoadedScenes.Add(name);
 			Action build;

@@ -6,14 +6,10 @@ namespace UnityEngine.Events
 {
 	public delegate void UnityAction();
 	public delegate void UnityAction<T0>(T0 arg0);
-	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-	public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
 
 	[Serializable]
 	public abstract class UnityEventBase
 	{
-		public abstract int GetPersistentEventCount();
-		public abstract void RemoveAllListeners();
 	}
 
 	[Serializable]
@@ -22,10 +18,6 @@ namespace UnityEngine.Events
 		readonly List<UnityAction> m_Listeners = new List<UnityAction>();
 		public UnityEvent() { }
 		public void AddListener(UnityAction call) { m_Listeners.Add(call); }
-		public void RemoveListener(UnityAction call) { m_Listeners.Remove(call); }
-		public override void RemoveAllListeners() { m_Listeners.Clear(); }
-		public override int GetPersistentEventCount() { return 0; }
-		public int ListenerCount { get { return m_Listeners.Count; } }
 		public void Invoke() { foreach (UnityAction a in m_Listeners.ToArray()) a(); }
 	}
 
@@ -34,22 +26,6 @@ namespace UnityEngine.Events
 	{
 		readonly List<UnityAction<T0>> m_Listeners = new List<UnityAction<T0>>();
 		public UnityEvent() { }
-		public void AddListener(UnityAction<T0> call) { m_Listeners.Add(call); }
-		public void RemoveListener(UnityAction<T0> call) { m_Listeners.Remove(call); }
-		public override void RemoveAllListeners() { m_Listeners.Clear(); }
-		public override int GetPersistentEventCount() { return 0; }
 		public void Invoke(T0 arg0) { foreach (UnityAction<T0> a in m_Listeners.ToArray()) a(arg0); }
-	}
-
-	[Serializable]
-	public class UnityEvent<T0, T1> : UnityEventBase
-	{
-		readonly List<UnityAction<T0, T1>> m_Listeners = new List<UnityAction<T0, T1>>();
-		public UnityEvent() { }
-		public void AddListener(UnityAction<T0, T1> call) { m_Listeners.Add(call); }
-		public void RemoveListener(UnityAction<T0, T1> call) { m_Listeners.Remove(call); }
-		public override void RemoveAllListeners() { m_Listeners.Clear(); }
-		public override int GetPersistentEventCount() { return 0; }
-		public void Invoke(T0 arg0, T1 arg1) { foreach (UnityAction<T0, T1> a in m_Listeners.ToArray()) a(arg0, arg1); }
 	}
 }

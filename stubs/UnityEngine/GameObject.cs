@@ -43,9 +43,6 @@ namespace UnityEngine
 				return true;
 			}
 		}
-		[Obsolete] public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
-		public bool isStatic { get; set; }
-		public SceneManagement.Scene scene { get { return new SceneManagement.Scene(m_Transform.root.gameObject.m_Scene); } }
 
 		public void SetActive(bool value)
 		{
@@ -71,8 +68,8 @@ namespace UnityEngine
 			foreach (object a in type.GetCustomAttributes(typeof(RequireComponent), true))
 			{
 				RequireComponent rc = (RequireComponent)a;
-				foreach (Type t in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-					if (t != null && GetComponent(t) == null && !t.IsAbstract) AddComponent(t);
+				Type t = rc.m_Type0;
+				if (t != null && GetComponent(t) == null && !t.IsAbstract) AddComponent(t);
 			}
 			Engine.OnComponentAdded(c);
 			return c;
@@ -88,17 +85,11 @@ namespace UnityEngine
 			foreach (Component c in m_Components) if (!c.m_Destroyed && type.IsInstanceOfType(c)) return c;
 			return null;
 		}
-		public Component GetComponent(string type)
-		{
-			foreach (Component c in m_Components) if (!c.m_Destroyed && (c.GetType().Name == type || c.GetType().FullName == type)) return c;
-			return null;
-		}
 		public bool TryGetComponent<T>(out T component)
 		{
 			component = GetComponent<T>();
 			return component != null && !(component is Object o && IsNullOrDead(o));
 		}
-		public bool TryGetComponent(Type type, out Component component) { component = GetComponent(type); return component != null; }
 		public T[] GetComponents<T>()
 		{
 			List<T> list = new List<T>();
@@ -109,12 +100,6 @@ namespace UnityEngine
 		{
 			results.Clear();
 			foreach (Component c in m_Components) if (!c.m_Destroyed && c is T t) results.Add(t);
-		}
-		public Component[] GetComponents(Type type)
-		{
-			List<Component> list = new List<Component>();
-			foreach (Component c in m_Components) if (!c.m_Destroyed && type.IsInstanceOfType(c)) list.Add(c);
-			return list.ToArray();
 		}
 		public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
 		public T GetComponentInChildren<T>(bool includeInactive)
@@ -128,19 +113,6 @@ namespace UnityEngine
 				if (r != null) return r;
 			}
 			return default(T);
-		}
-		public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
-		public Component GetComponentInChildren(Type type, bool includeInactive)
-		{
-			if (!includeInactive && !activeInHierarchy) return null;
-			Component mine = GetComponent(type);
-			if (mine != null) return mine;
-			foreach (Transform child in m_Transform.m_Children)
-			{
-				Component r = child.m_GameObject.GetComponentInChildren(type, includeInactive);
-				if (r != null) return r;
-			}
-			return null;
 		}
 		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive)
@@ -166,44 +138,6 @@ namespace UnityEngine
 			}
 			return default(T);
 		}
-		public T[] GetComponentsInParent<T>(bool includeInactive)
-		{
-			List<T> list = new List<T>();
-			for (Transform t = m_Transform; t != null; t = t.m_Parent)
-			{
-				if (!includeInactive && !t.m_GameObject.activeInHierarchy) continue;
-				foreach (Component c in t.m_GameObject.m_Components) if (!c.m_Destroyed && c is T x) list.Add(x);
-			}
-			return list.ToArray();
-		}
-
-		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
-		public void SendMessage(string methodName, object value, SendMessageOptions options)
-		{
-			bool found = false;
-			foreach (Component c in m_Components.ToArray())
-			{
-				if (c.m_Destroyed || !(c is MonoBehaviour)) continue;
-				if (Engine.SendTo(c, methodName, value)) found = true;
-			}
-			if (!found && options == SendMessageOptions.RequireReceiver)
-				Debug.LogError("SendMessage " + methodName + " has no receiver!");
-		}
-		public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string methodName, object parameter) { BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
-		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
-		{
-			if (!activeInHierarchy) return;
-			SendMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver);
-			foreach (Transform child in m_Transform.m_Children.ToArray()) child.m_GameObject.BroadcastMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver);
-		}
-		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			for (Transform t = m_Transform; t != null; t = t.m_Parent) t.m_GameObject.SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
-		}
 
 		public static GameObject Find(string name) { return Engine.FindGameObject(name); }
 		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
@@ -212,20 +146,5 @@ namespace UnityEngine
 			foreach (GameObject go in Engine.AllGameObjects()) if (go.activeInHierarchy && go.m_Tag == tag) return go;
 			return null;
 		}
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			List<GameObject> list = new List<GameObject>();
-			foreach (GameObject go in Engine.AllGameObjects()) if (go.activeInHierarchy && go.m_Tag == tag) list.Add(go);
-			return list.ToArray();
-		}
-		public static GameObject CreatePrimitive(PrimitiveType type)
-		{
-			GameObject go = new GameObject(type.ToString());
-			go.AddComponent<MeshRenderer>();
-			go.AddComponent<BoxCollider>();
-			return go;
-		}
 	}
-
-	public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
 }

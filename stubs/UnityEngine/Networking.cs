@@ -12,7 +12,6 @@ namespace UnityEngine.Networking
 	public class DownloadHandler : IDisposable
 	{
 		internal byte[] m_Data;
-		public byte[] data { get { return m_Data; } }
 		public string text
 		{
 			get
@@ -23,7 +22,6 @@ namespace UnityEngine.Networking
 			}
 		}
 		public bool isDone { get; internal set; }
-		public string error { get; internal set; }
 		public virtual void Dispose() { }
 		internal virtual void Receive(byte[] bytes) { m_Data = bytes; isDone = true; }
 	}
@@ -31,22 +29,12 @@ namespace UnityEngine.Networking
 	public sealed class DownloadHandlerBuffer : DownloadHandler
 	{
 		public DownloadHandlerBuffer() { }
-		public static string GetContent(UnityWebRequest www) { return www.downloadHandler?.text; }
-	}
-
-	public sealed class DownloadHandlerFile : DownloadHandler
-	{
-		readonly string m_Path;
-		public DownloadHandlerFile(string path) { m_Path = path; }
-		public bool removeFileOnAbort { get; set; }
-		internal override void Receive(byte[] bytes) { base.Receive(bytes); File.WriteAllBytes(m_Path, bytes); }
 	}
 
 	public sealed class DownloadHandlerTexture : DownloadHandler
 	{
 		Texture2D m_Texture;
 		public DownloadHandlerTexture() { }
-		public DownloadHandlerTexture(bool readable) { }
 		public Texture2D texture
 		{
 			get
@@ -98,14 +86,13 @@ namespace UnityEngine.Networking
 
 	public class UnityWebRequest : IDisposable
 	{
-		public enum Result { InProgress = 0, Success = 1, ConnectionError = 2, ProtocolError = 3, DataProcessingError = 4 }
+		public enum Result { InProgress = 0, Success = 1, ConnectionError = 2, ProtocolError = 3 }
 
-		public const string kHttpVerbGET = "GET", kHttpVerbHEAD = "HEAD", kHttpVerbPOST = "POST", kHttpVerbPUT = "PUT", kHttpVerbCREATE = "CREATE", kHttpVerbDELETE = "DELETE";
+		public const string kHttpVerbGET = "GET", kHttpVerbHEAD = "HEAD";
 
 		static readonly HttpClient s_Client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = true }) { Timeout = System.Threading.Timeout.InfiniteTimeSpan };
 
 		readonly Dictionary<string, string> m_RequestHeaders = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-		Dictionary<string, string> m_ResponseHeaders;
 		Task<Outcome> m_Task;
 		CancellationTokenSource m_Cancel;
 		UnityWebRequestAsyncOperation m_Op;
@@ -113,62 +100,28 @@ namespace UnityEngine.Networking
 
 		class Outcome { public long code; public byte[] body; public string error; public Result result; public Dictionary<string, string> headers; }
 
-		public UnityWebRequest() { method = kHttpVerbGET; }
-		public UnityWebRequest(string url) : this() { this.url = url; }
 		public UnityWebRequest(string url, string method) { this.url = url; this.method = method; }
 		public UnityWebRequest(string url, string method, DownloadHandler downloadHandler, UploadHandler uploadHandler)
 		{
 			this.url = url; this.method = method; this.downloadHandler = downloadHandler; this.uploadHandler = uploadHandler;
 		}
-		public UnityWebRequest(Uri uri) : this(uri.ToString()) { }
 
 		public string url { get; set; }
-		public Uri uri { get { return new Uri(url); } set { url = value.ToString(); } }
 		public string method { get; set; }
 		public int timeout { get; set; }
-		public int redirectLimit { get; set; } = 32;
-		public bool chunkedTransfer { get; set; }
-		public bool useHttpContinue { get; set; }
 		public DownloadHandler downloadHandler { get; set; }
 		public UploadHandler uploadHandler { get; set; }
 		public bool disposeDownloadHandlerOnDispose { get; set; } = true;
 		public bool disposeUploadHandlerOnDispose { get; set; } = true;
-		public bool disposeCertificateHandlerOnDispose { get; set; } = true;
 		public long responseCode { get; private set; }
 		public string error { get; private set; }
 		public Result result { get; private set; } = Result.InProgress;
 		public bool isDone { get { return m_Done; } }
-		public bool isNetworkError { get { return result == Result.ConnectionError; } }
-		public bool isHttpError { get { return result == Result.ProtocolError; } }
-		public float downloadProgress { get { return m_Done ? 1f : 0f; } }
-		public float uploadProgress { get { return m_Done ? 1f : 0f; } }
-		public ulong downloadedBytes { get { return downloadHandler?.data == null ? 0UL : (ulong)downloadHandler.data.Length; } }
-		public ulong uploadedBytes { get { return m_Done && uploadHandler?.data != null ? (ulong)uploadHandler.data.Length : 0UL; } }
 
 		public void SetRequestHeader(string name, string value) { m_RequestHeaders[name] = value; }
-		public string GetRequestHeader(string name) { string v; return m_RequestHeaders.TryGetValue(name, out v) ? v : null; }
-		public string GetResponseHeader(string name) { string v; return m_ResponseHeaders != null && m_ResponseHeaders.TryGetValue(name, out v) ? v : null; }
-		public Dictionary<string, string> GetResponseHeaders() { return m_ResponseHeaders; }
 
 		public static UnityWebRequest Get(string uri) { return new UnityWebRequest(uri, kHttpVerbGET, new DownloadHandlerBuffer(), null); }
 		public static UnityWebRequest Head(string uri) { return new UnityWebRequest(uri, kHttpVerbHEAD); }
-		public static UnityWebRequest Delete(string uri) { return new UnityWebRequest(uri, kHttpVerbDELETE); }
-		public static UnityWebRequest Put(string uri, byte[] bodyData) { return new UnityWebRequest(uri, kHttpVerbPUT, new DownloadHandlerBuffer(), new UploadHandlerRaw(bodyData)); }
-		public static UnityWebRequest Put(string uri, string bodyData) { return Put(uri, Encoding.UTF8.GetBytes(bodyData)); }
-		public static UnityWebRequest Post(string uri, string postData)
-		{
-			UnityWebRequest r = new UnityWebRequest(uri, kHttpVerbPOST, new DownloadHandlerBuffer(), new UploadHandlerRaw(Encoding.UTF8.GetBytes(Uri.EscapeDataString(postData ?? "").Replace("%3D", "=").Replace("%26", "&"))));
-			r.uploadHandler.contentType = "application/x-www-form-urlencoded";
-			return r;
-		}
-		public static UnityWebRequest Post(string uri, string postData, string contentType)
-		{
-			UnityWebRequest r = new UnityWebRequest(uri, kHttpVerbPOST, new DownloadHandlerBuffer(), new UploadHandlerRaw(Encoding.UTF8.GetBytes(postData ?? "")));
-			r.uploadHandler.contentType = contentType;
-			return r;
-		}
-		public static string EscapeURL(string s) { return Uri.EscapeDataString(s); }
-		public static string UnEscapeURL(string s) { return Uri.UnescapeDataString(s); }
 
 		public UnityWebRequestAsyncOperation SendWebRequest()
 		{
@@ -186,7 +139,6 @@ namespace UnityEngine.Networking
 			Engine.AddOperation(m_Op);
 			return m_Op;
 		}
-		[Obsolete] public UnityWebRequestAsyncOperation Send() { return SendWebRequest(); }
 
 		static async Task<Outcome> Perform(string url, string method, byte[] body, string contentType, Dictionary<string, string> headers, CancellationToken token)
 		{
@@ -243,18 +195,10 @@ namespace UnityEngine.Networking
 			Outcome o = m_Task.IsFaulted ? new Outcome { result = Result.ConnectionError, error = m_Task.Exception.GetBaseException().Message } : m_Task.Result;
 			responseCode = o.code;
 			error = o.error;
-			m_ResponseHeaders = o.headers;
 			result = o.result;
 			if (o.body != null && downloadHandler != null) downloadHandler.Receive(o.body);
 			m_Done = true;
 			return true;
-		}
-
-		public void Abort()
-		{
-			if (m_Done) return;
-			m_Cancel?.Cancel();
-			result = Result.ConnectionError; error = "Request aborted"; m_Done = true;
 		}
 
 		public void Dispose()
@@ -268,7 +212,6 @@ namespace UnityEngine.Networking
 	public static class UnityWebRequestTexture
 	{
 		public static UnityWebRequest GetTexture(string uri) { return new UnityWebRequest(uri, UnityWebRequest.kHttpVerbGET, new DownloadHandlerTexture(), null); }
-		public static UnityWebRequest GetTexture(string uri, bool nonReadable) { return GetTexture(uri); }
 	}
 
 	public static class UnityWebRequestMultimedia

@@ -5,26 +5,13 @@ using System.Collections.Generic;
 namespace UnityEngine.SceneManagement
 {
 	public enum LoadSceneMode { Single = 0, Additive = 1 }
-	public enum UnloadSceneOptions { None = 0, UnloadAllEmbeddedSceneObjects = 1 }
 
 	public struct Scene : IEquatable<Scene>
 	{
 		readonly string m_Name;
 		internal Scene(string name) { m_Name = name ?? ""; }
 		public string name { get { return m_Name ?? ""; } }
-		public string path { get { return "Assets/Scenes/" + name + ".unity"; } }
-		public int buildIndex { get { return -1; } }
-		public bool isLoaded { get { return Engine.s_LoadedScenes.Contains(name); } }
 		public bool IsValid() { return !string.IsNullOrEmpty(m_Name); }
-		public int rootCount { get { return GetRootGameObjects().Length; } }
-		public GameObject[] GetRootGameObjects()
-		{
-			List<GameObject> l = new List<GameObject>();
-			foreach (GameObject go in Engine.RootObjects()) if (go.m_Scene == name) l.Add(go);
-			return l.ToArray();
-		}
-		public static bool operator ==(Scene a, Scene b) { return a.name == b.name; }
-		public static bool operator !=(Scene a, Scene b) { return a.name != b.name; }
 		public bool Equals(Scene o) { return name == o.name; }
 		public override bool Equals(object o) { return o is Scene s && Equals(s); }
 		public override int GetHashCode() { return name.GetHashCode(); }
@@ -38,11 +25,8 @@ namespace UnityEngine.SceneManagement
 
 		static readonly List<KeyValuePair<string, LoadSceneMode>> s_Pending = new List<KeyValuePair<string, LoadSceneMode>>();
 
-		public static int sceneCount { get { return Engine.s_LoadedScenes.Count; } }
 		public static Scene GetActiveScene() { return new Scene(Engine.s_ActiveScene); }
-		public static bool SetActiveScene(Scene scene) { if (!scene.isLoaded) return false; Scene old = GetActiveScene(); Engine.s_ActiveScene = scene.name; activeSceneChanged?.Invoke(old, scene); return true; }
 		public static Scene GetSceneByName(string name) { return Engine.s_LoadedScenes.Contains(name) ? new Scene(name) : default(Scene); }
-		public static Scene GetSceneAt(int index) { return new Scene(Engine.s_LoadedScenes[index]); }
 
 		/// <summary>Loads at the end of the current frame, or at once when called between frames.</summary>
 		public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
@@ -60,7 +44,6 @@ namespace UnityEngine.SceneManagement
 		{
 			return new AsyncOperation(() => Unload(sceneName));
 		}
-		public static AsyncOperation UnloadSceneAsync(Scene scene) { return UnloadSceneAsync(scene.name); }
 
 		static void Load(string name, LoadSceneMode mode)
 		{

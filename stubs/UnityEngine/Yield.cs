@@ -10,8 +10,6 @@ namespace UnityEngine
 	public sealed class Coroutine : YieldInstruction
 	{
 		internal MonoBehaviour m_Owner;
-		internal IEnumerator m_Root;
-		internal string m_MethodName;
 		internal readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
 		internal object m_Wait;
 		internal int m_WaitFrame;
@@ -27,7 +25,6 @@ namespace UnityEngine
 	}
 
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
-	public sealed class WaitForFixedUpdate : YieldInstruction { }
 
 	public abstract class CustomYieldInstruction : IEnumerator
 	{
@@ -44,21 +41,6 @@ namespace UnityEngine
 		public override bool keepWaiting { get { return !m_Predicate(); } }
 	}
 
-	public sealed class WaitWhile : CustomYieldInstruction
-	{
-		readonly Func<bool> m_Predicate;
-		public WaitWhile(Func<bool> predicate) { m_Predicate = predicate; }
-		public override bool keepWaiting { get { return m_Predicate(); } }
-	}
-
-	public class WaitForSecondsRealtime : CustomYieldInstruction
-	{
-		float m_Until;
-		public float waitTime { get; set; }
-		public WaitForSecondsRealtime(float time) { waitTime = time; m_Until = Time.realtimeSinceStartup + time; }
-		public override bool keepWaiting { get { return Time.realtimeSinceStartup < m_Until; } }
-	}
-
 	/// <summary>An operation finished by the frame loop; subclasses override Tick to say when they are done.</summary>
 	public class AsyncOperation : YieldInstruction
 	{
@@ -66,17 +48,9 @@ namespace UnityEngine
 		internal bool m_RealIO;
 		internal Action m_OnDone;
 		Action<AsyncOperation> m_Completed;
-		float m_Progress;
 
 		public bool isDone { get { return m_IsDone; } }
-		public float progress { get { return m_IsDone ? 1f : m_Progress; } internal set { m_Progress = value; } }
-		public int priority { get; set; }
 		public bool allowSceneActivation { get; set; } = true;
-		public event Action<AsyncOperation> completed
-		{
-			add { if (m_IsDone) value(this); else m_Completed += value; }
-			remove { m_Completed -= value; }
-		}
 
 		internal AsyncOperation() { }
 		internal AsyncOperation(Action onDone) { m_OnDone = onDone; Engine.AddOperation(this); }
@@ -84,7 +58,7 @@ namespace UnityEngine
 		/// <summary>Called once a frame; true when the operation has finished.</summary>
 		internal virtual bool Tick()
 		{
-			if (!allowSceneActivation) { m_Progress = 0.9f; return false; }
+			if (!allowSceneActivation) return false;
 			return true;
 		}
 
@@ -109,7 +83,6 @@ namespace UnityEngine
 	public class AssetBundleRequest : ResourceRequest
 	{
 		internal AssetBundleRequest(Func<Object> load) : base(load) { }
-		public Object[] allAssets { get { return m_Asset == null ? new Object[0] : new[] { m_Asset }; } }
 	}
 
 	public class AssetBundleCreateRequest : AsyncOperation

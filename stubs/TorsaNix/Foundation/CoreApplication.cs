@@ -210,7 +210,7 @@ namespace TorsaNix.Foundation
 	public class Preferences
 	{
 		/// <summary>This build runs on desktop (Steam); TORSANIX_MOBILE=1 makes it behave as a mobile one.</summary>
-		public bool IsDesktop { get; set; } = Environment.GetEnvironmentVariable("TORSANIX_MOBILE") != "1";
+		public bool IsDesktop { get; } = Environment.GetEnvironmentVariable("TORSANIX_MOBILE") != "1";
 	}
 
 	/// <summary>The client's prefabs; a host sets them.</summary>
@@ -219,7 +219,7 @@ namespace TorsaNix.Foundation
 		public GameObject validatedAccountPopUpPrefab;
 	}
 
-	/// <summary>The client's own texts (English), by key; a host can add or replace texts.</summary>
+	/// <summary>The client's own texts (English), by key.</summary>
 	public class LocalizationManager
 	{
 		readonly Dictionary<string, string> _texts = new Dictionary<string, string>
@@ -247,11 +247,6 @@ namespace TorsaNix.Foundation
 			string text;
 			return key != null && _texts.TryGetValue(key, out text) ? text : key;
 		}
-
-		public void SetLocalizedText(string key, string text)
-		{
-			_texts[key] = text;
-		}
 	}
 
 	/// <summary>Debug tools settings of the CoreApplicationDelegate.</summary>
@@ -272,8 +267,6 @@ namespace TorsaNix.Foundation
 		public struct Entry
 		{
 			public string Message;
-			public string StackTrace;
-			public LogType Type;
 		}
 
 		readonly int _size;
@@ -307,7 +300,7 @@ namespace TorsaNix.Foundation
 
 		void _OnLogMessage(string condition, string stackTrace, LogType type)
 		{
-			_incoming.Enqueue(new Entry { Message = condition, StackTrace = stackTrace, Type = type });
+			_incoming.Enqueue(new Entry { Message = condition });
 		}
 
 		public void HandleThreadedLogMessages()
@@ -326,16 +319,6 @@ namespace TorsaNix.Foundation
 	public abstract class OnlineStatus
 	{
 		public abstract IEnumerator Check(OAuthGate gate, Action<bool> done);
-	}
-
-	/// <summary>The service answers.</summary>
-	public class InternetConnectionRequiredStatus : OnlineStatus
-	{
-		public override IEnumerator Check(OAuthGate gate, Action<bool> done)
-		{
-			yield return null;
-			done(AccountService.Online);
-		}
 	}
 
 	/// <summary>The service answers and the user is signed in with a still valid private-scope token.</summary>

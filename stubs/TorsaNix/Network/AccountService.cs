@@ -134,7 +134,7 @@ namespace TorsaNix.Network
 			}
 		}
 
-		public static int CreateAccount(string login, string email, string password, string name = null, bool validated = true, DateTime? joinDate = null, bool newsletter = false)
+		public static int CreateAccount(string login, string email, string password, string name = null, bool validated = true, DateTime? joinDate = null)
 		{
 			lock (_lock)
 			{
@@ -151,7 +151,6 @@ namespace TorsaNix.Network
 					Name = name ?? login,
 					Validated = validated,
 					JoinDate = joinDate ?? DateTime.Now,
-					Newsletter = newsletter,
 				};
 				Data.Accounts.Add(account);
 				Save();

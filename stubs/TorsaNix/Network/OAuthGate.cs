@@ -174,7 +174,7 @@ namespace TorsaNix.Network
 				yield break;
 			}
 			var data = JsonDocument.Parse(answer.Text).RootElement.GetProperty("data");
-			_token = new AccessToken(data.GetProperty("access_token").GetString(), data.GetProperty("user_id").GetInt32());
+			_token = new AccessToken(data.GetProperty("access_token").GetString());
 
 			WebError detailsError = null;
 			yield return _FetchUserDetails(e => detailsError = e, true);
@@ -253,14 +253,10 @@ namespace TorsaNix.Network.SingleSignOn
 	public class AccessToken
 	{
 		public string Value { get; private set; }
-		public int UserId { get; private set; }
-		public DateTime IssuedAt { get; private set; }
 
-		public AccessToken(string value, int userId)
+		public AccessToken(string value)
 		{
 			Value = value;
-			UserId = userId;
-			IssuedAt = DateTime.Now;
 		}
 	}
 }

@@ -13,13 +13,11 @@ namespace TorsaNix.UserInterface
 	/// <summary>A tab of the community hub.</summary>
 	public abstract class CommunityHubContent
 	{
-		public virtual string Title => GetType().Name;
 	}
 
 	/// <summary>The debug console tab.</summary>
 	public class ConsoleContent : CommunityHubContent
 	{
-		public override string Title => "Console";
 	}
 
 	/// <summary>A separator between tabs; REGION separates a prefix from a region-qualified id in copied texts.</summary>
@@ -31,27 +29,8 @@ namespace TorsaNix.UserInterface
 	/// <summary>The signed-in user's account tab.</summary>
 	public class UserAccountContent : CommunityHubContent
 	{
-		public override string Title => "Account";
-
 		public event Action UserAccountDidClose;
 		public event Action UserDidLogOut;
-
-		/// <summary>The user closes the tab.</summary>
-		public void Close()
-		{
-			UserAccountDidClose?.Invoke();
-		}
-
-		/// <summary>The user signs out from the tab.</summary>
-		public void LogOut()
-		{
-			if (CoreApplicationBase.HasInstance)
-			{
-				CoreApplicationBase.Current.OAuthGate.LogOut();
-				CoreApplicationBase.Current.DisposeAWS();
-			}
-			UserDidLogOut?.Invoke();
-		}
 	}
 
 	public static class UserAccountContentController
@@ -169,11 +148,6 @@ namespace TorsaNix.UserInterface
 		{
 			IsCommunityHubLaunched = true;
 		}
-
-		public void CloseCommunityHub()
-		{
-			IsCommunityHubLaunched = false;
-		}
 	}
 
 	/// <summary>Loads players' avatars from the account service.</summary>
@@ -182,7 +156,6 @@ namespace TorsaNix.UserInterface
 		public class RetrievalHandle
 		{
 			public bool IsAborted { get; private set; }
-			public bool IsDone { get; internal set; }
 
 			public void Abort()
 			{
@@ -207,7 +180,6 @@ namespace TorsaNix.UserInterface
 			if (handle.IsAborted)
 				yield break;
 			var answer = AccountService.Handle("GET", "/main/v1/users/" + userId + "/avatar", null, null);
-			handle.IsDone = true;
 			done?.Invoke(answer.Status / 100 == 2);
 		}
 	}
@@ -280,8 +252,6 @@ namespace TorsaNix.UserInterface.SSO
 		[SerializeField]
 		protected Button[] _buttons = new Button[0];
 
-		public bool IsShown => gameObject.activeSelf;
-
 		public virtual void Show()
 		{
 			gameObject.SetActive(true);
@@ -290,11 +260,6 @@ namespace TorsaNix.UserInterface.SSO
 				if (button != null)
 					button.interactable = true;
 			}
-		}
-
-		public virtual void Hide()
-		{
-			gameObject.SetActive(false);
 		}
 	}
 }

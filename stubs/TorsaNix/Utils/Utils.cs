@@ -7,12 +7,11 @@ using UnityEngine;
 
 namespace TorsaNix.Utils
 {
-	/// <summary>Logs "[module] message" to the engine's log by severity; messages under MinimumSeverity are dropped.</summary>
+	/// <summary>Logs "[module] message" to the engine's log by severity.</summary>
 	public static class GalterixLogger
 	{
 		public enum Severity
 		{
-			Trace,
 			Debug,
 			Info,
 			Warning,
@@ -21,8 +20,6 @@ namespace TorsaNix.Utils
 		}
 
 		public delegate string LazyString();
-
-		public static Severity MinimumSeverity { get; set; } = Severity.Debug;
 
 		/// <summary>A debug build shows toasters for errors; set by TORSANIX_DEBUG_BUILD=1 or by a host.</summary>
 		public static bool IsDebugBuild { get; set; } = Environment.GetEnvironmentVariable("TORSANIX_DEBUG_BUILD") == "1";
@@ -49,8 +46,6 @@ namespace TorsaNix.Utils
 
 		public static void Log(Severity severity, string module, string message, UnityEngine.Object context = null)
 		{
-			if (severity < MinimumSeverity)
-				return;
 			string line = string.Format("[{0}] {1}", module, message);
 			if (severity >= Severity.Error)
 				UnityEngine.Debug.LogError(line);
@@ -61,17 +56,12 @@ namespace TorsaNix.Utils
 		}
 	}
 
-	/// <summary>A short message shown in a screen corner; it closes itself after Duration unless it is sticky.</summary>
+	/// <summary>A short message shown in a screen corner; it stays until it is destroyed.</summary>
 	public class ToasterController : MonoBehaviour
 	{
 		public enum Anchor
 		{
 			TopLeft,
-			TopCenter,
-			TopRight,
-			BottomLeft,
-			BottomCenter,
-			BottomRight,
 		}
 
 		static readonly List<ToasterController> _shown = new List<ToasterController>();
@@ -80,40 +70,18 @@ namespace TorsaNix.Utils
 		public static IReadOnlyList<ToasterController> Shown => _shown;
 
 		public string Title { get; private set; }
-		public string Message { get; private set; }
 		public bool IsError { get; private set; }
 		public bool IsSticky { get; private set; }
-		public Anchor Position { get; private set; }
-		public float Duration = 5f;
-
-		float _elapsed;
 
 		public static ToasterController InstantiateToaster(string title, string message, bool isError, bool isSticky, Anchor anchor)
 		{
 			var go = new GameObject("Toaster");
 			var toaster = go.AddComponent<ToasterController>();
 			toaster.Title = title;
-			toaster.Message = message;
 			toaster.IsError = isError;
 			toaster.IsSticky = isSticky;
-			toaster.Position = anchor;
 			_shown.Add(toaster);
 			return toaster;
-		}
-
-		public void Close()
-		{
-			_shown.Remove(this);
-			Destroy(gameObject);
-		}
-
-		protected virtual void Update()
-		{
-			if (IsSticky)
-				return;
-			_elapsed += Time.deltaTime;
-			if (_elapsed >= Duration)
-				Close();
 		}
 
 		protected virtual void OnDestroy()
@@ -138,16 +106,12 @@ namespace TorsaNix.Utils
 	/// </summary>
 	public class ModifyInputFieldOnEndEditBehaviour : MonoBehaviour
 	{
-		public TMP_InputField InputField { get; private set; }
-
 		public static void ModifyBehaviour(TMP_InputField inputField)
 		{
 			if (inputField == null)
 				return;
-			var behaviour = inputField.gameObject.GetComponent<ModifyInputFieldOnEndEditBehaviour>();
-			if (behaviour == null)
-				behaviour = inputField.gameObject.AddComponent<ModifyInputFieldOnEndEditBehaviour>();
-			behaviour.InputField = inputField;
+			if (inputField.gameObject.GetComponent<ModifyInputFieldOnEndEditBehaviour>() == null)
+				inputField.gameObject.AddComponent<ModifyInputFieldOnEndEditBehaviour>();
 		}
 	}
 }
