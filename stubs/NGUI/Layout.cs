@@ -19,8 +19,13 @@ public class UIGrid : MonoBehaviour
 	/// <summary>The children the grid lays out, in sibling order.</summary>
 	public List<Transform> GetChildList()
 	{
+		return ChildList(transform, hideInactive);
+	}
+
+	/// <summary>The children a grid or table lays out, in sibling order.</summary>
+	internal static List<Transform> ChildList(Transform t, bool hideInactive)
+	{
 		List<Transform> list = new List<Transform>();
-		Transform t = transform;
 		for (int i = 0; i < t.childCount; ++i)
 		{
 			Transform child = t.GetChild(i);
@@ -85,14 +90,7 @@ public class UITable : MonoBehaviour
 
 	public List<Transform> GetChildList()
 	{
-		List<Transform> list = new List<Transform>();
-		Transform t = transform;
-		for (int i = 0; i < t.childCount; ++i)
-		{
-			Transform child = t.GetChild(i);
-			if (!hideInactive || child.gameObject.activeSelf) list.Add(child);
-		}
-		return list;
+		return UIGrid.ChildList(transform, hideInactive);
 	}
 
 	void Start() { Reposition(); }

@@ -63,6 +63,19 @@ namespace HutongGames.PlayMaker.Actions
 		}
 	}
 
+	internal static class RandomEventSending
+	{
+		/// <summary>Sends the event and finishes the action, or, with a delay, sends it later.</summary>
+		internal static DelayedEvent SendNowOrLater(FsmStateAction action, FsmEvent chosen, FsmFloat delay)
+		{
+			float seconds = delay != null ? delay.Value : 0f;
+			if (seconds >= 0.001f) return action.Fsm.DelayedEvent(chosen, seconds);
+			action.Fsm.Event(chosen);
+			action.Finish();
+			return null;
+		}
+	}
+
 	/// <summary>After an optional delay, takes one of the active state's transitions at random.</summary>
 	[ActionCategory("StateMachine")]
 	public class RandomEvent : FsmStateAction
@@ -95,16 +108,7 @@ namespace HutongGames.PlayMaker.Actions
 			}
 			lastIndex = index;
 			FsmEvent chosen = transitions[index].FsmEvent;
-			float seconds = delay != null ? delay.Value : 0f;
-			if (seconds < 0.001f)
-			{
-				Fsm.Event(chosen);
-				Finish();
-			}
-			else
-			{
-				delayedEvent = Fsm.DelayedEvent(chosen, seconds);
-			}
+			delayedEvent = RandomEventSending.SendNowOrLater(this, chosen, delay);
 		}
 
 		public override void OnUpdate()
@@ -179,16 +183,7 @@ namespace HutongGames.PlayMaker.Actions
 				Finish();
 				return;
 			}
-			float seconds = delay != null ? delay.Value : 0f;
-			if (seconds < 0.001f)
-			{
-				Fsm.Event(chosen);
-				Finish();
-			}
-			else
-			{
-				delayedEvent = Fsm.DelayedEvent(chosen, seconds);
-			}
+			delayedEvent = RandomEventSending.SendNowOrLater(this, chosen, delay);
 		}
 
 		public override void OnUpdate()
