@@ -1,3 +1,4 @@
+// Part of the stand-in for the TorsaNix client core (stubs/TorsaNix): the application object bound to the game's own types, so it stands in src.
 namespace TorsaNix.Foundation
 {
     /// <summary>

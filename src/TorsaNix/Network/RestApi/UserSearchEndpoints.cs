@@ -1,4 +1,4 @@
-// The TorsaNix client's user search endpoints: they derive from the project's EndpointWithPaginatedResponse, so they live beside it (their base Endpoint<T> is the TorsaNix stand-in in stubs/TorsaNix).
+// Part of the stand-in for the TorsaNix client core (stubs/TorsaNix): the TorsaNix client's user search endpoints: they derive from the project's EndpointWithPaginatedResponse, so they live beside it (their base Endpoint<T> is the TorsaNix stand-in in stubs/TorsaNix).
 using System;
 using System.Linq;
 using System.Text.Json;
