@@ -6,44 +6,35 @@ using System.Text.Json;
 namespace TorsaNix.Network.RestApi
 {
 	/// <summary>Users whose login name is the given one (case-insensitive), paged.</summary>
-	public class SearchByLoginEndpoint : EndpointWithPaginatedResponse<UserSearchResult>
+	public class SearchByLoginEndpoint : UserSearchEndpoint
 	{
-		public SearchByLoginEndpoint(string loginName) : base(false, null)
-		{
-			if (string.IsNullOrEmpty(loginName))
-				throw new ArgumentException("A login name is required", nameof(loginName));
-			DebugModuleName += ".User.SearchByLogin";
-			_HttpMethod = "GET";
-			_URL = "/main/v1/users?login=" + Escape(loginName) + "&page=1";
-		}
-
-		protected override void ProcessResponse(Action<PaginatedResult<UserSearchResult>, WebError> onCompletion)
-		{
-			onCompletion?.Invoke(UserSearchPage.Read(_HTTPResponse.DataAsText, _LinkSetter), null);
-		}
+		public SearchByLoginEndpoint(string loginName) : base("login", loginName, ".User.SearchByLogin") { }
 	}
 
 	/// <summary>Users whose email is the given one (case-insensitive), paged.</summary>
-	public class UserSearchByEmailEndpoint : EndpointWithPaginatedResponse<UserSearchResult>
+	public class UserSearchByEmailEndpoint : UserSearchEndpoint
 	{
-		public UserSearchByEmailEndpoint(string email) : base(false, null)
+		public UserSearchByEmailEndpoint(string email) : base("email", email, ".User.SearchByEmail") { }
+	}
+
+	/// <summary>A paged search of users by one field.</summary>
+	public abstract class UserSearchEndpoint : EndpointWithPaginatedResponse<UserSearchResult>
+	{
+		protected UserSearchEndpoint(string field, string value, string module) : base(false, null)
 		{
-			if (string.IsNullOrEmpty(email))
-				throw new ArgumentException("An email is required", nameof(email));
-			DebugModuleName += ".User.SearchByEmail";
+			if (string.IsNullOrEmpty(value))
+				throw new ArgumentException("A " + field + " is required", field);
+			DebugModuleName += module;
 			_HttpMethod = "GET";
-			_URL = "/main/v1/users?email=" + Escape(email) + "&page=1";
+			_URL = "/main/v1/users?" + field + "=" + Escape(value) + "&page=1";
 		}
 
 		protected override void ProcessResponse(Action<PaginatedResult<UserSearchResult>, WebError> onCompletion)
 		{
-			onCompletion?.Invoke(UserSearchPage.Read(_HTTPResponse.DataAsText, _LinkSetter), null);
+			onCompletion?.Invoke(Read(_HTTPResponse.DataAsText), null);
 		}
-	}
 
-	internal static class UserSearchPage
-	{
-		public static PaginatedResult<UserSearchResult> Read(string text, Func<string, Action<Action<PaginatedResult<UserSearchResult>, WebError>>> linkSetter)
+		private PaginatedResult<UserSearchResult> Read(string text)
 		{
 			var data = JsonDocument.Parse(text).RootElement.GetProperty("data");
 			var elements = data.GetProperty("elements").EnumerateArray()
@@ -52,7 +43,7 @@ namespace TorsaNix.Network.RestApi
 			var links = data.GetProperty("links");
 			string Link(string name) => links.TryGetProperty(name, out var l) && l.ValueKind == JsonValueKind.String ? l.GetString() : null;
 			return new PaginatedResult<UserSearchResult>(data.GetProperty("total").GetInt32(), elements,
-				linkSetter(Link("next")), linkSetter(Link("prev")), linkSetter(Link("first")), linkSetter(Link("last")));
+				_LinkSetter(Link("next")), _LinkSetter(Link("prev")), _LinkSetter(Link("first")), _LinkSetter(Link("last")));
 		}
 	}
 
