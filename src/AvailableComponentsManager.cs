@@ -142,7 +142,6 @@ public class AvailableComponentsManager
     if (this._featureCounts == null)
       return;
     foreach (KeyValuePair<FeatureModel, int> keyValuePair in this._featureCounts.OrderBy<KeyValuePair<FeatureModel, int>, string>((Func<KeyValuePair<FeatureModel, int>, string>) (pair => pair.Key.name)))
-    {
-    }
+      Debug.Log((object) string.Format("{0}: {1}", (object) keyValuePair.Key.name, (object) keyValuePair.Value));
   }
 }

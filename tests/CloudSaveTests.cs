@@ -504,7 +504,7 @@ namespace Tests
 		}
 
 		// Fault: an unreadable cloud save is cleaned up with its log, which is uploaded as "Log"
-		// (not "Log.txt"), and its game data.
+		// (not "Log.txt"), and its game data; the sync then ends (no time-out) with the local copy kept.
 		[Fact]
 		public void UnreadableCloudSaveIsCleanedUpWithItsLog()
 		{
@@ -515,7 +515,9 @@ namespace Tests
 
 			MoMCloudSaveController.Instance.SyncLocalAndCloud();
 			Assert.True(Run(() => CloudObjects().Count == 0));
-			MoMCloudSaveController.Instance.StopAllCoroutines();
+			Assert.True(Run(() => MoMCloudSaveController.Instance.IsSynced));
+			Assert.False(Logged(l => l.Contains("Timed out")));
+			Assert.True(GameSerializer.DoesSaveFileExist());
 		}
 
 		// Fault: Czech is stored as "cz"; the conflict screen shows its dates in Czech.

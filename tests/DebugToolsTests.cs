@@ -128,7 +128,8 @@ namespace Tests
 		}
 
 		// In the investigator phase cl_spawnmonster spawns by id or asset name (any case) with the
-		// optional name key, and refuses an unknown one; cl_showdebug 0 turns the info off, a
+		// optional name key, and refuses an unknown one; cl_printcollection logs each free count
+		// (none left of the Ghoul); cl_showdebug 0 turns the info off, a
 		// word is ignored; cl_save writes the save (the phase start's autosave is removed first).
 		[Fact]
 		public void CommandLineSpawnsAndSavesInTheInvestigatorPhase()
@@ -149,6 +150,7 @@ namespace Tests
 			Assert.Equal("Unable to spawn monster with asset name Shade. Name is unknown or an insufficient number remain.", UICommandLine.ExecuteCommand("cl_spawnmonster", "Shade"));
 			Assert.Equal("Unable to spawn monster with id 99. Id is unknown or an insufficient number remain.", UICommandLine.ExecuteCommand("cl_spawnmonster", "99"));
 			Assert.Null(UICommandLine.ExecuteCommand("cl_printcollection"));
+			Assert.Contains("Ghoul: 0", Debug.Lines);
 
 			MoM_GameViewManager.ShowDebugInfo = true;
 			Assert.Null(UICommandLine.ExecuteCommand("cl_showdebug", "on"));

@@ -324,7 +324,7 @@ namespace Tests
 		public void LogLinesReadBackWhateverTheirInsertsAndBlankLines()
 		{
 			ResetWorld();
-			Localization.LoadCSV("KEY,English\nLOG_TEST_FOUND,Found {0}\n", true);
+			Localization.LoadCSV("KEY,English\nLOG_TEST_FOUND,Found {0}\nLOG_TEST_OTHERS,{0} others\n", true);
 			Localization.language = "English";
 
 			// A packet whose insert was never resolved: the header must count only what is written.
@@ -332,12 +332,19 @@ namespace Tests
 			LogEntry entry = MasterMessageCache.DecompressMessage(line.TrimEnd('\n'));
 			Assert.Equal("LOG_TEST_FOUND", entry.MessageKey);
 
+			// A player-count insert with a delta of -1 (two players, so "1") reads back with its negative delta.
+			GameData.Initialize(NewGameModel());
+			var others = new MoM_LocalizationPacket("LOG_TEST_OTHERS", LocalizationFilterType.PlayerCount);
+			others.Inserts[0].Delta = -1;
+			others.ResolveLocalization();
+
 			// A blank line in the log file is skipped.
 			string log = s_dataDir + "/SavedGame/TestLog";
 			Directory.CreateDirectory(Path.GetDirectoryName(log));
-			File.WriteAllText(log, line + "\n" + MasterMessageCache.CompressKey("UI_CONFIRM", 1));
+			File.WriteAllText(log, line + "\n" + MasterMessageCache.CompressKey("UI_CONFIRM", 1) + MasterMessageCache.CompressMessage(others, 1));
 			MasterMessageCache.Load(log);
-			Assert.Equal(2, MasterMessageCache.GetMessageCount(1));
+			Assert.Equal(3, MasterMessageCache.GetMessageCount(1));
+			Assert.Equal("1 others", MasterMessageCache.GetMessages(1)[2].Message);
 		}
 	}
 }

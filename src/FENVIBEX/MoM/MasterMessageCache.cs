@@ -371,7 +371,7 @@ namespace FENVIBEX.MoM
                     currentPosition += (entry.StringInsertData[i].Length + 1);
 
                     currentToken = GetToken(compressedMessage, currentPosition, '|', ']');
-                    entry.ExtraData[i] = byte.Parse(currentToken);
+                    entry.ExtraData[i] = int.Parse(currentToken);
                     currentPosition += (currentToken.Length + 1);
                 }
             }

@@ -30,7 +30,7 @@ namespace FENVIBEX.MoM.CloudSave {
         private List<CloudSlotData> _markedForDeletion = new List<CloudSlotData>();
         /// <summary>
         /// Set by CoroutineGetSaveFileOnCloud when it removed files from a cloud slot, so the
-        /// checksum comparison is run again.
+        /// comparison ends and the slot is queued for deletion.
         /// </summary>
         private bool _cloudSlotDataChanged = false;
 
@@ -175,7 +175,7 @@ namespace FENVIBEX.MoM.CloudSave {
                                 yield return CoroutineGetSaveFileOnCloud(cloudSlotData);
                                 if (_cloudSlotDataChanged) {
                                     yield return null;
-                                    continue;
+                                    break;
                                 }
                                 else
                                 {
