@@ -315,17 +315,27 @@ namespace Tests
 			Assert.True(UserCollectionManager.IsOwned(mad21));
 			Assert.True(Engine.RunUntil(() => AccountService.GetAccount(id).Features.Contains("mom-product-MAD20"), 30));
 
-			// A DLC tag with its receipt unlocks the paid scenario; a tag tied to a receipt stays.
-			var iap = new GameObject("IAP").AddComponent<IAPManager>();
-			var archive = MoMDBManager.DB.GetScenario(2);
-			Assert.False(iap.HasPurchased(archive));
-			MoMGalterixConnectOnlineFeatures.AddDLCToAccount(2, "abc");
-			Assert.True(Engine.RunUntil(() => iap.HasPurchased(archive), 30));
-			Assert.Equal("steamabc", AccountService.GetAccount(id).Receipts["mom-dlc-2"]);
-			MoMGalterixConnectOnlineFeatures.RemoveDLCFromAccount(2);
 			MoMGalterixConnectOnlineFeatures.RemoveProductFromAccount("MAD21");
 			Assert.True(Engine.RunUntil(() => !CoreApplication.Instance.OAuthGate.UserDetails.Features.Contains("mom-product-MAD21"), 30));
-			Assert.True(MoMGalterixConnectOnlineFeatures.IsCampaignUnlocked(2));
+
+			// A DLC tag unlocks the paid scenario only when a test grants it: an unverifiable
+			// receipt or a hand-written data file grants none.
+			var iap = new GameObject("IAP").AddComponent<IAPManager>();
+			var archive = MoMDBManager.DB.GetScenario(2);
+			MoMGalterixConnectOnlineFeatures.AddDLCToAccount(2, "abc");
+			Engine.Run(5);
+			Assert.False(iap.HasPurchased(archive));
+			AccountService.GivePaidFeatureForTest(id, "mom-dlc-2");
+			CoreApplication.Instance.OAuthGate.UpdateUserDetails(null);
+			Assert.True(Engine.RunUntil(() => iap.HasPurchased(archive), 30));
+
+			string file = Path.Combine(Application.persistentDataPath, "accounts.json");
+			File.WriteAllText(file, "{\"Accounts\":[{\"Id\":9,\"Login\":\"bob\",\"Password\":\"secret\",\"Features\":[\"mom-dlc-2\"]}]}");
+			Environment.SetEnvironmentVariable("TORSANIX_ACCOUNT_FILE", file);
+			CoreApplication.Instance.OAuthGate.Authenticate("bob", "secret", null);
+			Assert.True(Engine.RunUntil(() => CoreApplication.Instance.OAuthGate.UserDetails.LoginName == "bob", 30));
+			Environment.SetEnvironmentVariable("TORSANIX_ACCOUNT_FILE", null);
+			Assert.False(iap.HasPurchased(archive));
 		}
 
 		[Fact]

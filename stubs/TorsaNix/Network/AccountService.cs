@@ -1,4 +1,4 @@
-// Stand-in for the TorsaNix account service (the platform's sign-in and account web service cannot be had here): keeps accounts, game data, features, receipts and newsletters on this machine and answers the client's REST routes from them.
+// Stand-in for the TorsaNix account service (the platform's sign-in and account web service cannot be had here): keeps accounts, game data, features, receipts and newsletters on this machine and answers the client's REST routes from them. It grants no paid feature: only a test's own call (GivePaidFeatureForTest) does.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -62,6 +62,11 @@ namespace TorsaNix.Network
 		static Store _store;
 		static readonly Dictionary<string, int> _tokens = new Dictionary<string, int>();
 		static string _loadedFile;
+		/// <summary>
+		/// Paid features (mom-dlc-*) by user id. This service cannot check a purchase, so it reports
+		/// only these, set by a test's own call; its data file, settings and receipts grant none.
+		/// </summary>
+		static readonly HashSet<(int, string)> _paidFeaturesForTest = new HashSet<(int, string)>();
 
 		/// <summary>False makes every request fail as if the machine were offline (status 0).</summary>
 		public static bool Online { get; set; } = true;
@@ -129,6 +134,7 @@ namespace TorsaNix.Network
 				_store = new Store();
 				_loadedFile = Environment.GetEnvironmentVariable("TORSANIX_ACCOUNT_FILE");
 				_tokens.Clear();
+				_paidFeaturesForTest.Clear();
 				Online = true;
 				Save();
 			}
@@ -179,6 +185,11 @@ namespace TorsaNix.Network
 				change(account);
 				Save();
 			}
+		}
+
+		public static void GivePaidFeatureForTest(int userId, string tag)
+		{
+			lock (_lock) _paidFeaturesForTest.Add((userId, tag));
 		}
 
 		public static void AddNewsletter(int id, string name, string description, string language = "en")
@@ -503,7 +514,7 @@ namespace TorsaNix.Network
 				{ "Email", a.Email },
 				{ "Validated", a.Validated },
 				{ "JoinDate", a.JoinDate },
-				{ "Features", a.Features.ToList() },
+				{ "Features", a.Features.Where(f => !f.StartsWith("mom-dlc-")).Concat(_paidFeaturesForTest.Where(p => p.Item1 == a.Id).Select(p => p.Item2)).ToList() },
 				{ "Newsletter", a.Newsletter },
 			};
 		}
