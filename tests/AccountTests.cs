@@ -441,13 +441,14 @@ namespace Tests
 			AccountService.UpdateAccount(id, a => a.Validated = true);
 			popup.OnTryAgainButtonClicked();
 			Assert.True(Engine.RunUntil(() => result == true, 30));
+			Assert.Null(UnityEngine.Object.FindObjectOfType<ValidatedAccountPopUp>());
 		}
 
 		[Fact]
 		public void SignInOfAnUnvalidatedAccountIsUndoneWhenThePopupIsClosed()
 		{
 			Start();
-			AccountService.CreateAccount("late", "late@example.org", "secret", validated: false, joinDate: DateTime.Now.AddDays(-3));
+			int id = AccountService.CreateAccount("late", "late@example.org", "secret", validated: false, joinDate: DateTime.Now.AddDays(-5));
 			Services();
 			PopupPrefab();
 			Sso s = BuildSso();
@@ -463,6 +464,16 @@ namespace Tests
 			Assert.True(Engine.RunUntil(() => !CoreApplication.Instance.OAuthGate.HasPrivateToken, 30));
 			Assert.Equal(0, succeeded);
 			Assert.False(s.Ack.gameObject.activeSelf);
+
+			// Validated on the service, the next sign-in shows the acknowledgement until the user answers.
+			AccountService.UpdateAccount(id, a => a.Validated = true);
+			s.Manager.OnCredentialsConfirmed();
+			Assert.True(Engine.RunUntil(() => s.Ack.gameObject.activeSelf, 30));
+			Engine.Run(60);
+			Assert.True(s.Ack.gameObject.activeSelf);
+			Assert.Equal(1, succeeded);
+			s.Manager.OnAcknowledgedLogin();
+			Assert.True(Engine.RunUntil(() => !s.Ack.gameObject.activeSelf, 30));
 		}
 
 		[Fact]

@@ -570,6 +570,8 @@ namespace TorsaNix.UserInterface.SSO
 
         private void ShowLoginAcknowledgement()
         {
+            // A hide queued by an earlier cancel must not end this showing.
+            PanelLoginAcknowledgement.onFinished = null;
             PanelLoginAcknowledgement.gameObject.SetActive(true);
             PanelLoginAcknowledgement.PlayForward();
             // Existing onFinished delegates are replaced rather than appended to, so only one hide

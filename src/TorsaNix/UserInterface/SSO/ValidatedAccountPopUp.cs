@@ -236,7 +236,7 @@ namespace TorsaNix.UserInterface.SSO {
             CoreApplication.Instance.OAuthGate.UpdateUserDetails(delegate () {
                 _tryAgainButton.Waiting = false;
                 if(CoreApplication.Instance.OAuthGate.UserDetails?.Validated == true) {
-                    _completion?.Invoke(true);
+                    _Dismiss(true);
                 }
                 else {
                     // Buttons are unlocked again only while the account is still unconfirmed.
