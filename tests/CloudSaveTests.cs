@@ -375,7 +375,7 @@ namespace Tests
 			Assert.Equal("Cloud Scenario", m.CloudName.text);
 			Assert.Contains(new DateTime(2031, 5, 6, 7, 8, 9).ToString(new System.Globalization.CultureInfo("en").DateTimeFormat.FullDateTimePattern, new System.Globalization.CultureInfo("en")), m.RemoteDate.text);
 			Assert.Contains(new DateTime(localTimestamp).Year.ToString(), m.LocalDate.text);
-			Assert.Contains("CLOUD_NEWER", m.RemoteDate.text);
+			Assert.Contains("[b]" + Localization.Get("CLOUD_NEWER") + "[/b]", m.RemoteDate.text);
 
 			UICamera.Click(m.DownloadButton);
 			Assert.True(Run(() => MoMCloudSaveController.Instance.IsSynced && !m.Conflict.IsVisible));

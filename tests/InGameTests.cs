@@ -346,5 +346,19 @@ namespace Tests
 				Assert.Equal(MythosEvent(1), MoM_MythosManager.GetRandomMythos());
 			}
 		}
+
+		// Job 7, carried into the game: an Archive game places every starting item the items page
+		// listed (its Ward was also reserved, which took the only copy before the spawn).
+		[Fact]
+		public void ArchiveGamePlacesEveryStartingItemShown()
+		{
+			InGameSceneHelper.ResetWorld();
+			var scene = InGameSceneHelper.Build(scenarioId: 2);
+			var shown = GameData.Scenario.GenerateStartingItems(GameData.GetGameData.Investigators);
+			InGameSceneHelper.StartGame(scene);
+
+			Assert.Contains(shown, i => i.Name.Key == "ITEM_WARD");
+			Assert.All(shown, i => Assert.True(MoM_ItemManager.IsItemInPlay(i), i.Name.Key));
+		}
 	}
 }

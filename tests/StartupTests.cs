@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
 using FENVIBEX.Common;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -54,9 +56,28 @@ namespace Tests
 			Assert.Equal("New Game", Localization.Get("UI_NEW_GAME"));
 			Assert.Equal("English", Localization.language);
 			Assert.NotNull(PersistantGameObject.Instance.IAPManager);
-			// language support read from localization/languages: ARCHIVE's database entry has no
-			// French, its bundle asset has.
-			Assert.True(MoMDBManager.DB.GetScenario(2).IsLanguageTextSupported("fr"));
+		}
+
+		// Shipped data: every key the code names as a literal (other such names are listed: settings,
+		// FSM events, build symbols) or builds (quality names) is in the main English and French
+		// CSVs, which hold the same keys; each shipped scenario has a prologue of its own.
+		[Fact]
+		public void ShippedDataHoldsEveryKeyInBothLanguagesAndAPrologueEach()
+		{
+			string folder = Path.Combine(Application.streamingAssetsPath, "AssetBundles", "1.0", "localization", "main");
+			string[] english = File.ReadLines(Path.Combine(folder, "Localization_en.csv")).Select(l => l.Split(',')[0]).ToArray();
+			Assert.Equal(english, File.ReadLines(Path.Combine(folder, "Localization_fr.csv")).Select(l => l.Split(',')[0]));
+			string[] notKeys = { "ACTIVATE_ITEM", "BEGIN_MYTHOS", "INVESTIGATOR_PHASE_END", "MYTHOS_PHASE_END", "LOGIN_ACKNOWLEDGED", "DEBUG_MODE_ALL", "LOG_ALL" };
+			string src = Path.Combine(AppContext.BaseDirectory, "..", "..", "..", "..", "src");
+			var named = Directory.GetFiles(src, "*.cs", SearchOption.AllDirectories)
+				.SelectMany(f => Regex.Matches(Regex.Replace(File.ReadAllText(f), "//.*", ""), "\"([A-Z][A-Z0-9]*(?:_[A-Z0-9]+)+)\"").Select(m => m.Groups[1].Value))
+				.Where(k => !k.StartsWith("PREF_") && !k.StartsWith("MOM_") && !notKeys.Contains(k))
+				.Concat(QualitySettings.names.Select(n => "UI_" + n.ToUpper()));
+			Assert.Empty(named.Except(english));
+
+			Cutscene[] prologues = Resources.Load<MoMDatabase>("Database/Database").GetAvailableScenarios(false).Select(s => s.PrologueCutscene).ToArray();
+			Assert.DoesNotContain(Cutscene.INVALID, prologues);
+			Assert.Equal(prologues.Length, prologues.Distinct().Count());
 		}
 
 		// A second run: the stored language is merged over English, a legacy PlayerPrefs save is

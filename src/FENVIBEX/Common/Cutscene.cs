@@ -7,5 +7,7 @@ namespace FENVIBEX.Common
 	{
 		INVALID = 0,
 		All_InvestigatorDeath,
+		Vigil_Prologue,
+		Archive_Prologue,
 	}
 }
