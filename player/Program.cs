@@ -38,10 +38,12 @@ public static class Program
 	// kDatabasePath. The save serializer (its Awake sets the save paths that start-up's
 	// UpgradeSaveFile and the save upgrade use), the player's collection and the network probe
 	// are singletons every later scene reads, so they live on this object that DontDestroyOnLoad
-	// keeps.
+	// keeps; so does the audio controller, with its effects source (it adds its two background
+	// sources itself).
 	public static void BuildStartScene()
 	{
 		GameObject go = new GameObject("PersistantGameObject");
+		go.AddComponent<MoM_AudioController>().AudioSourceFx = go.AddComponent<AudioSource>();
 		go.AddComponent<MoM_AssetLoader>();
 		go.AddComponent<MoM_LevelLoader>();
 		go.AddComponent<MoM_GameSerializer>();
@@ -77,6 +79,7 @@ public static class Program
 			Report("saves", "GameData.dat " + (File.Exists(GameData.GameDataPath) ? "present" : "absent"));
 			Report("Localization.language", Localization.language ?? "(none)");
 			Report("Unity Services", Unity.Services.Core.UnityServices.State.ToString());
+			Report("audio", AudioController.Instance != null ? "controller ready, background " + (AudioController.IsBGPlaying ? "playing" : "silent") : "no controller");
 			Report("IAPManager", PersistantGameObject.Instance != null && PersistantGameObject.Instance.IAPManager != null ? "added" : "absent");
 			Report("active scene", SceneManager.GetActiveScene().name);
 		}

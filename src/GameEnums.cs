@@ -4,12 +4,12 @@ using System.ComponentModel;
 // The game's enums used from files in several namespaces (many in the global namespace).
 // Audio enums: values run 0..N-1 without gaps; from index 1 each member's [Description] holds
 // how many clips it has (loaded as Audio/Single|Loop/<text before last '_'>/<text after>_NN).
-// The clip files are not part of this repository: each count is 1 until the clips say otherwise.
+// The clips are blank placeholders (Resources/Audio): each count is 1 until the clips say otherwise.
 
 public enum SoundID
 {
-	SFX_NONE = 0,
-	[Description("0")] Invalid,
+	Invalid = 0, // at 0, which the loader skips: a name without '_' gives no clip path
+	[Description("0")] SFX_NONE,
 	[Description("1")] UI_Button1,
 	[Description("1")] UI_Button2,
 	[Description("1")] UI_SoftButton,

@@ -63,7 +63,8 @@ namespace Tests
 			InGameSceneHelper.SetField(view, "_phaseTransitioner", banners);
 		}
 
-		// Job 1: StartGame sends BEGIN SCENARIO; the story adds threat and ends Setup (round 1).
+		// Job 1: StartGame plays the game's ambience and sends BEGIN SCENARIO; the story adds
+		// threat and ends Setup (round 1).
 		// Ending the investigator phase shows the mythos banner and label and runs the mythos FSM
 		// (one event, which adds a threat), whose ForceEndCurrentPhase starts round 2 with
 		// aggression 1. Forcing Setup is ignored.
@@ -79,6 +80,7 @@ namespace Tests
 			InGameSceneHelper.StartGame(scene);
 			Engine.Step();
 
+			Assert.Equal("GameViewAtmosphere_01", Assert.Single(StartupTests.PlayingBackground()).clip.name);
 			Assert.Equal(GamePhase.Investigator, GameController.CurrentPhase);
 			Assert.Equal("Investigator Phase", phaseLabel.text);
 			Assert.Equal(1, GlobalInt("Round"));

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using FENVIBEX.Common;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -27,21 +28,19 @@ namespace Tests
 			Localization.language = null;
 		}
 
-		/// <summary>The Start scene as player/Program.cs builds it.</summary>
+		/// <summary>The Start scene that player/Program.cs builds, run to the title screen.</summary>
 		internal static void RunStartUp(int maxFrames = 200)
 		{
-			Engine.RegisterScene("Start", () =>
-			{
-				GameObject go = new GameObject("PersistantGameObject");
-				go.AddComponent<MoM_AssetLoader>();
-				go.AddComponent<FENVIBEX.MoM.MoM_LevelLoader>();
-				go.AddComponent<FENVIBEX.MoM.MoM_GameSerializer>();
-				go.AddComponent<UserCollectionManager>();
-				go.AddComponent<NetworkUtils>();
-				go.AddComponent<PersistantGameObject>().DBReference = Resources.Load<MoMDatabase>("Database/Database");
-			});
+			Engine.RegisterScene("Start", Program.BuildStartScene);
 			SceneManager.LoadScene("Start");
 			Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "TitleScreen", maxFrames), "TitleScreen not reached");
+		}
+
+		/// <summary>The background sources of the audio controller that are playing.</summary>
+		internal static AudioSource[] PlayingBackground()
+		{
+			FENVIBEX.MoM.MoM_AudioController audio = UnityEngine.Object.FindObjectOfType<FENVIBEX.MoM.MoM_AudioController>();
+			return audio.GetComponents<AudioSource>().Where(s => s != audio.AudioSourceFx && s.isPlaying).ToArray();
 		}
 
 		[Fact]

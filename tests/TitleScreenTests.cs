@@ -171,6 +171,35 @@ namespace Tests
 			Assert.True(Engine.RunUntil(() => !t.Menu.GalterixConnectIntroAlpha.gameObject.activeSelf, 60));
 		}
 	
+		// The Start scene's audio controller: the title screen plays the menu loop on a background
+		// source, the options button plays its click, and the music toggle silences the
+		// background and turns it back up.
+		[Fact]
+		public void TitleScreenPlaysItsLoopAButtonEffectAndTheMusicToggleSetsTheVolume()
+		{
+			StartupTests.ResetWorld();
+			StartupTests.RunStartUp();
+			TitleScreen t = BuildTitleScreen();
+			UIButton options = Button(t.Menu.gameObject, "ButtonOptions", t.Menu, "ShowOptions");
+			OptionsPopups(t.Options);
+			UIToggle music = Child<UIToggle>(t.Options.gameObject, "ToggleMusic");
+			music.onChange.Add(new EventDelegate(t.Options, "OnToggleMusicChanged"));
+			Set(t.Options, "ToggleMusic", music);
+			Assert.True(Engine.RunUntil(() => t.Menu.CompanionAlpha.gameObject.activeSelf, 300));
+			AudioSource background = Assert.Single(StartupTests.PlayingBackground());
+			Assert.Equal("MainMenu_01", background.clip.name);
+			AudioSource effects = UnityEngine.Object.FindObjectOfType<MoM_AudioController>().AudioSourceFx;
+			Assert.True(Engine.RunUntil(() => !effects.isPlaying, 100));
+
+			UICamera.Click(options.gameObject);
+			Assert.True(effects.isPlaying);
+			Engine.Step();
+			UICamera.Click(music.gameObject);
+			Assert.Equal(0f, background.volume);
+			UICamera.Click(music.gameObject);
+			Assert.Equal(1f, background.volume);
+		}
+
 		// ---- job 2: options ----
 
 		/// <summary>The options widgets MenuOptions.Show reads (language and text-size popups with their labels).</summary>

@@ -38,6 +38,7 @@ namespace UnityEngine
 	internal static class AssetFiles
 	{
 		internal static readonly string[] TextExtensions = { ".txt", ".json", ".csv", ".bytes", ".xml", ".html", ".htm", ".yaml", ".md" };
+		internal static readonly string[] AudioExtensions = { ".ogg", ".wav", ".mp3" };
 
 		/// <summary>Finds the file for an asset given without extension (or with one) in a folder.</summary>
 		internal static string FindFile(string folder, string assetPath, Type type)
@@ -95,7 +96,7 @@ namespace UnityEngine
 				return Sprite.Create(t, new Rect(0, 0, t.width, t.height), new Vector2(0.5f, 0.5f));
 			}
 			if (typeof(Texture).IsAssignableFrom(type) && type.IsAssignableFrom(typeof(Texture2D))) return BlankTexture(file, name);
-			if (type == typeof(AudioClip)) return AudioClip.Blank(name, 1f);
+			if (type == typeof(AudioClip) || (type == typeof(Object) && file != null && Array.IndexOf(AudioExtensions, Path.GetExtension(file).ToLowerInvariant()) >= 0)) return AudioClip.Blank(name, 1f);
 			if (type == typeof(GameObject) || (type == typeof(Object) && file != null))
 			{
 				if (file == null) return null;

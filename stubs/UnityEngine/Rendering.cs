@@ -256,11 +256,11 @@ namespace UnityEngine
 		internal static AudioClip Blank(string name, float length) { return new AudioClip { name = name, m_Length = length }; }
 	}
 
-	/// <summary>Plays nothing; keeps state and lets a clip "play" for its length in simulated time.</summary>
+	/// <summary>Plays nothing; keeps state and lets a clip, or a one-shot clip, "play" for its length in simulated time.</summary>
 	public sealed class AudioSource : Behaviour
 	{
 		bool m_Playing, m_Paused;
-		float m_StartTime;
+		float m_StartTime, m_OneShotEnd;
 		public AudioClip clip { get; set; }
 		public float volume { get; set; } = 1f;
 		public bool loop { get; set; }
@@ -268,15 +268,17 @@ namespace UnityEngine
 		{
 			get
 			{
-				if (!m_Playing || m_Paused) return false;
+				if (m_Paused) return false;
+				if (Time.time < m_OneShotEnd) return true;
+				if (!m_Playing) return false;
 				if (!loop && clip != null && clip.length > 0f && Time.time - m_StartTime >= clip.length) m_Playing = false;
 				return m_Playing;
 			}
 		}
 		public void Play() { m_Playing = true; m_Paused = false; m_StartTime = Time.time; }
 		public void PlayScheduled(double time) { Play(); }
-		public void PlayOneShot(AudioClip c) { }
-		public void Stop() { m_Playing = false; m_Paused = false; }
+		public void PlayOneShot(AudioClip c) { m_OneShotEnd = Mathf.Max(m_OneShotEnd, Time.time + c.length); }
+		public void Stop() { m_Playing = false; m_Paused = false; m_OneShotEnd = 0f; }
 		public void Pause() { m_Paused = true; }
 		public void UnPause() { m_Paused = false; }
 	}
