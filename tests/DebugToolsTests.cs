@@ -380,7 +380,7 @@ namespace Tests
 			Assert.Equal(4, door.OpenUpdates);
 
 			Assert.Throws<ArgumentException>(() => door.BadInitialize());
-			Assert.Throws<Exception>(() => door.stateMachine.ChangeState(GamePhase.Setup));
+			Assert.Throws<ArgumentException>(() => door.stateMachine.ChangeState(GamePhase.Setup));
 		}
 
 		// ------------------------------------------------------------------ debug game

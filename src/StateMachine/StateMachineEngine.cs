@@ -7,18 +7,18 @@ using UnityEngine;
 namespace StateMachine
 {
     /// <summary>
-    /// Runs the states of a StateMachineBehaviour. The states are the values of an enum; for a
-    /// state named S the owner may declare S_Enter and S_Exit (void, or IEnumerator to run over
-    /// several frames) and S_Update, S_LateUpdate, S_FixedUpdate (void). A state change runs the
-    /// old state's Exit, then the new state's Enter; per-frame hooks run only outside a change.
+    /// Drives the states of the StateMachineBehaviour beside it. Each value of the enum given to
+    /// Initialize is a state; the behaviour's methods named "State_Enter", "State_Exit" (void or
+    /// IEnumerator) and "State_Update", "State_LateUpdate", "State_FixedUpdate" (void) are that
+    /// state's hooks. Leaving a state runs its Exit, then the next state's Enter; while either is
+    /// still running, no per-frame hook runs.
     /// </summary>
     public class StateMachineEngine : MonoBehaviour
     {
-        private StateMachineBehaviour _owner;
-        private Dictionary<Enum, StateMapping> _stateLookup;
-        private StateMapping _currentState;
-        private bool _isInTransition;
-        private Coroutine _transition;
+        private Dictionary<Enum, StateMapping> _mappings;
+        private StateMapping _active;
+        private bool _changing;
+        private Coroutine _change;
 
         public static void DoNothing()
         {
@@ -33,219 +33,138 @@ namespace StateMachine
         {
             if (!typeof(T).IsEnum)
             {
-                throw new ArgumentException("The state machine must be initialized with an enum type, not " + typeof(T).Name);
-            }
-            Array values = Enum.GetValues(typeof(T));
-            if (values.Length < 1)
-            {
-                throw new ArgumentException("Enum provided to Initialize must have at least 1 visible definition");
+                throw new ArgumentException(typeof(T).Name + " is no enum: a machine's states are the values of an enum");
             }
 
-            StopTransition();
-            _owner = owner;
-            _currentState = null;
-            _stateLookup = new Dictionary<Enum, StateMapping>();
-            foreach (Enum value in values)
+            CancelChange();
+            _active = null;
+            _mappings = new Dictionary<Enum, StateMapping>();
+            Dictionary<string, StateMapping> byName = new Dictionary<string, StateMapping>();
+            foreach (Enum value in Enum.GetValues(typeof(T)))
             {
-                if (!_stateLookup.ContainsKey(value))
+                if (!_mappings.ContainsKey(value))
                 {
-                    _stateLookup.Add(value, new StateMapping(value));
+                    StateMapping mapping = new StateMapping(value);
+                    _mappings.Add(value, mapping);
+                    byName[value.ToString()] = mapping;
                 }
             }
 
-            // Private hooks of base classes are found too, so walk the owner's type chain.
+            // The hooks may be private and declared on a base class of the owner, so every class
+            // up to MonoBehaviour is searched; the most derived declaration wins.
             for (Type type = owner.GetType(); type != null && type != typeof(MonoBehaviour); type = type.BaseType)
             {
-                MethodInfo[] methods = type.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                foreach (MethodInfo method in methods)
+                foreach (MethodInfo method in type.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    int separator = method.Name.LastIndexOf('_');
-                    if (separator <= 0 || method.GetParameters().Length != 0 || method.IsGenericMethodDefinition)
+                    int underscore = method.Name.LastIndexOf('_');
+                    StateMapping mapping;
+                    if (underscore > 0 && method.GetParameters().Length == 0 && !method.IsGenericMethodDefinition
+                        && byName.TryGetValue(method.Name.Substring(0, underscore), out mapping))
                     {
-                        continue;
-                    }
-                    string stateName = method.Name.Substring(0, separator);
-                    string hook = method.Name.Substring(separator + 1);
-                    StateMapping mapping = FindMapping(stateName);
-                    if (mapping != null)
-                    {
-                        Bind(mapping, hook, method, owner);
+                        Hook(mapping, method.Name.Substring(underscore + 1), method, owner);
                     }
                 }
             }
         }
 
-        private StateMapping FindMapping(string stateName)
+        private static void Hook(StateMapping mapping, string phase, MethodInfo method, object owner)
         {
-            foreach (KeyValuePair<Enum, StateMapping> pair in _stateLookup)
-            {
-                if (pair.Key.ToString() == stateName)
-                {
-                    return pair.Value;
-                }
-            }
-            return null;
-        }
-
-        // A derived class's hook is met first, so one already bound is kept.
-        private static void Bind(StateMapping mapping, string hook, MethodInfo method, object target)
-        {
-            switch (hook)
-            {
-                case "Enter":
-                    if (mapping.Enter == (Func<IEnumerator>)DoNothingCoroutine)
-                    {
-                        mapping.Enter = MakeRoutine(method, target);
-                    }
-                    break;
-                case "Exit":
-                    if (mapping.Exit == (Func<IEnumerator>)DoNothingCoroutine)
-                    {
-                        mapping.Exit = MakeRoutine(method, target);
-                    }
-                    break;
-                case "Update":
-                    if (mapping.Update == (Action)DoNothing)
-                    {
-                        mapping.Update = MakeAction(method, target);
-                    }
-                    break;
-                case "LateUpdate":
-                    if (mapping.LateUpdate == (Action)DoNothing)
-                    {
-                        mapping.LateUpdate = MakeAction(method, target);
-                    }
-                    break;
-                case "FixedUpdate":
-                    if (mapping.FixedUpdate == (Action)DoNothing)
-                    {
-                        mapping.FixedUpdate = MakeAction(method, target);
-                    }
-                    break;
-            }
-        }
-
-        private static Func<IEnumerator> MakeRoutine(MethodInfo method, object target)
-        {
-            if (typeof(IEnumerator).IsAssignableFrom(method.ReturnType))
-            {
-                return () => (IEnumerator)method.Invoke(target, null);
-            }
-            return () =>
-            {
-                method.Invoke(target, null);
-                return null;
-            };
-        }
-
-        private static Action MakeAction(MethodInfo method, object target)
-        {
-            return () => method.Invoke(target, null);
+            Func<IEnumerator> routine = () => method.Invoke(owner, null) as IEnumerator;
+            Action step = () => method.Invoke(owner, null);
+            if (phase == "Enter" && mapping.Enter == (Func<IEnumerator>)DoNothingCoroutine) mapping.Enter = routine;
+            else if (phase == "Exit" && mapping.Exit == (Func<IEnumerator>)DoNothingCoroutine) mapping.Exit = routine;
+            else if (phase == "Update" && mapping.Update == (Action)DoNothing) mapping.Update = step;
+            else if (phase == "LateUpdate" && mapping.LateUpdate == (Action)DoNothing) mapping.LateUpdate = step;
+            else if (phase == "FixedUpdate" && mapping.FixedUpdate == (Action)DoNothing) mapping.FixedUpdate = step;
         }
 
         public void ChangeState(Enum newState)
         {
-            if (_stateLookup == null)
+            if (_mappings == null)
             {
-                throw new Exception("States have not been configured, please call Initialize before trying to set state");
+                throw new InvalidOperationException(name + ": ChangeState came before Initialize gave the machine its states");
             }
-            StateMapping nextState;
-            if (newState == null || !_stateLookup.TryGetValue(newState, out nextState))
+            StateMapping next;
+            if (newState == null || !_mappings.TryGetValue(newState, out next))
             {
-                throw new Exception("No state with the name " + newState + " can be found. Please make sure you are using the enum type the state machine was initialized with");
+                throw new ArgumentException(name + ": " + (newState == null ? "null" : newState.GetType().Name + "." + newState) + " is not a state of this machine");
             }
-            if (_currentState == nextState && !_isInTransition)
+            if (next == _active && !_changing)
             {
                 return;
             }
 
-            // A change during a change abandons the rest of the one under way.
-            StopTransition();
+            // A new change drops what is left of one still running.
+            CancelChange();
 
-            // The first step runs now, like a coroutine started in Unity: when Exit and Enter
-            // do not wait, the state has changed when this call returns.
-            IEnumerator routine = Transition(nextState);
-            if (routine.MoveNext())
+            // As with a coroutine Unity starts, the first step runs at once: hooks that do not
+            // wait have run, and the state is the new one, when this call returns.
+            IEnumerator steps = Change(next);
+            if (steps.MoveNext())
             {
-                _transition = StartCoroutine(ContinueTransition(routine, routine.Current));
+                _change = StartCoroutine(Rest(steps));
             }
         }
 
         public Enum GetState()
         {
-            return _currentState != null ? _currentState.state : null;
+            return _active == null ? null : _active.state;
         }
 
-        private void StopTransition()
+        private void CancelChange()
         {
-            if (_transition != null)
+            if (_change != null)
             {
-                StopCoroutine(_transition);
-                _transition = null;
+                StopCoroutine(_change);
+                _change = null;
             }
-            _isInTransition = false;
+            _changing = false;
         }
 
-        private IEnumerator Transition(StateMapping nextState)
+        private IEnumerator Change(StateMapping next)
         {
-            _isInTransition = true;
-            if (_currentState != null)
+            _changing = true;
+            if (_active != null)
             {
-                IEnumerator exit = _currentState.Exit();
-                if (exit != null)
+                IEnumerator exit = _active.Exit();
+                while (exit != null && exit.MoveNext())
                 {
-                    while (exit.MoveNext())
-                    {
-                        yield return exit.Current;
-                    }
+                    yield return exit.Current;
                 }
             }
-
-            _currentState = nextState;
-
-            IEnumerator enter = nextState.Enter();
-            if (enter != null)
+            _active = next;
+            IEnumerator enter = next.Enter();
+            while (enter != null && enter.MoveNext())
             {
-                while (enter.MoveNext())
-                {
-                    yield return enter.Current;
-                }
+                yield return enter.Current;
             }
-            _isInTransition = false;
+            _changing = false;
         }
 
-        private IEnumerator ContinueTransition(IEnumerator routine, object first)
+        // Yields what the first step of steps yielded, then runs it to its end.
+        private IEnumerator Rest(IEnumerator steps)
         {
-            yield return first;
-            while (routine.MoveNext())
+            do
             {
-                yield return routine.Current;
+                yield return steps.Current;
             }
-            _transition = null;
+            while (steps.MoveNext());
+            _change = null;
         }
 
         private void Update()
         {
-            if (_currentState != null && !_isInTransition)
-            {
-                _currentState.Update();
-            }
+            if (_active != null && !_changing) _active.Update();
         }
 
         private void LateUpdate()
         {
-            if (_currentState != null && !_isInTransition)
-            {
-                _currentState.LateUpdate();
-            }
+            if (_active != null && !_changing) _active.LateUpdate();
         }
 
         private void FixedUpdate()
         {
-            if (_currentState != null && !_isInTransition)
-            {
-                _currentState.FixedUpdate();
-            }
+            if (_active != null && !_changing) _active.FixedUpdate();
         }
     }
 }
