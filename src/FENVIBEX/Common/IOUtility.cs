@@ -1,7 +1,5 @@
-using System;
 using System.IO;
 using Newtonsoft.Json;
-using UnityEngine;
 
 namespace FENVIBEX.Common
 {
@@ -42,22 +40,14 @@ namespace FENVIBEX.Common
 			File.WriteAllText(path, JsonConvert.SerializeObject(obj, indented ? Formatting.Indented : Formatting.None, settings));
 		}
 
-		/// <summary>The object read from the JSON file, or default(T) when it is missing or not JSON of T.</summary>
+		/// <summary>The object read from the JSON file, or default(T) when it is missing.</summary>
 		public static T ReadJsonFromFile<T>(string path)
 		{
 			if (!FileExists(path))
 			{
 				return default(T);
 			}
-			try
-			{
-				return JsonConvert.DeserializeObject<T>(File.ReadAllText(path));
-			}
-			catch (Exception e)
-			{
-				Debug.LogWarning("IOUtility: could not read " + path + " as JSON: " + e.Message);
-				return default(T);
-			}
+			return JsonConvert.DeserializeObject<T>(File.ReadAllText(path));
 		}
 	}
 }

@@ -1,7 +1,6 @@
 // Part of the stand-in for the TorsaNix client core (stubs/TorsaNix): the TorsaNix client's user search endpoints: they derive from the project's EndpointWithPaginatedResponse, so they live beside it (their base Endpoint<T> is the TorsaNix stand-in in stubs/TorsaNix).
 using System;
-using System.Linq;
-using System.Text.Json;
+using UnityEngine;
 
 namespace TorsaNix.Network.RestApi
 {
@@ -22,8 +21,6 @@ namespace TorsaNix.Network.RestApi
 	{
 		protected UserSearchEndpoint(string field, string value, string module) : base(false, null)
 		{
-			if (string.IsNullOrEmpty(value))
-				throw new ArgumentException("A " + field + " is required", field);
 			DebugModuleName += module;
 			_HttpMethod = "GET";
 			_URL = "/main/v1/users?" + field + "=" + Escape(value) + "&page=1";
@@ -36,14 +33,24 @@ namespace TorsaNix.Network.RestApi
 
 		private PaginatedResult<UserSearchResult> Read(string text)
 		{
-			var data = JsonDocument.Parse(text).RootElement.GetProperty("data");
-			var elements = data.GetProperty("elements").EnumerateArray()
-				.Select(e => new UserSearchResult { LoginName = e.GetProperty("LoginName").GetString(), UserId = e.GetProperty("UserId").GetInt32() })
-				.ToArray();
-			var links = data.GetProperty("links");
-			string Link(string name) => links.TryGetProperty(name, out var l) && l.ValueKind == JsonValueKind.String ? l.GetString() : null;
-			return new PaginatedResult<UserSearchResult>(data.GetProperty("total").GetInt32(), elements,
-				_LinkSetter(Link("next")), _LinkSetter(Link("prev")), _LinkSetter(Link("first")), _LinkSetter(Link("last")));
+			Page page = JsonUtility.FromJson<SearchResponse>(text).data;
+			return new PaginatedResult<UserSearchResult>(page.total, page.elements, _LinkSetter(page.links.next), _LinkSetter(page.links.prev),
+				_LinkSetter(page.links.first), _LinkSetter(page.links.last));
+		}
+
+		/// <summary>The service's answer: the page under "data", read by field name.</summary>
+		[Serializable]
+		private class SearchResponse
+		{
+			public Page data = new Page();
+		}
+
+		[Serializable]
+		private class Page
+		{
+			public int total;
+			public UserSearchResult[] elements = new UserSearchResult[0];
+			public Links links = new Links();
 		}
 	}
 
