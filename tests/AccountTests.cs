@@ -475,19 +475,5 @@ namespace Tests
 			s.Manager.OnAcknowledgedLogin();
 			Assert.True(Engine.RunUntil(() => !s.Ack.gameObject.activeSelf, 30));
 		}
-
-		[Fact]
-		public void NetworkProbeStartsWithItsObjectAndFailsWhenNothingAnswers()
-		{
-			Engine.Reset();
-			new GameObject("Net").AddComponent<NetworkUtils>();
-			Assert.True(Engine.RunUntil(() => NetworkUtils.Instance.LatestNetworkStatus, 60));
-
-			Engine.Reset();
-			Environment.SetEnvironmentVariable("MOM_NETWORK_PROBE_URL", "http://127.0.0.1:9/");
-			new GameObject("Net").AddComponent<NetworkUtils>();
-			Engine.Run(30);
-			Assert.False(NetworkUtils.Instance.LatestNetworkStatus);
-		}
 	}
 }

@@ -25,113 +25,41 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>
-	/// A moto_server on a free port of 127.0.0.1 (S3 and Cognito identity). The constructor returns
-	/// once both services answer; the server is stopped on Dispose, when starting it fails, and at
-	/// the latest when the test process exits.
-	/// </summary>
+	/// <summary>A moto_server (S3 and Cognito identity) on a free port of 127.0.0.1, from its answer until Dispose.</summary>
 	public sealed class CloudMotoServer : IDisposable
 	{
-		static readonly TimeSpan StartTimeout = TimeSpan.FromSeconds(30);
 		readonly Process _process;
-		readonly System.Collections.Concurrent.ConcurrentQueue<string> _output = new System.Collections.Concurrent.ConcurrentQueue<string>();
-		bool _disposed;
 		public readonly string Url;
 
 		public CloudMotoServer()
 		{
-			// A port found free may be taken before moto_server binds it: a server that exits
-			// without answering is started again on another port.
-			for (int attempt = 1; ; attempt++)
+			var listener = new TcpListener(IPAddress.Loopback, 0);
+			listener.Start();
+			int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+			listener.Stop();
+			Url = "http://127.0.0.1:" + port;
+			_process = Process.Start(new ProcessStartInfo("moto_server", "-H 127.0.0.1 -p " + port) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
+			_process.BeginOutputReadLine();
+			_process.BeginErrorReadLine();
+			using (var http = new HttpClient(new SocketsHttpHandler { UseProxy = false }))
 			{
-				var listener = new TcpListener(IPAddress.Loopback, 0);
-				listener.Start();
-				int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-				listener.Stop();
-				Url = "http://127.0.0.1:" + port;
-				var info = new ProcessStartInfo("moto_server", "-H 127.0.0.1 -p " + port) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
-				_process = Process.Start(info);
-				AppDomain.CurrentDomain.ProcessExit += OnProcessExit;
-				_process.OutputDataReceived += (s, e) => Keep(e.Data);
-				_process.ErrorDataReceived += (s, e) => Keep(e.Data);
-				_process.BeginOutputReadLine();
-				_process.BeginErrorReadLine();
-				try
+				for (var waited = Stopwatch.StartNew(); ; System.Threading.Thread.Sleep(100))
 				{
-					WaitUntilAnswering();
-					return;
-				}
-				catch (Exception) when (attempt < 3 && _process.HasExited)
-				{
-					Stop();
-				}
-				catch (Exception)
-				{
-					Stop();
-					throw;
-				}
-			}
-		}
-
-		void Keep(string line)
-		{
-			if (line == null) return;
-			_output.Enqueue(line);
-			while (_output.Count > 20 && _output.TryDequeue(out _)) { }
-		}
-
-		/// <summary>Until the server answers S3 and a Cognito identity request (the first request of a service loads it).</summary>
-		void WaitUntilAnswering()
-		{
-			var waited = Stopwatch.StartNew();
-			using (var http = new HttpClient(new SocketsHttpHandler { UseProxy = false }) { Timeout = TimeSpan.FromSeconds(2) })
-			{
-				while (true)
-				{
-					if (_process.HasExited)
-						throw new InvalidOperationException("moto_server exited (" + _process.ExitCode + ") on " + Url + ":\n" + string.Join("\n", _output));
 					try
 					{
-						var cognito = new HttpRequestMessage(HttpMethod.Post, Url + "/") { Content = new StringContent("{\"MaxResults\": 1}") };
-						cognito.Content.Headers.Remove("Content-Type");
-						cognito.Content.Headers.TryAddWithoutValidation("Content-Type", "application/x-amz-json-1.1");
-						cognito.Headers.TryAddWithoutValidation("x-amz-target", "AWSCognitoIdentityService.ListIdentityPools");
-						if (http.GetAsync(Url + "/").Result.IsSuccessStatusCode && http.SendAsync(cognito).Result.IsSuccessStatusCode)
+						if (http.GetAsync(Url + "/").Result.IsSuccessStatusCode)
 							return;
 					}
-					catch (Exception) when (waited.Elapsed < StartTimeout) { }
-					if (waited.Elapsed >= StartTimeout)
-						throw new TimeoutException("moto_server does not answer on " + Url + ":\n" + string.Join("\n", _output));
-					System.Threading.Thread.Sleep(100);
+					catch (AggregateException) when (waited.Elapsed < TimeSpan.FromSeconds(30) && !_process.HasExited) { }
 				}
 			}
-		}
-
-		void OnProcessExit(object sender, EventArgs e)
-		{
-			Stop();
-		}
-
-		void Stop()
-		{
-			AppDomain.CurrentDomain.ProcessExit -= OnProcessExit;
-			try
-			{
-				if (!_process.HasExited)
-				{
-					_process.Kill(true);
-					_process.WaitForExit(5000);
-				}
-			}
-			catch (InvalidOperationException) { }
-			_process.Dispose();
 		}
 
 		public void Dispose()
 		{
-			if (_disposed) return;
-			_disposed = true;
-			Stop();
+			if (!_process.HasExited)
+				_process.Kill(true);
+			_process.WaitForExit();
 		}
 	}
 
