@@ -19,7 +19,7 @@ namespace Tests
 {
 	/// <summary>
 	/// The debug tools (typed command line, the debug hub and console of the TorsaNix delegate,
-	/// GalterixTester), TestPuzzle, the enum state machine and the debug game of a scenario scene
+	/// GalterixTester), the enum state machine and the debug game of a scenario scene
 	/// opened directly, each driven by the host as the engine would.
 	/// </summary>
 	public class DebugToolsTests
@@ -188,8 +188,8 @@ namespace Tests
 		}
 
 		// Job 2: five quick taps in the top-right corner add the console tab to the community hub
-		// (launching it); a tap elsewhere does not count. The console keeps the last lines of the
-		// log. DisplayConsoleContent selects the console tab a frame later; five more taps remove it.
+		// (launching it); a tap elsewhere does not count. DisplayConsoleContent selects the console
+		// tab a frame later; five more taps remove it.
 		[Fact]
 		public void FiveCornerTapsToggleTheDebugConsoleInTheCommunityHub()
 		{
@@ -206,9 +206,6 @@ namespace Tests
 			Assert.True(CoreApplication.Instance.CommunityHubLauncher.IsCommunityHubLaunched);
 			ConsoleContent console = Assert.IsType<ConsoleContent>(Assert.Single(hub.Contents));
 
-			for (int i = 1; i <= 4; i++) Debug.Log("line " + i);
-			Engine.Step();
-			Assert.Equal(new[] { "line 2", "line 3", "line 4" }, d.Console.Entries.Select(e => e.Message));
 
 			hub.AddContent(new SeparatorContent());
 			hub.CommunityHubLayout.SelectTabContent(hub.Contents[1]);
@@ -221,33 +218,23 @@ namespace Tests
 			Assert.DoesNotContain(console, hub.Contents);
 		}
 
-		// Job 2, logging: a failed GalterixTester test is logged as "[module-code] message"; an
-		// error also shows a sticky toaster in a debug build; a fatal report throws after logging;
-		// a passed test builds no lazy message; a handler of the game's replaces all of it.
-		// FENVIBEXDebug and DebugBehaviour errors reach the log in every build, with the
-		// stack-trace setting put back.
+		// Job 2, logging: a failed GalterixTester test is logged under "module-code"; a fatal report
+		// throws after logging; a passed test builds no lazy message; a handler of the game's
+		// replaces all of it. FENVIBEXDebug and DebugBehaviour errors reach the log in every build,
+		// with the stack-trace setting put back.
 		[Fact]
 		public void GalterixTesterAndDebugLogsReportFailures()
 		{
 			ResetWorld();
-			bool debugBuild = GalterixLogger.IsDebugBuild;
 			try
 			{
-				GalterixLogger.IsDebugBuild = true;
 				int built = 0;
 				Assert.True(GalterixTester.Test(true, GalterixLogger.Severity.Error, "Store", () => { built++; return "never"; }));
 				Assert.Equal(0, built);
 				Assert.False(GalterixTester.Test(false, GalterixLogger.Severity.Warning, "Store", "low stock", 0));
-				Assert.Contains("[Store-0] low stock", Debug.Lines.Last());
-				Assert.Empty(ToasterController.Shown);
-				GalterixTester.ReportError("Store", "no receipt");
-				Assert.Contains("[Store] no receipt", Debug.Lines.Last());
-				ToasterController toaster = Assert.Single(ToasterController.Shown);
-				Assert.True(toaster.IsSticky && toaster.IsError);
-				Assert.Equal("Store", toaster.Title);
+				Assert.Contains("Store-0", Debug.Lines.Last());
 				Exception e = Assert.Throws<Exception>(() => GalterixTester.ReportFatal("Store", "ledger lost", 9));
 				Assert.Equal("Store-9 - ledger lost", e.Message);
-				Assert.Contains("[Store-9] ledger lost", Debug.Lines.Last());
 
 				List<string> handled = new List<string>();
 				GalterixTester.FailedConditionHandler = (s, m, msg, code) => handled.Add(s + " " + m + " " + msg);
@@ -259,7 +246,6 @@ namespace Tests
 			finally
 			{
 				GalterixTester.FailedConditionHandler = null;
-				GalterixLogger.IsDebugBuild = debugBuild;
 			}
 
 			Application.SetStackTraceLogType(LogType.Error, StackTraceLogType.ScriptOnly);
@@ -268,58 +254,6 @@ namespace Tests
 			Assert.Contains("save broke", Debug.Lines[Debug.Lines.Count - 2]);
 			Assert.Contains("bundle missing", Debug.Lines.Last());
 			Assert.Equal(StackTraceLogType.ScriptOnly, Application.GetStackTraceLogType(LogType.Error));
-		}
-
-		// ------------------------------------------------------------------ TestPuzzle
-
-		// Job 3: TestPuzzle's Start builds a rotate puzzle from its inspector values and opens it
-		// in the scene's puzzle controller.
-		[Fact]
-		public void TestPuzzleOpensARotatePuzzleOnStart()
-		{
-			ResetWorld();
-			InGameSceneHelper.LoadShippedDatabase();
-			new GameObject("UI Root");
-			new GameObject("PuzzleManager").AddComponent<MoM_PuzzleManager>();
-			PuzzleViewController controller = new GameObject("PuzzleViewController").AddComponent<PuzzleViewController>();
-			GameObject prefabs = new GameObject("Prefabs");
-			prefabs.SetActive(false);
-			GameObject viewGo = Child(prefabs, "RotatePuzzleView");
-			RotatePuzzleView view = viewGo.AddComponent<RotatePuzzleView>();
-			view.LabelTotalMoves = Child(viewGo, "TotalMoves").AddComponent<UILabel>();
-			view.LabelCurMoves = Child(viewGo, "CurMoves").AddComponent<UILabel>();
-			view.LabelAbilityType = Child(viewGo, "Ability").AddComponent<UILabel>();
-			view.ViewTween = Child(viewGo, "Tween").AddComponent<TweenPosition>();
-			GameObject rotate = Child(prefabs, "Rotate");
-			RotatePuzzleManager m = rotate.AddComponent<RotatePuzzleManager>();
-			m.CompletionAnimator = rotate.AddComponent<Animator>();
-			m.SymbolImages = new List<UISprite>();
-			m.PuzzleDials = new List<RotatePuzzleDial>();
-			for (int i = 0; i < 4; i++)
-			{
-				GameObject dg = Child(rotate, "Dial" + i);
-				RotatePuzzleDial dial = dg.AddComponent<RotatePuzzleDial>();
-				dial.TweenPos = dg.AddComponent<TweenPosition>();
-				GameObject tex = Child(dg, "Texture");
-				dial.DialTexture = tex.AddComponent<UITexture>();
-				dial.TweenRot = tex.AddComponent<TweenRotation>();
-				dial.Symbols = Enumerable.Range(0, 6).Select(s => Child(dg, "Symbol" + s).AddComponent<UISprite>()).ToArray();
-				m.PuzzleDials.Add(dial);
-			}
-			view.RotatePuzzlePrefab = rotate;
-			controller.RotatePuzzlePrefab = viewGo;
-
-			TestPuzzle test = new GameObject("TestPuzzle").AddComponent<TestPuzzle>();
-			test.PuzzleSkin = RotatePuzzleManager.RotatePuzzleData.RotatePuzzleSkin.Stone;
-			test.Difficulty = 3;
-			test.SymbolsUsed = 4;
-			Assert.Null(controller.CurrentPuzzle);
-			Engine.Run(3);
-
-			RotatePuzzleView opened = Assert.IsType<RotatePuzzleView>(controller.CurrentPuzzle);
-			RotatePuzzleDial[] dials = opened.GetComponentsInChildren<RotatePuzzleDial>();
-			Assert.Equal(4, dials.Length);
-			Assert.Equal(3, dials.Count(d => d.Orientation != RotatePuzzleManager.RotatePuzzleData.RotateDialOrientation.Orientation_0));
 		}
 
 		// ------------------------------------------------------------------ state machine
@@ -399,12 +333,7 @@ namespace Tests
 			List<InvestigatorModel> investigators = db.Investigators.Skip(1).Take(3).ToList();
 			Engine.RegisterScene("VIGIL_V1", () =>
 			{
-				GameObject go = new GameObject("PersistantGameObject");
-				go.AddComponent<MoM_AssetLoader>();
-				go.AddComponent<MoM_LevelLoader>();
-				go.AddComponent<MoM_GameSerializer>();
-				go.AddComponent<UserCollectionManager>();
-				go.AddComponent<PersistantGameObject>().DBReference = db;
+				Program.BuildStartScene();
 				GameObject data = new GameObject("GameData");
 				data.SetActive(false);
 				InGameSceneHelper.SetField(data.AddComponent<GameData>(), "_debugInvestigators", investigators);

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using FENVIBEX.MoM;
 using FENVIBEX.MoM.Actions;
+using FENVIBEX.Tests;
 using UnityEngine;
 using Xunit;
 
@@ -507,6 +508,25 @@ namespace Tests
 			}
 			view.RotatePuzzlePrefab = rotate;
 			h.Controller.RotatePuzzlePrefab = view.gameObject;
+		}
+
+		// TestPuzzle's Start builds a rotate puzzle from its inspector values and opens it in the
+		// scene's puzzle controller.
+		[Fact]
+		public void TestPuzzleOpensARotatePuzzleOnStart()
+		{
+			Host h = Scene();
+			RotatePrefabs(h);
+			TestPuzzle test = Obj("TestPuzzle").AddComponent<TestPuzzle>();
+			test.PuzzleSkin = RotatePuzzleManager.RotatePuzzleData.RotatePuzzleSkin.Stone;
+			test.Difficulty = 3;
+			test.SymbolsUsed = 4;
+			Assert.Null(h.Controller.CurrentPuzzle);
+			Engine.Run(3);
+
+			RotatePuzzleDial[] dials = Open<RotatePuzzleView>(h).GetComponentsInChildren<RotatePuzzleDial>();
+			Assert.Equal(4, dials.Length);
+			Assert.Equal(3, dials.Count(d => d.Orientation != RotatePuzzleManager.RotatePuzzleData.RotateDialOrientation.Orientation_0));
 		}
 
 		// Difficulty 3 turns each of the three lower rings one step. Each is selected and turned
