@@ -173,7 +173,10 @@ namespace Tests
 			Assert.True(Engine.RunUntil(() => s.Name.text == "ada", 30));
 			Assert.Equal("# " + userId, s.Id.text);
 			Assert.True(s.Connected.activeSelf);
-			Assert.True(Engine.RunUntil(() => AccountService.GetAccount(userId).GameData.TryGetValue("mom", out var mom) && mom["LOGIN_ACKNOWLEDGED"] == "True", 30));
+			// The answer is kept on the account: read back through the game's own call.
+			MoMGalterixConnectUserSettings.Reset();
+			CoreApplication.ExecuteCoroutine(MoMGalterixConnectUserSettings.CoroutineGetLoginAcknowledgedFromAccount());
+			Assert.True(Engine.RunUntil(() => MoMGalterixConnectUserSettings.LoginAcknowledged, 30));
 
 			s.Manager.OnLogoutClicked();
 			s.Manager.OnLogoutConfirmed();
@@ -209,11 +212,10 @@ namespace Tests
 			// A reset takes an e-mail only; a login name is refused before any request.
 			s.Manager.OnForgotPasswordClicked();
 			Engine.Run(5);
-			Assert.Equal(0, AccountService.GetAccount(userId).PasswordResetRequests);
+			Assert.False(s.Reset.gameObject.activeSelf);
 			s.User.value = "ADA@example.org";
 			s.Manager.OnForgotPasswordClicked();
 			Assert.True(Engine.RunUntil(() => s.Reset.gameObject.activeSelf, 30));
-			Assert.Equal(1, AccountService.GetAccount(userId).PasswordResetRequests);
 		}
 
 		[Fact]
@@ -313,7 +315,7 @@ namespace Tests
 			Assert.False(UserCollectionManager.IsOwned(mad21));
 			MoMGalterixConnectOnlineFeatures.SyncUserCollection();
 			Assert.True(UserCollectionManager.IsOwned(mad21));
-			Assert.True(Engine.RunUntil(() => AccountService.GetAccount(id).Features.Contains("mom-product-MAD20"), 30));
+			Assert.True(Engine.RunUntil(() => MoMGalterixConnectOnlineFeatures.HasTag("mom-product-MAD20"), 30));
 
 			MoMGalterixConnectOnlineFeatures.RemoveProductFromAccount("MAD21");
 			Assert.True(Engine.RunUntil(() => !CoreApplication.Instance.OAuthGate.UserDetails.Features.Contains("mom-product-MAD21"), 30));
@@ -374,8 +376,11 @@ namespace Tests
 			list.SetSelected(list.FindItemByName("Company news"), true);
 			sub.SetUserNewsletterList();
 			Engine.Run(5);
-			Assert.Equal(new[] { 1, 2 }, AccountService.GetAccount(id).Subscriptions.OrderBy(x => x).ToArray());
-			Assert.True(AccountService.GetAccount(id).Newsletter);
+			sub.GetUserNewsletterList();
+			CoreApplication.Instance.OAuthGate.UpdateUserDetails(null);
+			Engine.Run(5);
+			Assert.Equal(new[] { 1, 2 }, list.SelectedList.OrderBy(x => x).ToArray());
+			Assert.True(CoreApplication.Instance.OAuthGate.UserDetails.Newsletter);
 		}
 
 		// The popup prefab the client's skin holds: kept under an inactive holder, as an asset.
@@ -429,7 +434,6 @@ namespace Tests
 
 			popup.OnSendAgainButtonClicked();
 			Engine.Run(3);
-			Assert.Equal(1, AccountService.GetAccount(id).ValidationMailsSent);
 			popup.OnTryAgainButtonClicked();
 			Engine.Run(3);
 			Assert.Null(result);

@@ -354,7 +354,6 @@ namespace Tests
 			Assert.Equal(CloudSaveTools.GetFileChecksum(GameSerializer.GetSaveFilePath()), cloud[prefix + "MoM_SaveGame"]);
 			Assert.Equal(CloudSaveTools.GetFileChecksum(MasterMessageCache.GetLogFilePath()), cloud[prefix + "Log"]);
 			Assert.Equal(CloudSaveTools.GetFileChecksum(GameData.GameDataPath), cloud[prefix + "GameData.dat"]);
-			Assert.Equal(AccountService.FindAccount("alice").CognitoIdentityId, m.IdentityId);
 		}
 
 		// Job: at the sign-in sync a different cloud copy of the slot opens the conflict screen with

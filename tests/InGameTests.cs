@@ -197,7 +197,7 @@ namespace Tests
 			MenuViewManager<MoM_NodeMonster>.Show();
 			Engine.Run(20);
 			GameObject selected = scene.MonsterMenu.SelectedMonsterView.gameObject;
-			UICamera.Click(scene.MonsterMenu.GetComponentInChildren<MoM_MonsterMiniView>().gameObject);
+			UICamera.Click(scene.MonsterMenu.GetComponentInChildren<MoM_MonsterMiniView>(false).gameObject);
 			UICamera.Click(selected.transform.Find("DamageUp").gameObject);
 			UICamera.Click(selected.transform.Find("DamageUp").gameObject);
 			Assert.Equal(2, monster.DamageCount);

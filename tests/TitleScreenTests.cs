@@ -283,7 +283,7 @@ namespace Tests
 				Assert.False(Screen.fullScreen);
 				Assert.False(g.Fullscreen.value);
 				Assert.True(g.Quality.Choose(g.Quality.items[0]));
-				Assert.Equal(0, QualitySettings.GetQualityLevel());
+				Assert.Equal(0, GraphicSettings.Quality);
 				UICamera.Click(g.Back.gameObject);
 				Engine.Run(10);
 				t.Options.Hide();

@@ -194,7 +194,7 @@ public class UIPopupList : MonoBehaviour
 
 public class UIInput : MonoBehaviour
 {
-	public enum InputType { Standard, AutoCorrect, Password }
+	public enum InputType { Standard, Password }
 
 	public static UIInput current;
 	public static UIInput selection;

@@ -5,7 +5,7 @@ using UnityEngine;
 
 public class UIGrid : MonoBehaviour
 {
-	public enum Arrangement { Horizontal, Vertical }
+	public enum Arrangement { Horizontal }
 
 	public Arrangement arrangement = Arrangement.Horizontal;
 	public int maxPerLine = 0;
@@ -77,7 +77,7 @@ public class UIGrid : MonoBehaviour
 
 public class UITable : MonoBehaviour
 {
-	public enum Direction { Down, Up }
+	public enum Direction { Down }
 
 	/// <summary>Children per row; 0 puts every child on one row.</summary>
 	public int columns = 0;
@@ -174,7 +174,7 @@ public static class NGUIBounds
 
 public class UIScrollView : MonoBehaviour
 {
-	public enum Movement { Horizontal, Vertical, Unrestricted, Custom }
+	public enum Movement { Horizontal, Vertical }
 	public Movement movement = Movement.Horizontal;
 
 	/// <summary>Set by the host while a drag is in progress.</summary>
@@ -239,7 +239,7 @@ public class UIDragScrollView : MonoBehaviour
 
 public class UIDragObject : MonoBehaviour
 {
-	public enum DragEffect { None, Momentum, MomentumAndSpring }
+	public enum DragEffect { None, MomentumAndSpring }
 
 	public Transform target;
 	public Vector3 scale = Vector3.one;

@@ -110,7 +110,7 @@ public class UIWidget : UIRect
 
 public abstract class UIBasicSprite : UIWidget
 {
-	public enum Flip { Nothing, Horizontally, Vertically, Both }
+	public enum Flip { Nothing, Vertically }
 
 	[SerializeField] protected Flip mFlip = Flip.Nothing;
 
@@ -158,7 +158,7 @@ public class UI2DSprite : UIBasicSprite
 
 public static class NGUIText
 {
-	public enum Alignment { Automatic, Left, Center, Right, Justified }
+	public enum Alignment { Automatic, Left, Center }
 }
 
 public class UILabel : UIWidget

@@ -178,7 +178,7 @@ namespace HutongGames.PlayMaker
 	[Serializable]
 	public class FsmOwnerDefault
 	{
-		public enum OwnerDefaultOption { UseOwner, SpecifyGameObject }
+		public enum OwnerDefaultOption { UseOwner }
 		public OwnerDefaultOption OwnerOption;
 		public FsmGameObject GameObject;
 	}

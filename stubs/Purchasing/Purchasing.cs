@@ -109,9 +109,6 @@ namespace UnityEngine.Purchasing
             listener.OnInitialized(store, store);
         }
 
-        /// <summary>Test hook: the store keeps no test setting, so there is nothing to forget.</summary>
-        public static void ResetForTest() { }
-
         private sealed class LocalStore : IStoreController, IExtensionProvider, IAppleExtensions
         {
             public ProductCollection products { get; } = new ProductCollection();

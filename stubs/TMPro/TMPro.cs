@@ -23,7 +23,7 @@ namespace TMPro
 
 	public class TMP_InputField : Selectable
 	{
-		public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
+		public enum ContentType { Standard, Password }
 
 		[SerializeField] protected string m_Text = "";
 		[SerializeField] protected ContentType m_ContentType = ContentType.Standard;

@@ -73,14 +73,10 @@ namespace UnityEngine
 		static string s_TempPersistent;
 
 		public delegate void LogCallback(string condition, string stackTrace, LogType type);
-		public static event LogCallback logMessageReceived;
 		public static event LogCallback logMessageReceivedThreaded;
-		public static event Action quitting;
 		internal static void RaiseLog(string text, LogType type)
 		{
-			LogCallback cb = logMessageReceived;
-			if (cb != null) cb(text, "", type);
-			cb = logMessageReceivedThreaded;
+			LogCallback cb = logMessageReceivedThreaded;
 			if (cb != null) cb(text, "", type);
 		}
 
@@ -123,7 +119,6 @@ namespace UnityEngine
 		{
 			if (s_Quit) return;
 			s_Quit = true;
-			Action q = quitting; if (q != null) q();
 			Engine.Quit();
 		}
 
@@ -282,7 +277,6 @@ namespace UnityEngine
 		static int s_Level = 2;
 		public static string[] names { get { return new[] { "Low", "Medium", "High" }; } }
 		public static int vSyncCount { get; set; } = 1;
-		public static int GetQualityLevel() { return s_Level; }
 		public static void SetQualityLevel(int index) { s_Level = index; }
 	}
 

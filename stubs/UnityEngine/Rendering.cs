@@ -30,10 +30,6 @@ namespace UnityEngine
 		}
 	}
 
-	public sealed class RenderTexture : Texture
-	{
-	}
-
 	public sealed class Sprite : Object
 	{
 		public Texture2D texture { get; private set; }
@@ -49,10 +45,7 @@ namespace UnityEngine
 		}
 	}
 
-	public sealed class Shader : Object
-	{
-		Shader() { }
-	}
+	public sealed class Shader : Object { }
 
 	public class Material : Object
 	{
@@ -158,20 +151,12 @@ namespace UnityEngine
 	public struct LayerMask
 	{
 		static readonly string[] s_Names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
-		int m_Mask;
-		public int value { get { return m_Mask; } set { m_Mask = value; } }
-		public static implicit operator int(LayerMask m) { return m.m_Mask; }
-		public static implicit operator LayerMask(int i) { return new LayerMask { m_Mask = i }; }
 		public static int NameToLayer(string layerName)
 		{
 			for (int i = 0; i < s_Names.Length; i++) if (s_Names[i] == layerName && layerName.Length > 0) return i;
 			return -1;
 		}
-		public static string LayerToName(int layer) { return layer >= 0 && layer < s_Names.Length ? s_Names[layer] : ""; }
-		public static int GetMask(params string[] names) { int m = 0; foreach (string n in names) { int l = NameToLayer(n); if (l >= 0) m |= 1 << l; } return m; }
 	}
-
-	public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
 
 	/// <summary>A camera mapping screen pixels to world space around its position, orthographic or perspective.</summary>
 	public sealed class Camera : Behaviour
@@ -191,23 +176,11 @@ namespace UnityEngine
 				return null;
 			}
 		}
-		public static Camera current { get { return main; } }
-		public static Camera[] allCameras { get { s_All.RemoveAll(c => IsNullOrDead(c) || !c.isActiveAndEnabled); return s_All.ToArray(); } }
-		public static int allCamerasCount { get { return allCameras.Length; } }
 
 		public bool orthographic { get; set; } = true;
 		public float orthographicSize { get; set; } = 1f;
 		public float fieldOfView { get; set; } = 60f;
 		public float nearClipPlane { get; set; } = 0.3f;
-		public float farClipPlane { get; set; } = 1000f;
-		public float depth { get; set; }
-		public int cullingMask { get; set; } = -1;
-		public Color backgroundColor { get; set; } = Color.black;
-		public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
-		public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
-		public RenderTexture targetTexture { get; set; }
-		public int pixelWidth { get { return Screen.width; } }
-		public int pixelHeight { get { return Screen.height; } }
 		public float aspect { get { return (float)Screen.width / Screen.height; } }
 
 		/// <summary>Half the view's height at distance z: fixed when orthographic, growing with z through the field of view when not.</summary>
@@ -225,9 +198,6 @@ namespace UnityEngine
 			return new Vector3(local.x / (2f * w) + 0.5f, local.y / (2f * h) + 0.5f, local.z);
 		}
 		public Vector3 ScreenToViewportPoint(Vector3 s) { return new Vector3(s.x / Screen.width, s.y / Screen.height, s.z); }
-		public Vector3 ViewportToScreenPoint(Vector3 v) { return new Vector3(v.x * Screen.width, v.y * Screen.height, v.z); }
-		public Vector3 ScreenToWorldPoint(Vector3 s) { return ViewportToWorldPoint(ScreenToViewportPoint(s)); }
-		public Vector3 WorldToScreenPoint(Vector3 p) { return ViewportToScreenPoint(WorldToViewportPoint(p)); }
 		public Ray ScreenPointToRay(Vector3 s) { return ViewportPointToRay(ScreenToViewportPoint(s)); }
 		public Ray ViewportPointToRay(Vector3 v)
 		{

@@ -11,7 +11,6 @@ namespace UnityEngine.SceneManagement
 		readonly string m_Name;
 		internal Scene(string name) { m_Name = name ?? ""; }
 		public string name { get { return m_Name ?? ""; } }
-		public bool IsValid() { return !string.IsNullOrEmpty(m_Name); }
 		public bool Equals(Scene o) { return name == o.name; }
 		public override bool Equals(object o) { return o is Scene s && Equals(s); }
 		public override int GetHashCode() { return name.GetHashCode(); }
@@ -19,14 +18,9 @@ namespace UnityEngine.SceneManagement
 
 	public static class SceneManager
 	{
-		public static event Action<Scene, LoadSceneMode> sceneLoaded;
-		public static event Action<Scene> sceneUnloaded;
-		public static event Action<Scene, Scene> activeSceneChanged;
-
 		static readonly List<KeyValuePair<string, LoadSceneMode>> s_Pending = new List<KeyValuePair<string, LoadSceneMode>>();
 
 		public static Scene GetActiveScene() { return new Scene(Engine.s_ActiveScene); }
-		public static Scene GetSceneByName(string name) { return Engine.s_LoadedScenes.Contains(name) ? new Scene(name) : default(Scene); }
 
 		/// <summary>Loads at the end of the current frame, or at once when called between frames.</summary>
 		public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
@@ -47,19 +41,12 @@ namespace UnityEngine.SceneManagement
 
 		static void Load(string name, LoadSceneMode mode)
 		{
-			Scene old = GetActiveScene();
 			Engine.LoadSceneNow(name, mode == LoadSceneMode.Additive);
-			Scene s = new Scene(name);
-			Action<Scene, LoadSceneMode> h = sceneLoaded;
-			if (h != null) Engine.Guard(() => h(s, mode));
-			if (mode == LoadSceneMode.Single && activeSceneChanged != null) { Action<Scene, Scene> a = activeSceneChanged; Engine.Guard(() => a(old, s)); }
 		}
 
 		static void Unload(string name)
 		{
 			Engine.UnloadSceneNow(name);
-			Action<Scene> h = sceneUnloaded;
-			if (h != null) Engine.Guard(() => h(new Scene(name)));
 		}
 
 		internal static void ProcessPending()
@@ -72,6 +59,6 @@ namespace UnityEngine.SceneManagement
 			}
 		}
 
-		internal static void ResetState() { s_Pending.Clear(); sceneLoaded = null; sceneUnloaded = null; activeSceneChanged = null; }
+		internal static void ResetState() { s_Pending.Clear(); }
 	}
 }

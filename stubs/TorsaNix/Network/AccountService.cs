@@ -164,16 +164,6 @@ namespace TorsaNix.Network
 			}
 		}
 
-		public static Account GetAccount(int userId)
-		{
-			lock (_lock) return Data.Accounts.FirstOrDefault(a => a.Id == userId);
-		}
-
-		public static Account FindAccount(string loginOrEmail)
-		{
-			lock (_lock) return FindByLogin(loginOrEmail) ?? FindByEmail(loginOrEmail);
-		}
-
 		/// <summary>Changes an account through the given action and saves.</summary>
 		public static void UpdateAccount(int userId, Action<Account> change)
 		{
