@@ -1,4 +1,4 @@
-// Stand-in for the TorsaNix account service (the platform's sign-in and account web service cannot be had here): keeps accounts, game data, features, receipts and newsletters on this machine and answers the client's REST routes from them. It grants no paid feature: only a test's own call (GivePaidFeatureForTest) does.
+// Stand-in for the TorsaNix account service (the platform's sign-in and account web service cannot be had here): keeps accounts, game data, features and newsletters on this machine and answers the client's REST routes from them. It grants no paid feature: only a test's own call (GivePaidFeatureForTest) does.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -27,13 +27,9 @@ namespace TorsaNix.Network
 			public DateTime JoinDate { get; set; }
 			public bool Newsletter { get; set; }
 			public List<string> Features { get; set; } = new List<string>();
-			/// <summary>Receipt handed in when a feature was given, by feature tag.</summary>
-			public Dictionary<string, string> Receipts { get; set; } = new Dictionary<string, string>();
 			public List<int> Subscriptions { get; set; } = new List<int>();
 			/// <summary>Per-application key/value game data, by application id.</summary>
 			public Dictionary<string, Dictionary<string, string>> GameData { get; set; } = new Dictionary<string, Dictionary<string, string>>();
-			public int PasswordResetRequests { get; set; }
-			public int ValidationMailsSent { get; set; }
 			public string CognitoIdentityId { get; set; }
 		}
 
@@ -64,7 +60,7 @@ namespace TorsaNix.Network
 		static string _loadedFile;
 		/// <summary>
 		/// Paid features (mom-dlc-*) by user id. This service cannot check a purchase, so it reports
-		/// only these, set by a test's own call; its data file, settings and receipts grant none.
+		/// only these, set by a test's own call; its data file, settings and the features route grant none.
 		/// </summary>
 		static readonly HashSet<(int, string)> _paidFeaturesForTest = new HashSet<(int, string)>();
 
@@ -291,8 +287,6 @@ namespace TorsaNix.Network
 			}
 			if (parts.Length == 5 && parts[2] == "users" && parts[4] == "features" && method == "PATCH")
 				return AddRemoveFeatures(me, parts[3], json);
-			if (parts.Length == 6 && parts[2] == "users" && parts[4] == "receipts" && method == "GET")
-				return Receipts(me, parts[3], parts[5]);
 
 			return Error(404, "not_found", "No route " + method + " " + path);
 		}
@@ -309,7 +303,7 @@ namespace TorsaNix.Network
 			return Ok(new Dictionary<string, object> { { "access_token", token }, { "token_type", "bearer" }, { "user_id", account.Id } });
 		}
 
-		/// <summary>Exact (case-insensitive) match on login or email, paged by page/per_page.</summary>
+		/// <summary>Exact (case-insensitive) match on login or email, all on one page.</summary>
 		static Answer Search(Dictionary<string, string> query)
 		{
 			IEnumerable<Account> found;
@@ -321,26 +315,8 @@ namespace TorsaNix.Network
 			else
 				return Error(400, "bad_request", "login or email is required");
 
-			var all = found.ToList();
-			int perPage = query.TryGetValue("per_page", out string pp) && int.TryParse(pp, out int n) && n > 0 ? n : 20;
-			int page = query.TryGetValue("page", out string p) && int.TryParse(p, out int m) && m > 0 ? m : 1;
-			int last = Math.Max(1, (all.Count + perPage - 1) / perPage);
-			string Link(int pageNumber) => string.Format("/main/v1/users?{0}={1}&page={2}&per_page={3}", query.ContainsKey("login") ? "login" : "email", Uri.EscapeDataString(key), pageNumber, perPage);
-			var elements = all.Skip((page - 1) * perPage).Take(perPage)
-				.Select(a => new Dictionary<string, object> { { "LoginName", a.Login }, { "UserId", a.Id } }).ToList();
-			return Ok(new Dictionary<string, object>
-			{
-				{ "total", all.Count },
-				{ "elements", elements },
-				{ "links", new Dictionary<string, object>
-					{
-						{ "first", Link(1) },
-						{ "last", Link(last) },
-						{ "next", page < last ? Link(page + 1) : null },
-						{ "prev", page > 1 ? Link(page - 1) : null },
-					}
-				},
-			});
+			var elements = found.Select(a => new Dictionary<string, object> { { "LoginName", a.Login }, { "UserId", a.Id } }).ToList();
+			return Ok(new Dictionary<string, object> { { "total", elements.Count }, { "elements", elements }, { "links", new Dictionary<string, object>() } });
 		}
 
 		static Answer ResetPassword(string id)
@@ -348,8 +324,6 @@ namespace TorsaNix.Network
 			var account = int.TryParse(id, out int userId) ? Data.Accounts.FirstOrDefault(a => a.Id == userId) : null;
 			if (account == null)
 				return Error(404, "not_found", "No such user");
-			account.PasswordResetRequests++;
-			Save();
 			return Ok(null);
 		}
 
@@ -402,8 +376,6 @@ namespace TorsaNix.Network
 				me.Email = email;
 				me.Validated = false;
 			}
-			// A validation mail goes to the (new or same) address.
-			me.ValidationMailsSent++;
 			Save();
 			return Ok(null);
 		}
@@ -413,11 +385,8 @@ namespace TorsaNix.Network
 			string tag = Str(json, "feature");
 			if (string.IsNullOrEmpty(tag))
 				return Error(400, "bad_request", "A feature tag is required");
-			string receipt = Str(json, "receipt");
 			if (!me.Features.Contains(tag))
 				me.Features.Add(tag);
-			if (!string.IsNullOrEmpty(receipt))
-				me.Receipts[tag] = receipt;
 			Save();
 			return Ok(null);
 		}
@@ -428,11 +397,6 @@ namespace TorsaNix.Network
 				return Error(403, "forbidden", "Only the signed-in user's features can be changed");
 			var add = Strings(json, "add");
 			var remove = Strings(json, "remove");
-			foreach (string tag in remove)
-			{
-				if (me.Receipts.ContainsKey(tag))
-					return Error(409, "feature_has_receipt", "Feature '" + tag + "' is tied to a receipt");
-			}
 			foreach (string tag in add)
 				if (!me.Features.Contains(tag))
 					me.Features.Add(tag);
@@ -440,13 +404,6 @@ namespace TorsaNix.Network
 				me.Features.Remove(tag);
 			Save();
 			return Ok(null);
-		}
-
-		static Answer Receipts(Account me, string id, string app)
-		{
-			if (!int.TryParse(id, out int userId) || userId != me.Id)
-				return Error(403, "forbidden", "Only the signed-in user's receipts can be read");
-			return Ok(new Dictionary<string, string>(me.Receipts));
 		}
 
 		static Dictionary<string, string> GameData(Account me, string appId)

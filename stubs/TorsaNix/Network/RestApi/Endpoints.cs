@@ -113,7 +113,7 @@ namespace TorsaNix.Network.RestApi
 		}
 	}
 
-	/// <summary>Adds and removes feature tags of a user; a tag tied to a receipt cannot be removed (409).</summary>
+	/// <summary>Adds and removes feature tags of a user.</summary>
 	public class UserOnlineFeatureAddRemoveFeaturesEndpoint : EndpointWithoutResponse
 	{
 		public UserOnlineFeatureAddRemoveFeaturesEndpoint(int userId, string[] featuresToAdd, string[] featuresToRemove, OAuthGate oauthGate) : base(true, oauthGate)
