@@ -35,17 +35,9 @@ namespace Amazon.CognitoIdentity
     /// <summary>Client of the Cognito Identity service; the game calls no operation on it.</summary>
     public class AmazonCognitoIdentityClient : IDisposable
     {
-        public AmazonCognitoIdentityClient(AWSCredentials credentials)
-        {
-            Credentials = credentials;
-        }
+        public AmazonCognitoIdentityClient(AWSCredentials credentials) { }
 
-        public AWSCredentials Credentials { get; private set; }
-
-        public void Dispose()
-        {
-            Credentials = null;
-        }
+        public void Dispose() { }
     }
 
     /// <summary>
@@ -54,14 +46,7 @@ namespace Amazon.CognitoIdentity
     /// </summary>
     public class CognitoAWSCredentials : AWSCredentials
     {
-        public CognitoAWSCredentials(string identityPoolId, RegionEndpoint region)
-        {
-            IdentityPoolId = identityPoolId;
-            Region = region;
-        }
-
-        public string IdentityPoolId { get; private set; }
-        public RegionEndpoint Region { get; private set; }
+        public CognitoAWSCredentials(string identityPoolId, RegionEndpoint region) { }
 
         public override ImmutableCredentials GetCredentials()
         {

@@ -28,7 +28,6 @@ namespace Steamworks
     {
         k_EBeginAuthSessionResultOK = 0,
         k_EBeginAuthSessionResultInvalidTicket = 1,
-        k_EBeginAuthSessionResultDuplicateRequest = 2,
     }
 
     public enum EOverlayToStoreFlag
@@ -97,45 +96,30 @@ namespace Steamworks
     {
         // The local user of this stand-in Steam.
         private static readonly CSteamID s_LocalUser = new CSteamID(76561197960265729UL);
-        private static readonly Dictionary<uint, byte[]> s_Tickets = new Dictionary<uint, byte[]>();
-        private static readonly HashSet<ulong> s_Sessions = new HashSet<ulong>();
         private static uint s_NextTicket = 1;
         private static readonly Random s_Random = new Random();
 
         public static CSteamID GetSteamID() { return s_LocalUser; }
 
-        /// <summary>Writes a fresh ticket into pTicket (at most cbMaxTicket bytes) and remembers it.</summary>
+        /// <summary>Writes a fresh random ticket into pTicket (at most cbMaxTicket bytes).</summary>
         public static HAuthTicket GetAuthSessionTicket(byte[] pTicket, int cbMaxTicket, out uint pcbTicket)
         {
             int size = Math.Min(Math.Min(cbMaxTicket, pTicket == null ? 0 : pTicket.Length), 240);
             if (size <= 0) { pcbTicket = 0; return HAuthTicket.Invalid; }
-            var bytes = new byte[size];
-            s_Random.NextBytes(bytes);
-            Array.Copy(bytes, pTicket, size);
-            uint handle = s_NextTicket++;
-            s_Tickets[handle] = bytes;
+            s_Random.NextBytes(new Span<byte>(pTicket, 0, size));
             pcbTicket = (uint)size;
-            return new HAuthTicket(handle);
+            return new HAuthTicket(s_NextTicket++);
         }
 
+        /// <summary>The game drops the answer, so tickets and sessions are not kept: any non-empty ticket starts one.</summary>
         public static EBeginAuthSessionResult BeginAuthSession(byte[] pAuthTicket, int cbAuthTicket, CSteamID steamID)
         {
             if (pAuthTicket == null || cbAuthTicket <= 0 || cbAuthTicket > pAuthTicket.Length)
                 return EBeginAuthSessionResult.k_EBeginAuthSessionResultInvalidTicket;
-            bool known = false;
-            foreach (byte[] t in s_Tickets.Values)
-            {
-                if (t.Length != cbAuthTicket) continue;
-                bool same = true;
-                for (int i = 0; i < cbAuthTicket && same; ++i) same = t[i] == pAuthTicket[i];
-                if (same) { known = true; break; }
-            }
-            if (!known) return EBeginAuthSessionResult.k_EBeginAuthSessionResultInvalidTicket;
-            if (!s_Sessions.Add(steamID.m_SteamID)) return EBeginAuthSessionResult.k_EBeginAuthSessionResultDuplicateRequest;
             return EBeginAuthSessionResult.k_EBeginAuthSessionResultOK;
         }
 
-        public static void EndAuthSession(CSteamID steamID) { s_Sessions.Remove(steamID.m_SteamID); }
+        public static void EndAuthSession(CSteamID steamID) { }
     }
 
     public static class SteamUtils

@@ -25,8 +25,7 @@ namespace UnityEngine.Serialization
 	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true, Inherited = false)]
 	public class FormerlySerializedAsAttribute : Attribute
 	{
-		public string oldName { get; private set; }
-		public FormerlySerializedAsAttribute(string oldName) { this.oldName = oldName; }
+		public FormerlySerializedAsAttribute(string oldName) { }
 	}
 }
 

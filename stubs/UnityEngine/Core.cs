@@ -8,7 +8,7 @@ namespace UnityEngine
 {
 	public static class Time
 	{
-		static float s_Time, s_Unscaled, s_Real, s_Delta, s_UnscaledDelta;
+		static float s_Time, s_Real, s_Delta, s_UnscaledDelta;
 		static int s_Frame;
 		public static float timeScale { get; set; } = 1f;
 		public static float time { get { return s_Time; } }
@@ -23,10 +23,9 @@ namespace UnityEngine
 			s_UnscaledDelta = dt;
 			s_Delta = dt * timeScale;
 			s_Time += s_Delta;
-			s_Unscaled += dt;
 			s_Real += dt;
 		}
-		internal static void ResetState() { s_Time = s_Unscaled = s_Real = s_Delta = s_UnscaledDelta = 0f; s_Frame = 0; timeScale = 1f; }
+		internal static void ResetState() { s_Time = s_Real = s_Delta = s_UnscaledDelta = 0f; s_Frame = 0; timeScale = 1f; }
 	}
 
 	public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
@@ -274,10 +273,9 @@ namespace UnityEngine
 
 	public static class QualitySettings
 	{
-		static int s_Level = 2;
 		public static string[] names { get { return new[] { "Low", "Medium", "High" }; } }
 		public static int vSyncCount { get; set; } = 1;
-		public static void SetQualityLevel(int index) { s_Level = index; }
+		public static void SetQualityLevel(int index) { }
 	}
 
 	public static class GUIUtility

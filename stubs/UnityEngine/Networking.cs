@@ -21,9 +21,8 @@ namespace UnityEngine.Networking
 				return Encoding.UTF8.GetString(m_Data, start, m_Data.Length - start);
 			}
 		}
-		public bool isDone { get; internal set; }
 		public virtual void Dispose() { }
-		internal virtual void Receive(byte[] bytes) { m_Data = bytes; isDone = true; }
+		internal virtual void Receive(byte[] bytes) { m_Data = bytes; }
 	}
 
 	public sealed class DownloadHandlerBuffer : DownloadHandler

@@ -34,14 +34,13 @@ namespace UnityEngine
 	{
 		public Texture2D texture { get; private set; }
 		public Rect rect { get; private set; }
-		public Vector2 pivot { get; private set; }
 		public float pixelsPerUnit { get; private set; } = 100f;
 		public Bounds bounds { get { return new Bounds(Vector3.zero, new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0)); } }
 		Sprite() { }
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return Create(texture, rect, pivot, 100f); }
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
 		{
-			return new Sprite { texture = texture, rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height), pixelsPerUnit = pixelsPerUnit, name = texture != null ? texture.name : "" };
+			return new Sprite { texture = texture, rect = rect, pixelsPerUnit = pixelsPerUnit, name = texture != null ? texture.name : "" };
 		}
 	}
 
@@ -124,7 +123,6 @@ namespace UnityEngine
 	public struct RaycastHit
 	{
 		public Collider collider { get; set; }
-		public Vector3 point { get; set; }
 		public float distance { get; set; }
 	}
 
@@ -141,7 +139,7 @@ namespace UnityEngine
 			{
 				BoxCollider c = (BoxCollider)o;
 				if (c.enabled && (layerMask & (1 << c.gameObject.layer)) != 0 && c.Intersect(origin, dir, out d) && d <= maxDistance && (hitInfo.collider == null || d < hitInfo.distance))
-					hitInfo = new RaycastHit { collider = c, point = origin + dir * d, distance = d };
+					hitInfo = new RaycastHit { collider = c, distance = d };
 			}
 			return hitInfo.collider != null;
 		}
@@ -209,11 +207,10 @@ namespace UnityEngine
 
 	public class ParticleSystem : Component
 	{
-		public int particleCount { get; private set; }
 		public void Stop() { Stop(true); }
 		public void Stop(bool withChildren) { }
 		public void Clear() { Clear(true); }
-		public void Clear(bool withChildren) { particleCount = 0; }
+		public void Clear(bool withChildren) { }
 	}
 
 	public enum AudioType { MPEG = 13 }

@@ -104,7 +104,7 @@ namespace TorsaNix.Foundation
 			DontDestroyOnLoad(gameObject);
 			OAuthGate = new OAuthGate();
 			CommunityHub = new CommunityHub(OAuthGate);
-			CommunityHubLauncher = new CommunityHubLauncher(CommunityHub);
+			CommunityHubLauncher = new CommunityHubLauncher();
 			AvatarManager = new AvatarManager();
 			LocalizationManager = new LocalizationManager();
 			Preferences = new Preferences();

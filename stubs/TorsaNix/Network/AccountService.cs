@@ -178,12 +178,12 @@ namespace TorsaNix.Network
 			lock (_lock) _paidFeaturesForTest.Add((userId, tag));
 		}
 
-		public static void AddNewsletter(int id, string name, string description, string language = "en")
+		public static void AddNewsletter(int id, string name, string description)
 		{
 			lock (_lock)
 			{
 				Data.Newsletters.RemoveAll(n => n.Id == id);
-				Data.Newsletters.Add(new NewsletterList { Id = id, Name = name, Description = description, Language = language });
+				Data.Newsletters.Add(new NewsletterList { Id = id, Name = name, Description = description });
 				Save();
 			}
 		}

@@ -135,13 +135,6 @@ namespace TorsaNix.UserInterface
 
 	public class CommunityHubLauncher
 	{
-		readonly CommunityHub _hub;
-
-		public CommunityHubLauncher(CommunityHub hub)
-		{
-			_hub = hub;
-		}
-
 		public bool IsCommunityHubLaunched { get; private set; }
 
 		public void LaunchCommunityHub()
