@@ -59,7 +59,7 @@ public class EventDelegate
 		MethodInfo method = FindMethod(mTarget.GetType(), mMethodName);
 		if (method == null)
 		{
-			Debug.LogError("Could not find method '" + mMethodName + "' on " + mTarget.GetType());
+			Debug.LogError(mTarget.GetType() + " has no method " + mMethodName + " for this event");
 			return false;
 		}
 		try { method.Invoke(mTarget, null); }

@@ -156,7 +156,7 @@ public static class Localization
 			if (index >= 0 && index < values.Length && !string.IsNullOrEmpty(values[index])) return values[index];
 			if (values.Length > 0 && values[0] != null) return values[0];
 		}
-		if (warnIfMissing && mWarned.Add(key)) Debug.LogWarning("Localization key not found: '" + key + "' for language " + language);
+		if (warnIfMissing && mWarned.Add(key)) Debug.LogWarning("No " + language + " text for the key '" + key + "'");
 		return key;
 	}
 

@@ -151,8 +151,7 @@ namespace UnityEngine
 		}
 		/// <summary>Host hook, as RegisterScene for scenes: prefabs are not written, so the host gives the object a prefab at this path would hold (keep it under an inactive parent so it does not run).</summary>
 		public static void RegisterPrefab(string path, GameObject prefab) { s_Cache[typeof(GameObject).FullName + "|" + path] = prefab; }
-		public static ResourceRequest LoadAsync<T>(string path) where T : Object { return LoadAsync(path, typeof(T)); }
-		public static ResourceRequest LoadAsync(string path, Type type) { return new ResourceRequest(() => Load(path, type)); }
+		public static ResourceRequest LoadAsync<T>(string path) where T : Object { return new ResourceRequest(() => Load(path, typeof(T))); }
 		public static void UnloadAsset(Object assetToUnload)
 		{
 			foreach (KeyValuePair<string, Object> kv in new List<KeyValuePair<string, Object>>(s_Cache))
@@ -247,14 +246,13 @@ namespace UnityEngine
 
 	public static class JsonUtility
 	{
-		public static T FromJson<T>(string json) { return (T)FromJson(json, typeof(T)); }
-		public static object FromJson(string json, Type type)
+		public static T FromJson<T>(string json)
 		{
-			if (string.IsNullOrEmpty(json)) return null;
-			if (typeof(Object).IsAssignableFrom(type)) throw new ArgumentException("Cannot deserialize JSON to new instances of type '" + type.Name + ".'");
-			object o = Activator.CreateInstance(type, true);
+			if (string.IsNullOrEmpty(json)) return default(T);
+			if (typeof(Object).IsAssignableFrom(typeof(T))) throw new ArgumentException("JsonUtility.FromJson cannot make a " + typeof(T).Name + ": engine objects are not built from JSON.");
+			object o = Activator.CreateInstance(typeof(T), true);
 			UnityJson.Populate(json, o);
-			return o;
+			return (T)o;
 		}
 	}
 
@@ -268,13 +266,12 @@ namespace UnityEngine
 		/// <summary>The folder this bundle reads.</summary>
 		public string folder { get { return m_Folder; } }
 
-		public static AssetBundle LoadFromFile(string path) { return LoadFromFile(path, 0, 0); }
-		public static AssetBundle LoadFromFile(string path, uint crc, ulong offset)
+		public static AssetBundle LoadFromFile(string path)
 		{
-			if (string.IsNullOrEmpty(path) || !Directory.Exists(path)) { Debug.LogError("Unable to open archive file: " + path); return null; }
+			if (string.IsNullOrEmpty(path) || !Directory.Exists(path)) { Debug.LogError("No asset bundle folder at " + path); return null; }
 			string full = Path.GetFullPath(path);
 			foreach (AssetBundle b in s_Loaded.ToArray())
-				if (!IsNullOrDead(b) && b.m_Folder == full) { Debug.LogError("The AssetBundle '" + path + "' can't be loaded because another AssetBundle with the same files is already loaded."); return null; }
+				if (!IsNullOrDead(b) && b.m_Folder == full) { Debug.LogError("Asset bundle " + path + " is loaded already; unload it before loading it again."); return null; }
 			AssetBundle ab = new AssetBundle { m_Folder = full, name = Path.GetFileName(full.TrimEnd('/', '\\')) };
 			s_Loaded.Add(ab);
 			return ab;

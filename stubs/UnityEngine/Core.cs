@@ -113,8 +113,7 @@ namespace UnityEngine
 		}
 
 		public static void OpenURL(string url) { OpenedURLs.Add(url); Debug.Log("OpenURL: " + url); }
-		public static void Quit() { Quit(0); }
-		public static void Quit(int exitCode)
+		public static void Quit()
 		{
 			if (s_Quit) return;
 			s_Quit = true;

@@ -14,7 +14,6 @@ namespace UnityEngine
 		static readonly List<MonoBehaviour> s_Behaviours = new List<MonoBehaviour>();
 		static readonly List<Coroutine> s_Coroutines = new List<Coroutine>();
 		static readonly List<Object> s_DestroyPending = new List<Object>();
-		static readonly List<KeyValuePair<Object, float>> s_DestroyTimed = new List<KeyValuePair<Object, float>>();
 		static readonly List<AsyncOperation> s_Operations = new List<AsyncOperation>();
 		static readonly Dictionary<string, Action> s_Scenes = new Dictionary<string, Action>();
 		static readonly List<Action> s_EndOfFrameActions = new List<Action>();
@@ -97,7 +96,7 @@ namespace UnityEngine
 			for (int pass = 0; pass < 8 && s_Objects.Exists(go => go.m_Transform.m_Parent == null); pass++)
 				foreach (GameObject go in s_Objects.ToArray()) if (go.m_Transform.m_Parent == null) DestroyNow(go);
 			s_Objects.Clear(); s_Behaviours.Clear(); s_Coroutines.Clear();
-			s_DestroyPending.Clear(); s_DestroyTimed.Clear(); s_Operations.Clear(); s_EndOfFrameActions.Clear();
+			s_DestroyPending.Clear(); s_Operations.Clear(); s_EndOfFrameActions.Clear();
 			while (s_Context.Posted.TryDequeue(out _)) { }
 			s_Scenes.Clear(); s_LoadedScenes.Clear(); s_ActiveScene = ""; s_BuildingScene = null;
 			SceneManagement.SceneManager.ResetState();
@@ -229,12 +228,9 @@ namespace UnityEngine
 
 		// ------------------------------------------------------------ destruction
 		internal static void DestroyAtEndOfFrame(Object o) { if (!s_DestroyPending.Contains(o)) s_DestroyPending.Add(o); }
-		internal static void DestroyLater(Object o, float when) { s_DestroyTimed.Add(new KeyValuePair<Object, float>(o, when)); }
 
 		static void ProcessDestroys()
 		{
-			foreach (KeyValuePair<Object, float> kv in s_DestroyTimed.ToArray())
-				if (Time.time >= kv.Value) { s_DestroyTimed.Remove(kv); DestroyAtEndOfFrame(kv.Key); }
 			while (s_DestroyPending.Count > 0)
 			{
 				Object o = s_DestroyPending[0];
@@ -265,7 +261,7 @@ namespace UnityEngine
 			{
 				if (comp is Transform)
 				{
-					Debug.LogError("Destroying the transform component is not permitted. Destroy the GameObject instead.");
+					Debug.LogError("A Transform goes only with its GameObject: destroy the object, not its transform.");
 					return;
 				}
 				if (comp is Behaviour b)
@@ -304,7 +300,7 @@ namespace UnityEngine
 
 		internal static Object Clone(Object original, Transform parent, Vector3? position, Quaternion? rotation, bool worldStays)
 		{
-			if (Object.IsNullOrDead(original)) throw new ArgumentException("The Object you want to instantiate is null.");
+			if (Object.IsNullOrDead(original)) throw new ArgumentException("Instantiate was given no object to copy (null or destroyed).");
 			if (original is GameObject go) return CloneGameObject(go, parent, position, rotation, worldStays);
 			if (original is Component c)
 			{

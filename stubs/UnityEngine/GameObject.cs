@@ -93,13 +93,8 @@ namespace UnityEngine
 		public T[] GetComponents<T>()
 		{
 			List<T> list = new List<T>();
-			GetComponents(list);
+			foreach (Component c in m_Components) if (!c.m_Destroyed && c is T t) list.Add(t);
 			return list.ToArray();
-		}
-		public void GetComponents<T>(List<T> results)
-		{
-			results.Clear();
-			foreach (Component c in m_Components) if (!c.m_Destroyed && c is T t) results.Add(t);
 		}
 		public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
 		public T GetComponentInChildren<T>(bool includeInactive)
@@ -127,12 +122,11 @@ namespace UnityEngine
 			foreach (Component c in m_Components) if (!c.m_Destroyed && c is T t) list.Add(t);
 			foreach (Transform child in m_Transform.m_Children.ToArray()) child.m_GameObject.CollectInChildren(list, includeInactive);
 		}
-		public T GetComponentInParent<T>() { return GetComponentInParent<T>(false); }
-		public T GetComponentInParent<T>(bool includeInactive)
+		public T GetComponentInParent<T>()
 		{
 			for (Transform t = m_Transform; t != null; t = t.m_Parent)
 			{
-				if (!includeInactive && !t.m_GameObject.activeInHierarchy) continue;
+				if (!t.m_GameObject.activeInHierarchy) continue;
 				T r = t.m_GameObject.GetComponent<T>();
 				if (r != null) return r;
 			}

@@ -122,11 +122,10 @@ namespace UnityEngine
 			return new Quaternion(n.x * s, n.y * s, n.z * s, (float)Math.Cos(h));
 		}
 		// Unity order: rotate about z, then x, then y.
-		public static Quaternion Euler(float x, float y, float z)
+		public static Quaternion Euler(Vector3 e)
 		{
-			return AngleAxis(y, Vector3.up) * AngleAxis(x, Vector3.right) * AngleAxis(z, Vector3.forward);
+			return AngleAxis(e.y, Vector3.up) * AngleAxis(e.x, Vector3.right) * AngleAxis(e.z, Vector3.forward);
 		}
-		public static Quaternion Euler(Vector3 e) { return Euler(e.x, e.y, e.z); }
 		public Vector3 eulerAngles
 		{
 			get

@@ -124,7 +124,7 @@ namespace UnityEngine.Networking
 
 		public UnityWebRequestAsyncOperation SendWebRequest()
 		{
-			if (m_Op != null) throw new InvalidOperationException("UnityWebRequest has already been sent.");
+			if (m_Op != null) throw new InvalidOperationException("This UnityWebRequest was sent once already; make a new one.");
 			m_Cancel = new CancellationTokenSource();
 			if (timeout > 0) m_Cancel.CancelAfter(TimeSpan.FromSeconds(timeout));
 			string u = Amazon.CognitoIdentity.CognitoServiceUrl.Redirect(url); string m = method ?? kHttpVerbGET;
@@ -148,7 +148,7 @@ namespace UnityEngine.Networking
 				{
 					// "file:///" + an absolute Unix path has four slashes: the engine reads that local file, .NET's Uri takes it as UNC.
 					string path = url.StartsWith("file:////") && Path.DirectorySeparatorChar == '/' ? url.Substring(8) : new Uri(url).LocalPath;
-					if (!File.Exists(path)) { o.result = Result.ConnectionError; o.error = "Cannot connect to destination host"; return o; }
+					if (!File.Exists(path)) { o.result = Result.ConnectionError; o.error = "no file at " + path; return o; }
 					o.body = method == kHttpVerbHEAD ? new byte[0] : File.ReadAllBytes(path);
 					o.code = 0; o.result = Result.Success; o.headers = new Dictionary<string, string>();
 					return o;
@@ -176,13 +176,13 @@ namespace UnityEngine.Networking
 						o.headers = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 						foreach (var h in resp.Headers) o.headers[h.Key] = string.Join(", ", h.Value);
 						foreach (var h in resp.Content.Headers) o.headers[h.Key] = string.Join(", ", h.Value);
-						if (o.code >= 400) { o.result = Result.ProtocolError; o.error = "HTTP/1.1 " + o.code + " " + resp.ReasonPhrase; }
+						if (o.code >= 400) { o.result = Result.ProtocolError; o.error = "the server answered " + o.code + " " + resp.ReasonPhrase; }
 						else o.result = Result.Success;
 					}
 				}
 			}
-			catch (OperationCanceledException) { o.result = Result.ConnectionError; o.error = token.IsCancellationRequested ? "Request timeout" : "Request aborted"; }
-			catch (Exception e) { o.result = Result.ConnectionError; o.error = "Cannot connect to destination host (" + e.GetBaseException().Message + ")"; }
+			catch (OperationCanceledException) { o.result = Result.ConnectionError; o.error = token.IsCancellationRequested ? "no answer in time" : "the request was stopped"; }
+			catch (Exception e) { o.result = Result.ConnectionError; o.error = "no connection to the server (" + e.GetBaseException().Message + ")"; }
 			return o;
 		}
 

@@ -35,15 +35,8 @@ namespace UnityEngine
 		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
 		// --- static API ---
-		public static void Destroy(Object obj) { Destroy(obj, 0f); }
-		public static void Destroy(Object obj, float t)
-		{
-			if (IsNullOrDead(obj)) return;
-			if (t > 0f) Engine.DestroyLater(obj, Time.time + t);
-			else Engine.DestroyAtEndOfFrame(obj);
-		}
-		public static void DestroyImmediate(Object obj) { DestroyImmediate(obj, false); }
-		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { Engine.DestroyNow(obj); }
+		public static void Destroy(Object obj) { if (!IsNullOrDead(obj)) Engine.DestroyAtEndOfFrame(obj); }
+		public static void DestroyImmediate(Object obj) { Engine.DestroyNow(obj); }
 		public static void DontDestroyOnLoad(Object target)
 		{
 			if (IsNullOrDead(target)) return;
@@ -120,10 +113,10 @@ namespace UnityEngine
 
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{
-			if (routine == null) throw new NullReferenceException("routine is null");
+			if (routine == null) throw new NullReferenceException("StartCoroutine was given no IEnumerator.");
 			if (m_GameObject == null || !m_GameObject.activeInHierarchy || m_Destroyed)
 			{
-				Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
+				Debug.LogError("StartCoroutine on '" + name + "': an inactive object runs no coroutine.");
 				return null;
 			}
 			return Engine.StartCoroutine(this, routine, null);
@@ -138,10 +131,9 @@ namespace UnityEngine
 	public class ScriptableObject : Object
 	{
 		public ScriptableObject() { }
-		public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
-		public static ScriptableObject CreateInstance(Type type)
+		public static T CreateInstance<T>() where T : ScriptableObject
 		{
-			ScriptableObject so = (ScriptableObject)Activator.CreateInstance(type, true);
+			T so = (T)Activator.CreateInstance(typeof(T), true);
 			so.name = "";
 			Engine.CallMessage(so, "Awake");
 			Engine.CallMessage(so, "OnEnable");

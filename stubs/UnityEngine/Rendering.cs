@@ -34,13 +34,12 @@ namespace UnityEngine
 	{
 		public Texture2D texture { get; private set; }
 		public Rect rect { get; private set; }
-		public float pixelsPerUnit { get; private set; } = 100f;
+		public float pixelsPerUnit { get; } = 100f;
 		public Bounds bounds { get { return new Bounds(Vector3.zero, new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0)); } }
 		Sprite() { }
-		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return Create(texture, rect, pivot, 100f); }
-		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
+		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
 		{
-			return new Sprite { texture = texture, rect = rect, pixelsPerUnit = pixelsPerUnit, name = texture != null ? texture.name : "" };
+			return new Sprite { texture = texture, rect = rect, name = texture != null ? texture.name : "" };
 		}
 	}
 
@@ -207,10 +206,8 @@ namespace UnityEngine
 
 	public class ParticleSystem : Component
 	{
-		public void Stop() { Stop(true); }
-		public void Stop(bool withChildren) { }
-		public void Clear() { Clear(true); }
-		public void Clear(bool withChildren) { }
+		public void Stop() { }
+		public void Clear() { }
 	}
 
 	public enum AudioType { MPEG = 13 }

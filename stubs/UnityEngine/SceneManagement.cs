@@ -18,16 +18,15 @@ namespace UnityEngine.SceneManagement
 
 	public static class SceneManager
 	{
-		static readonly List<KeyValuePair<string, LoadSceneMode>> s_Pending = new List<KeyValuePair<string, LoadSceneMode>>();
+		static readonly List<string> s_Pending = new List<string>();
 
 		public static Scene GetActiveScene() { return new Scene(Engine.s_ActiveScene); }
 
 		/// <summary>Loads at the end of the current frame, or at once when called between frames.</summary>
-		public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
-		public static void LoadScene(string sceneName, LoadSceneMode mode)
+		public static void LoadScene(string sceneName)
 		{
-			if (Engine.InFrame) s_Pending.Add(new KeyValuePair<string, LoadSceneMode>(sceneName, mode));
-			else Load(sceneName, mode);
+			if (Engine.InFrame) s_Pending.Add(sceneName);
+			else Load(sceneName, LoadSceneMode.Single);
 		}
 		public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
 		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
@@ -53,9 +52,9 @@ namespace UnityEngine.SceneManagement
 		{
 			while (s_Pending.Count > 0)
 			{
-				KeyValuePair<string, LoadSceneMode> p = s_Pending[0];
+				string name = s_Pending[0];
 				s_Pending.RemoveAt(0);
-				Load(p.Key, p.Value);
+				Load(name, LoadSceneMode.Single);
 			}
 		}
 
