@@ -43,7 +43,6 @@ namespace UnityEngine
 			lock (Lines) Lines.Add(line);
 			if (type == LogType.Error || type == LogType.Exception || type == LogType.Assert) Console.Error.WriteLine(line);
 			else Console.Out.WriteLine(line);
-			Application.RaiseLog(text, type);
 		}
 		public static void Log(object message) { Write(LogType.Log, message, null); }
 		public static void Log(object message, Object context) { Write(LogType.Log, message, context); }
@@ -70,14 +69,6 @@ namespace UnityEngine
 		internal static bool s_Quit;
 		static readonly Dictionary<LogType, StackTraceLogType> s_StackTrace = new Dictionary<LogType, StackTraceLogType>();
 		static string s_TempPersistent;
-
-		public delegate void LogCallback(string condition, string stackTrace, LogType type);
-		public static event LogCallback logMessageReceivedThreaded;
-		internal static void RaiseLog(string text, LogType type)
-		{
-			LogCallback cb = logMessageReceivedThreaded;
-			if (cb != null) cb(text, "", type);
-		}
 
 		public static string persistentDataPath
 		{

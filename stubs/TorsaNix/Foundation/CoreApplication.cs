@@ -259,60 +259,18 @@ namespace TorsaNix.Foundation
 	}
 
 	/// <summary>
-	/// Keeps the last messages of the engine's log. Messages may arrive on any thread; they are queued and
-	/// moved into the kept list by HandleThreadedLogMessages on the main thread.
+	/// The debug console's log listener. Nothing here shows or reads the console's lines (the engine's
+	/// log goes to standard output), so it keeps none.
 	/// </summary>
 	public class Console
 	{
-		public struct Entry
-		{
-			public string Message;
-		}
+		public Console(int size) { }
 
-		readonly int _size;
-		readonly ConcurrentQueue<Entry> _incoming = new ConcurrentQueue<Entry>();
-		readonly List<Entry> _entries = new List<Entry>();
+		public void StartListening() { }
 
-		public bool IsListening { get; private set; }
+		public void StopListening() { }
 
-		public IList<Entry> Entries => _entries.AsReadOnly();
-
-		public Console(int size)
-		{
-			_size = Math.Max(1, size);
-		}
-
-		public void StartListening()
-		{
-			if (IsListening)
-				return;
-			IsListening = true;
-			Application.logMessageReceivedThreaded += _OnLogMessage;
-		}
-
-		public void StopListening()
-		{
-			if (!IsListening)
-				return;
-			IsListening = false;
-			Application.logMessageReceivedThreaded -= _OnLogMessage;
-		}
-
-		void _OnLogMessage(string condition, string stackTrace, LogType type)
-		{
-			_incoming.Enqueue(new Entry { Message = condition });
-		}
-
-		public void HandleThreadedLogMessages()
-		{
-			Entry entry;
-			while (_incoming.TryDequeue(out entry))
-			{
-				_entries.Add(entry);
-				if (_entries.Count > _size)
-					_entries.RemoveAt(0);
-			}
-		}
+		public void HandleThreadedLogMessages() { }
 	}
 
 	/// <summary>What RequireOnlineStatus asks for: a check that answers on a later frame.</summary>

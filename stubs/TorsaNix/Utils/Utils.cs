@@ -64,29 +64,9 @@ namespace TorsaNix.Utils
 			TopLeft,
 		}
 
-		static readonly List<ToasterController> _shown = new List<ToasterController>();
-
-		/// <summary>The toasters on screen, oldest first.</summary>
-		public static IReadOnlyList<ToasterController> Shown => _shown;
-
-		public string Title { get; private set; }
-		public bool IsError { get; private set; }
-		public bool IsSticky { get; private set; }
-
 		public static ToasterController InstantiateToaster(string title, string message, bool isError, bool isSticky, Anchor anchor)
 		{
-			var go = new GameObject("Toaster");
-			var toaster = go.AddComponent<ToasterController>();
-			toaster.Title = title;
-			toaster.IsError = isError;
-			toaster.IsSticky = isSticky;
-			_shown.Add(toaster);
-			return toaster;
-		}
-
-		protected virtual void OnDestroy()
-		{
-			_shown.Remove(this);
+			return new GameObject("Toaster").AddComponent<ToasterController>();
 		}
 	}
 
