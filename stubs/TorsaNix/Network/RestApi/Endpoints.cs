@@ -125,7 +125,7 @@ namespace TorsaNix.Network.RestApi
 		}
 	}
 
-	/// <summary>The receipts (by feature tag) of a user for one application.</summary>
+	/// <summary>A user's receipts for one application; the account service keeps none and has no such route (no game call reaches it).</summary>
 	public class UserOnlineFeatureGetReceiptsEndpoint : Endpoint<Dictionary<string, string>>
 	{
 		public UserOnlineFeatureGetReceiptsEndpoint(string appId, int userId, OAuthGate oauthGate) : base(true, oauthGate)
