@@ -206,7 +206,6 @@ namespace Tests
 			Assert.True(CoreApplication.Instance.CommunityHubLauncher.IsCommunityHubLaunched);
 			ConsoleContent console = Assert.IsType<ConsoleContent>(Assert.Single(hub.Contents));
 
-
 			hub.AddContent(new SeparatorContent());
 			hub.CommunityHubLayout.SelectTabContent(hub.Contents[1]);
 			d.DisplayConsoleContent();

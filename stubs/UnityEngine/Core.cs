@@ -8,7 +8,7 @@ namespace UnityEngine
 {
 	public static class Time
 	{
-		static float s_Time, s_Unscaled, s_Real, s_Delta, s_UnscaledDelta;
+		static float s_Time, s_Real, s_Delta, s_UnscaledDelta;
 		static int s_Frame;
 		public static float timeScale { get; set; } = 1f;
 		public static float time { get { return s_Time; } }
@@ -23,10 +23,9 @@ namespace UnityEngine
 			s_UnscaledDelta = dt;
 			s_Delta = dt * timeScale;
 			s_Time += s_Delta;
-			s_Unscaled += dt;
 			s_Real += dt;
 		}
-		internal static void ResetState() { s_Time = s_Unscaled = s_Real = s_Delta = s_UnscaledDelta = 0f; s_Frame = 0; timeScale = 1f; }
+		internal static void ResetState() { s_Time = s_Real = s_Delta = s_UnscaledDelta = 0f; s_Frame = 0; timeScale = 1f; }
 	}
 
 	public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
@@ -44,7 +43,6 @@ namespace UnityEngine
 			lock (Lines) Lines.Add(line);
 			if (type == LogType.Error || type == LogType.Exception || type == LogType.Assert) Console.Error.WriteLine(line);
 			else Console.Out.WriteLine(line);
-			Application.RaiseLog(text, type);
 		}
 		public static void Log(object message) { Write(LogType.Log, message, null); }
 		public static void Log(object message, Object context) { Write(LogType.Log, message, context); }
@@ -71,18 +69,6 @@ namespace UnityEngine
 		internal static bool s_Quit;
 		static readonly Dictionary<LogType, StackTraceLogType> s_StackTrace = new Dictionary<LogType, StackTraceLogType>();
 		static string s_TempPersistent;
-
-		public delegate void LogCallback(string condition, string stackTrace, LogType type);
-		public static event LogCallback logMessageReceived;
-		public static event LogCallback logMessageReceivedThreaded;
-		public static event Action quitting;
-		internal static void RaiseLog(string text, LogType type)
-		{
-			LogCallback cb = logMessageReceived;
-			if (cb != null) cb(text, "", type);
-			cb = logMessageReceivedThreaded;
-			if (cb != null) cb(text, "", type);
-		}
 
 		public static string persistentDataPath
 		{
@@ -118,12 +104,10 @@ namespace UnityEngine
 		}
 
 		public static void OpenURL(string url) { OpenedURLs.Add(url); Debug.Log("OpenURL: " + url); }
-		public static void Quit() { Quit(0); }
-		public static void Quit(int exitCode)
+		public static void Quit()
 		{
 			if (s_Quit) return;
 			s_Quit = true;
-			Action q = quitting; if (q != null) q();
 			Engine.Quit();
 		}
 
@@ -279,11 +263,9 @@ namespace UnityEngine
 
 	public static class QualitySettings
 	{
-		static int s_Level = 2;
 		public static string[] names { get { return new[] { "Low", "Medium", "High" }; } }
 		public static int vSyncCount { get; set; } = 1;
-		public static int GetQualityLevel() { return s_Level; }
-		public static void SetQualityLevel(int index) { s_Level = index; }
+		public static void SetQualityLevel(int index) { }
 	}
 
 	public static class GUIUtility

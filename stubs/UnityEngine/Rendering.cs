@@ -30,29 +30,20 @@ namespace UnityEngine
 		}
 	}
 
-	public sealed class RenderTexture : Texture
-	{
-	}
-
 	public sealed class Sprite : Object
 	{
 		public Texture2D texture { get; private set; }
 		public Rect rect { get; private set; }
-		public Vector2 pivot { get; private set; }
-		public float pixelsPerUnit { get; private set; } = 100f;
+		public float pixelsPerUnit { get; } = 100f;
 		public Bounds bounds { get { return new Bounds(Vector3.zero, new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0)); } }
 		Sprite() { }
-		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return Create(texture, rect, pivot, 100f); }
-		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
+		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
 		{
-			return new Sprite { texture = texture, rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height), pixelsPerUnit = pixelsPerUnit, name = texture != null ? texture.name : "" };
+			return new Sprite { texture = texture, rect = rect, name = texture != null ? texture.name : "" };
 		}
 	}
 
-	public sealed class Shader : Object
-	{
-		Shader() { }
-	}
+	public sealed class Shader : Object { }
 
 	public class Material : Object
 	{
@@ -131,7 +122,6 @@ namespace UnityEngine
 	public struct RaycastHit
 	{
 		public Collider collider { get; set; }
-		public Vector3 point { get; set; }
 		public float distance { get; set; }
 	}
 
@@ -148,7 +138,7 @@ namespace UnityEngine
 			{
 				BoxCollider c = (BoxCollider)o;
 				if (c.enabled && (layerMask & (1 << c.gameObject.layer)) != 0 && c.Intersect(origin, dir, out d) && d <= maxDistance && (hitInfo.collider == null || d < hitInfo.distance))
-					hitInfo = new RaycastHit { collider = c, point = origin + dir * d, distance = d };
+					hitInfo = new RaycastHit { collider = c, distance = d };
 			}
 			return hitInfo.collider != null;
 		}
@@ -158,20 +148,12 @@ namespace UnityEngine
 	public struct LayerMask
 	{
 		static readonly string[] s_Names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
-		int m_Mask;
-		public int value { get { return m_Mask; } set { m_Mask = value; } }
-		public static implicit operator int(LayerMask m) { return m.m_Mask; }
-		public static implicit operator LayerMask(int i) { return new LayerMask { m_Mask = i }; }
 		public static int NameToLayer(string layerName)
 		{
 			for (int i = 0; i < s_Names.Length; i++) if (s_Names[i] == layerName && layerName.Length > 0) return i;
 			return -1;
 		}
-		public static string LayerToName(int layer) { return layer >= 0 && layer < s_Names.Length ? s_Names[layer] : ""; }
-		public static int GetMask(params string[] names) { int m = 0; foreach (string n in names) { int l = NameToLayer(n); if (l >= 0) m |= 1 << l; } return m; }
 	}
-
-	public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
 
 	/// <summary>A camera mapping screen pixels to world space around its position, orthographic or perspective.</summary>
 	public sealed class Camera : Behaviour
@@ -191,23 +173,11 @@ namespace UnityEngine
 				return null;
 			}
 		}
-		public static Camera current { get { return main; } }
-		public static Camera[] allCameras { get { s_All.RemoveAll(c => IsNullOrDead(c) || !c.isActiveAndEnabled); return s_All.ToArray(); } }
-		public static int allCamerasCount { get { return allCameras.Length; } }
 
 		public bool orthographic { get; set; } = true;
 		public float orthographicSize { get; set; } = 1f;
 		public float fieldOfView { get; set; } = 60f;
 		public float nearClipPlane { get; set; } = 0.3f;
-		public float farClipPlane { get; set; } = 1000f;
-		public float depth { get; set; }
-		public int cullingMask { get; set; } = -1;
-		public Color backgroundColor { get; set; } = Color.black;
-		public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
-		public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
-		public RenderTexture targetTexture { get; set; }
-		public int pixelWidth { get { return Screen.width; } }
-		public int pixelHeight { get { return Screen.height; } }
 		public float aspect { get { return (float)Screen.width / Screen.height; } }
 
 		/// <summary>Half the view's height at distance z: fixed when orthographic, growing with z through the field of view when not.</summary>
@@ -225,9 +195,6 @@ namespace UnityEngine
 			return new Vector3(local.x / (2f * w) + 0.5f, local.y / (2f * h) + 0.5f, local.z);
 		}
 		public Vector3 ScreenToViewportPoint(Vector3 s) { return new Vector3(s.x / Screen.width, s.y / Screen.height, s.z); }
-		public Vector3 ViewportToScreenPoint(Vector3 v) { return new Vector3(v.x * Screen.width, v.y * Screen.height, v.z); }
-		public Vector3 ScreenToWorldPoint(Vector3 s) { return ViewportToWorldPoint(ScreenToViewportPoint(s)); }
-		public Vector3 WorldToScreenPoint(Vector3 p) { return ViewportToScreenPoint(WorldToViewportPoint(p)); }
 		public Ray ScreenPointToRay(Vector3 s) { return ViewportPointToRay(ScreenToViewportPoint(s)); }
 		public Ray ViewportPointToRay(Vector3 v)
 		{
@@ -239,11 +206,8 @@ namespace UnityEngine
 
 	public class ParticleSystem : Component
 	{
-		public int particleCount { get; private set; }
-		public void Stop() { Stop(true); }
-		public void Stop(bool withChildren) { }
-		public void Clear() { Clear(true); }
-		public void Clear(bool withChildren) { particleCount = 0; }
+		public void Stop() { }
+		public void Clear() { }
 	}
 
 	public enum AudioType { MPEG = 13 }

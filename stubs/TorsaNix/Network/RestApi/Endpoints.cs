@@ -113,7 +113,7 @@ namespace TorsaNix.Network.RestApi
 		}
 	}
 
-	/// <summary>Adds and removes feature tags of a user; a tag tied to a receipt cannot be removed (409).</summary>
+	/// <summary>Adds and removes feature tags of a user.</summary>
 	public class UserOnlineFeatureAddRemoveFeaturesEndpoint : EndpointWithoutResponse
 	{
 		public UserOnlineFeatureAddRemoveFeaturesEndpoint(int userId, string[] featuresToAdd, string[] featuresToRemove, OAuthGate oauthGate) : base(true, oauthGate)
@@ -125,7 +125,7 @@ namespace TorsaNix.Network.RestApi
 		}
 	}
 
-	/// <summary>The receipts (by feature tag) of a user for one application.</summary>
+	/// <summary>A user's receipts for one application; the account service keeps none and has no such route (no game call reaches it).</summary>
 	public class UserOnlineFeatureGetReceiptsEndpoint : Endpoint<Dictionary<string, string>>
 	{
 		public UserOnlineFeatureGetReceiptsEndpoint(string appId, int userId, OAuthGate oauthGate) : base(true, oauthGate)
