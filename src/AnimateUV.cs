@@ -38,7 +38,7 @@ public class AnimateUV : MonoBehaviour
 			_textureOffset.y = 0;
 		}
 		// The offset keeps advancing while hidden; only writing it to the material is skipped.
-		if (this.GetComponent<Renderer>().enabled) {
+		if (TargetRenderer.enabled) {
 		    _animatedMaterial.SetTextureOffset(TextureName, _textureOffset);
 		}
 	}
