@@ -21,6 +21,7 @@ public class AudioController : SingletonBehaviour<AudioController>
 	private AudioSource _currBG;
 	private AudioSource _nextBG;
 	private bool _looping;
+	private Coroutine _fade;
 
 	protected float _FXVolume = 1.0f;
 	protected float _BGVolume = 1.0f;
@@ -314,8 +315,7 @@ public class AudioController : SingletonBehaviour<AudioController>
 
 	/// <summary>
 	/// If nothing is playing, the clip starts at once and the looping flag is applied. Otherwise it
-	/// fades in on the spare source. That path leaves _looping and loop untouched, so the new track
-	/// keeps the spare source's loop setting.
+	/// fades in on the spare source, which takes the requested looping flag.
 	/// </summary>
 	private void ImplPlayBG(AudioClip clip, bool looping) {
 		
@@ -326,15 +326,26 @@ public class AudioController : SingletonBehaviour<AudioController>
 			_looping = looping;
 			_currBG.loop = _looping;
 		} else {
+			if (_fade != null) {
+				StopCoroutine(_fade);
+				_fade = null;
+				AudioSource prev = _currBG;
+				_currBG = _nextBG;
+				_nextBG = prev;
+				_nextBG.Stop();
+			}
+			
 			_nextBG.clip = clip;
+			_looping = looping;
+			_nextBG.loop = _looping;
 			
 			// Starts silent so that CrossFade can ramp it up to _BGVolume.
 			_nextBG.volume = 0.0f;
 			_nextBG.Play();
 			
-			// Starting a second clip during a fade runs two CrossFade coroutines on the same pair
-			// of sources.
-			StartCoroutine(CrossFade());
+			// Starting a second clip during a fade ends the running fade first, so only one
+			// CrossFade coroutine works on the pair of sources.
+			_fade = StartCoroutine(CrossFade());
 		}
 	}
 
@@ -370,6 +381,7 @@ public class AudioController : SingletonBehaviour<AudioController>
 		_nextBG = _currBG;
 		_currBG = temp;
 		_nextBG.Stop();
+		_fade = null;
 	}
 
 	#endregion	
