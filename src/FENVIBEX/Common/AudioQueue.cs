@@ -43,6 +43,9 @@ public class AudioQueue : MonoBehaviour
 		}
 		
 		double time = AudioSettings.dspTime;
+		if(_nextEventTime < time) {
+			_nextEventTime = time;
+		}
 		// Clips are scheduled one second before they are due, so PlayScheduled gets
 		// sample-accurate timing.
 		if(time + 1 > _nextEventTime) {
@@ -74,7 +77,7 @@ public class AudioQueue : MonoBehaviour
 
 	public void Resume() {
 		
-		if(_audioSources[1 - _flip].isPlaying) {
+		if(!_audioSources[1 - _flip].isPlaying) {
 			_audioSources[1 - _flip].UnPause();
 		}		
 		Running = true;
