@@ -292,6 +292,7 @@ public class CameraController : SingletonBehaviour<CameraController>
 			}
 			// Snapping to the target removes any error left by the per-frame step.
 			_focusPoint.position = worldPos;
+			ImplForceZoom(zoomPercentage);
 			_movingCoroutine = null;
 		} 
 		
