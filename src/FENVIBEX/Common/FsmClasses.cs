@@ -63,8 +63,8 @@ namespace FENVIBEX.Common
         }
 
         /// <summary>
-        /// Existing arrays are reused and not resized, so when this array is shorter than the
-        /// other's, indexing past its end throws.
+        /// Existing arrays are reused, and grown to the other's length when they are shorter than
+        /// the other's.
         /// </summary>
         public void Copy(SavedFsm other)
         {
@@ -76,9 +76,9 @@ namespace FENVIBEX.Common
 
                 if (other.BoolVars != null)
                 {
-                    if (this.BoolVars == null)
+                    if (this.BoolVars == null || this.BoolVars.Length < other.BoolVars.Length)
                     {
-                        this.BoolVars = new SavedFsmBool[other.BoolVars.Length];
+                        Array.Resize(ref this.BoolVars, other.BoolVars.Length);
                     }
 
                     for (int i = 0; i < other.BoolVars.Length; i++)
@@ -99,9 +99,9 @@ namespace FENVIBEX.Common
 
                 if (other.IntVars != null)
                 {
-                    if (this.IntVars == null)
+                    if (this.IntVars == null || this.IntVars.Length < other.IntVars.Length)
                     {
-                        this.IntVars = new SavedFsmInt[other.IntVars.Length];
+                        Array.Resize(ref this.IntVars, other.IntVars.Length);
                     }
 
                     for (int i = 0; i < other.IntVars.Length; i++)
@@ -120,9 +120,9 @@ namespace FENVIBEX.Common
 
                 if (other.StringVars != null)
                 {
-                    if (this.StringVars == null)
+                    if (this.StringVars == null || this.StringVars.Length < other.StringVars.Length)
                     {
-                        this.StringVars = new SavedFsmString[other.StringVars.Length];
+                        Array.Resize(ref this.StringVars, other.StringVars.Length);
                     }
 
                     for (int i = 0; i < other.StringVars.Length; i++)
