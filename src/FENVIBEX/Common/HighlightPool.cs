@@ -26,7 +26,10 @@ namespace FENVIBEX.Common
 
         protected override void OnDestroy()
         {
-            s_instance = null;
+            if(s_instance == this)
+            {
+                s_instance = null;
+            }
             base.OnDestroy();
         }
 
