@@ -24,6 +24,10 @@ public class InputController : SingletonBehaviour<InputController>
 	private Vector3 _clickStartPosition;
 
 	private void Update() {
+		if (!_isEnabled) {
+			return;
+		}
+
 		// Mouse based events, for PC/Mac.
 
 		// works for single-touch and mouse clicks
