@@ -35,9 +35,9 @@ namespace FENVIBEX.Common
 		{
 			for (int i = 0; i < _tokens.Length; i++)
 			{
-				// An inside-out shuffle: v falls in [0, i), and at i = 0 it is 0, so the first
+				// An inside-out shuffle: v falls in [0, i], and at i = 0 it is 0, so the first
 				// slot is set to 0.
-				var v = (int)(UnityEngine.Random.value * i);
+				var v = UnityEngine.Random.Range(0, i + 1);
 
 				if (v != i)
 				{
