@@ -40,6 +40,7 @@ namespace FENVIBEX.JIME.CloudSave
         public void Show()
         {
             this.PanelSaveSlotConflict.gameObject.SetActive(true);
+            this.PanelSaveSlotConflict.onFinished.Clear();
             FENVIBEXTools.ResetPlayForward(this.PanelSaveSlotConflict);
         }
 
@@ -93,7 +94,7 @@ namespace FENVIBEX.JIME.CloudSave
         private void OnSaveConflictHidden()
         {
             this.PanelSaveSlotConflict.gameObject.SetActive(false);
-            this.PanelSaveSlotConflict.onFinished = null;
+            this.PanelSaveSlotConflict.onFinished.Clear();
         }
 
         public void OnUploadToGalterixConnect()
