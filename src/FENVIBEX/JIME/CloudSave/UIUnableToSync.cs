@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using FENVIBEX.Common;
 using UnityEngine;
 
@@ -28,6 +29,8 @@ namespace FENVIBEX.JIME.CloudSave
 
             // Set the callback first so the panel is deactivated only after the fade-out
             // completes.
+            if (this.PanelUnableToSync.onFinished == null)
+                this.PanelUnableToSync.onFinished = new List<EventDelegate>();
             this.PanelUnableToSync.SetOnFinished(OnUnableToSyncHidden);
             this.PanelUnableToSync.PlayReverse();
         }
