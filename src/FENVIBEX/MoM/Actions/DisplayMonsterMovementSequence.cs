@@ -27,6 +27,7 @@ namespace FENVIBEX.MoM.Actions
             if (Monster != null)
             {
                 _monsterNode = Monster.Value as MoM_NodeMonster;
+                if (_monsterNode == null) { FinishAction(); return; }
                 // The attack FSM is fetched from a cache, so a run from an earlier attack may have
                 // left it finished; it is restarted here.
                 Fsm.Owner.StartCoroutine(CoroutineDisplayMonsterMovementSequence());
