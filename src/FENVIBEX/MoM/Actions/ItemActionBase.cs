@@ -18,8 +18,8 @@ namespace FENVIBEX.MoM.Actions
                 return;
             }
 
-            // Looked up once and reused on later entries.
-            if(_item == null)
+            // Looked up again whenever the Item variable points at a different object.
+            if(_item == null || _item.gameObject != Item.Value)
             {
                 _item = Item.Value.GetComponent<MoM_NodeItem>();
             }

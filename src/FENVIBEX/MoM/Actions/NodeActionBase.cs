@@ -30,8 +30,8 @@ namespace FENVIBEX.MoM.Actions
                 return;
             }
 
-            // Cached after the first lookup. A later change to Node has no effect until Reset.
-            if(_node == null)
+            // Looked up again whenever the Node variable points at a different object.
+            if(_node == null || _node.gameObject != Node.Value)
             {
                 _node = Node.Value.GetComponent<MoM_NodeBase>();
             }

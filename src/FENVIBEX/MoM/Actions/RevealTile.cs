@@ -43,9 +43,9 @@ namespace FENVIBEX.MoM.Actions
                 return;
             }
 
-            // The tile is looked up once. There is no Reset override here, so the cache is kept
-            // across entries.
-            if(_tile == null)
+            // The tile is looked up again whenever the Tile variable points at a different object.
+            // There is no Reset override here, so the cache is otherwise kept across entries.
+            if(_tile == null || _tile.gameObject != Tile.Value)
             {
                 _tile = Tile.Value.GetComponent<MoM_MapTile>();
             }
