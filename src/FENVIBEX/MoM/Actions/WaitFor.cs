@@ -120,5 +120,10 @@ namespace FENVIBEX.MoM.Actions
             UnregisterHandler();
             Finish();
         }
+
+        public override void OnExit()
+        {
+            UnregisterHandler();
+        }
     }
 }
