@@ -80,6 +80,11 @@ namespace FENVIBEX.MoM.Actions
             GameData.UnregisterRoundChanged(OnIntVarChanged);
         }
 
+        public override void OnExit()
+        {
+            UnregisterHandler();
+        }
+
     }
 
 }
