@@ -33,6 +33,10 @@ namespace FENVIBEX.MoM.CloudSave {
         /// comparison ends and the slot is queued for deletion.
         /// </summary>
         private bool _cloudSlotDataChanged = false;
+        // Set when the comparison download itself did not complete successfully.
+        private bool _cloudSaveDownloadFailed = false;
+        // Set by the download's callback, which runs only when the file was downloaded.
+        private bool _cloudSaveDownloaded = false;
 
         // No local saves when clearing out cloud saves
         private bool _isSaveCleared = false;
@@ -190,6 +194,12 @@ namespace FENVIBEX.MoM.CloudSave {
                             break;
                         }
                             
+                        // When the download failed, the cloud slot is left as it is and the local copy is kept.
+                        if (_cloudSaveDownloadFailed) {
+                            slotIndexSynced = localIndex;
+                            break;
+                        }
+
                         // An unreadable cloud save cannot be shown in the conflict dialog, so the
                         // cloud slot is queued for deletion and the local copy is kept.
                         if (_cloudSaveInfo == null) {
@@ -265,18 +275,26 @@ namespace FENVIBEX.MoM.CloudSave {
         }
         
         /// <summary>
-        /// Downloads the save header for comparison; if it cannot be read, the save, log and
+        /// Downloads the save header for comparison; if it downloads but cannot be read, the save, log and
         /// game-data files are deleted from the cloud slot and the change flag is set.
         /// </summary>
         protected IEnumerator CoroutineGetSaveFileOnCloud(CloudSlotData cloudSlotData) {
             
             _cloudSaveInfo = null;
+            _cloudSaveDownloaded = false;
+            _cloudSaveDownloadFailed = false;
             const string saveFile = "MoM_SaveGame";
             // DownloadS3Bucket
             var downloadSlotFilesToCompareInfo = DownloadSaveFileToCompare(cloudSlotData.SlotGUID, saveFile);
             // Bridges the async S3 download into the coroutine; _cloudSaveInfo is set by the
             // callback.
             yield return new WaitUntil(() => downloadSlotFilesToCompareInfo.IsCompleted);
+
+            if (!_cloudSaveDownloaded && cloudSlotData.FilesData.Exists(f => f.FileName == saveFile)) {
+                FENVIBEXDebug.LogErrorFormat("Cannot download save file for comparison for GUID {0}", cloudSlotData.SlotGUID);
+                _cloudSaveDownloadFailed = true;
+                yield break;
+            }
 
             if (_cloudSaveInfo == null) {
                 yield return CoroutineDeleteFileFromS3Bucket(cloudSlotData.SlotGUID, saveFile);
@@ -371,6 +389,7 @@ namespace FENVIBEX.MoM.CloudSave {
         }
 
         protected void AssignCloudSaveInfo(string tempFilePath) {
+            _cloudSaveDownloaded = true;
             _cloudSaveInfo = SaveLoadUtility.GetSaveDataInfo(tempFilePath);
         }
 
