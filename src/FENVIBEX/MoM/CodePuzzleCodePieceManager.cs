@@ -143,17 +143,19 @@ namespace FENVIBEX.MoM
             
 			if(guessSocket != null)
             {
-                // The copy is placed before the source socket is cleared. Dropping onto its own
-                // socket therefore destroys both the new copy and the original, leaving the socket
-                // empty.
-                CreateCodePieceOnSocket(guessSocket, codePiece.CodePieceValue, codePiece.Skin);
-
-				AudioController.PlaySound(SoundID.Puzzles_Move);
+                // The source socket is cleared before the copy is placed, so dropping onto its own
+                // socket leaves the new copy in place.
+                int pieceValue = codePiece.CodePieceValue;
+                CodePuzzleManager.CodePuzzleData.CodePuzzleSkin pieceSkin = codePiece.Skin;
 
 				if (codePiece.IsSocketed)
 				{
 					codePiece.CurSocket.RemoveCodePiece();
 				}
+
+                CreateCodePieceOnSocket(guessSocket, pieceValue, pieceSkin);
+
+				AudioController.PlaySound(SoundID.Puzzles_Move);
 			}
         }
 
