@@ -74,11 +74,15 @@ namespace FENVIBEX.MoM
 			}
 
 			s_MoMData.CurrentPhase = GameController.CurrentPhase;
-			// When there is no objective, the key from the previous save is kept, because
-			// s_MoMData is reused between saves.
+			// When there is no objective, the key is cleared, because s_MoMData is reused
+			// between saves.
 			if (GameController.CurrentObjective != null)
 			{
 				s_MoMData.CurrentObjectiveKey = GameController.CurrentObjective.Key;
+			}
+			else
+			{
+				s_MoMData.CurrentObjectiveKey = null;
 			}
 			s_MoMData.WinCutsceneId = (int)GameController.CurrentWinCutscene;
 			s_MoMData.IsWinEnabled = GameController.IsWinEnabled;
