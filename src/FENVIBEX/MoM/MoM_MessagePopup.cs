@@ -253,6 +253,7 @@ namespace FENVIBEX.MoM
 
             InitializePorthole(style, placement);
             _placement = placement;
+            StopAllCoroutines();
             // Activates before positioning and before starting the coroutine, since a coroutine
             // cannot start on an inactive object.
             gameObject.SetActive(value: true);
@@ -511,7 +512,7 @@ namespace FENVIBEX.MoM
         }
 
         /// <summary>
-        /// Cancelling passes null as the chosen item. The callback stays set here, unlike after a
+        /// Cancelling passes null as the chosen item. The callback is cleared here, as after a
         /// normal choice.
         /// </summary>
         private void OnMultipleChoiceCancelled(bool result)
@@ -520,6 +521,7 @@ namespace FENVIBEX.MoM
             {
                 ChoiceSelectedDelegate choiceSelectedCallback = _choiceSelectedCallback;
                 _items = null;
+                _choiceSelectedCallback = null;
                 choiceSelectedCallback(null);
             }
         }
