@@ -247,9 +247,9 @@ namespace FENVIBEX.MoM
 
                 _monsterToDiscard = null;
             }
-			else
+			else if (_selectedMiniView != null && _selectedMiniView.Model.DamageCount >= _selectedMiniView.Model.Toughness)
 			{
-				// Cancelling undoes one point of damage. When damage reached toughness, this drops
+				// Cancelling when damage reached toughness undoes one point of damage, dropping
 				// it back below the discard threshold, e.g. toughness 4, damage 4 becomes 3.
 				MonsterDecreaseDamage();
 			}
@@ -270,7 +270,7 @@ namespace FENVIBEX.MoM
 	        }
 				
             _interruptedByDiscard = false;
-            DamageDecreaseButton.isEnabled = true;
+            DamageDecreaseButton.isEnabled = _selectedMiniView == null || _selectedMiniView.Model.DamageCount != 0;
             DamageIncreaseButton.isEnabled = true;
         }
 
