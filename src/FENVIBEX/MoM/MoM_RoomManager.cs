@@ -17,7 +17,7 @@ public class MoM_RoomManager : Manager<RoomModel>
 	private List<RoomModel> _currentRooms;
 
 	/// <summary>
-	/// The flag is not read; the count is always of every flared room, not just this round's.
+	/// Counts only this round's rooms when the flag is set, otherwise every flared room.
 	/// </summary>
 	public static int GetRoomCount(bool thisRoundOnly)
 	{
@@ -25,6 +25,10 @@ public class MoM_RoomManager : Manager<RoomModel>
 		if (mom_RoomManager == null || mom_RoomManager._setAllFlaredRooms == null)
 		{
 			return 0;
+		}
+		if (thisRoundOnly)
+		{
+			return (mom_RoomManager._currentRooms == null) ? 0 : mom_RoomManager._currentRooms.Count;
 		}
 		return mom_RoomManager._setAllFlaredRooms.Count;
 	}
