@@ -116,7 +116,7 @@ public class MoM_SpawnPointManager : Manager<MoM_SpawnPoint>
 			{
 				return fastPoint;
 			}
-			if (fastPoint.FallbackPoint == null || fastPoint == slowPoint)
+			if (fastPoint == null || fastPoint.FallbackPoint == null || fastPoint == slowPoint)
 			{
 				break;
 			}
