@@ -195,6 +195,10 @@ namespace FENVIBEX.MoM
         /// </summary>
         private void CheckForWin()
         {
+            if (_puzzleData.Completed)
+            {
+                return;
+            }
             for (int i = 0; i < PuzzlePieces.Count; i++)
             {
                 if (PuzzlePieces[i].Index != PuzzlePieces[i].StartingPieceNum)

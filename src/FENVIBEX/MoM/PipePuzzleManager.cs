@@ -349,6 +349,10 @@ namespace FENVIBEX.MoM
         // Check for a winning condition
         private void CheckForWin()
         {
+            if (_puzzleData.Completed)
+            {
+                return;
+            }
             // Reset 'has been visited' tags.
             for(int i = 0; i < PuzzlePieces.Count; ++i)
             {

@@ -246,6 +246,10 @@ namespace FENVIBEX.MoM
 
         private void CheckForWin()
         {
+            if (_puzzleData.Completed)
+            {
+                return;
+            }
 
             for( int zoneIndex = 0; zoneIndex < _zones.Length; zoneIndex++)
             {
