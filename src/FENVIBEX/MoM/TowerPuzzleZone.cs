@@ -135,8 +135,7 @@ namespace FENVIBEX.MoM
 
 		protected virtual void OnDragOut(GameObject obj)
 		{
-			// UICamera.hoveredObject is read without a null check; a null there would throw.
-			TowerPuzzleZone temp = UICamera.hoveredObject.GetComponent<TowerPuzzleZone>();
+			TowerPuzzleZone temp = UICamera.hoveredObject != null ? UICamera.hoveredObject.GetComponent<TowerPuzzleZone>() : null;
 			if (temp == null) { HoverPiece(null); }
 			else { HoverPiece(temp); }
 			SetHighlight(false);
