@@ -252,16 +252,18 @@ namespace FENVIBEX.MoM
         {
             if (!this.puzzleClosed)
             {
+                this.puzzleClosed = true;
+                PuzzleViewBase closedPuzzle = CurrentPuzzle;
+                PuzzleClosedDelegate closedCallback = _callback;
+                _callback = null;
+                CurrentPuzzle = null;
 
                 MoM_GameViewManager.Show(true);
-                if (_callback != null)
+                if (closedCallback != null)
                 {
-                    _callback(completed);
+                    closedCallback(completed);
                 }
-                _callback = null;
-                UnityEngine.Object.Destroy(CurrentPuzzle.gameObject);
-                CurrentPuzzle = null;
-                this.puzzleClosed = true;
+                UnityEngine.Object.Destroy(closedPuzzle.gameObject);
             }
         }
 
