@@ -313,19 +313,19 @@ namespace FENVIBEX.MoM
                     }
                     
                     // Every pass writes the same value, so the result is the total turn count
-                    // times 60, in a random direction. For example, 2 turns gives 120, or 360-120
-                    // = 240.
+                    // times 60, wrapped within 360, in a random direction. For example, 2 turns
+                    // gives 120, or 360-120 = 240.
                     for(int turnCount = 0; turnCount < turnInfo[dialIndex];turnCount++ ) // items to remove
                     {
                         if ( isReverse )
                         {
-                            initialData.PuzzleLayout[dialIndex].DialOrientation = (RotatePuzzleData.RotateDialOrientation)(turnInfo[dialIndex] * 60);
+                            initialData.PuzzleLayout[dialIndex].DialOrientation = (RotatePuzzleData.RotateDialOrientation)((turnInfo[dialIndex] * 60) % 360);
                         }
                         else
                         {
-                            // A total of 6 or more turns gives a value of 0 or below, or 360 or
-                            // above, which is not a named orientation.
-                            initialData.PuzzleLayout[dialIndex].DialOrientation = (RotatePuzzleData.RotateDialOrientation)(360 - (turnInfo[dialIndex]*60));
+                            // The total is wrapped within 360, so any turn count gives a named
+                            // orientation.
+                            initialData.PuzzleLayout[dialIndex].DialOrientation = (RotatePuzzleData.RotateDialOrientation)((360 - (turnInfo[dialIndex]*60) % 360) % 360);
                         }
                     }
                 }   
