@@ -57,7 +57,7 @@ namespace FENVIBEX.MoM
                                         };
 
         /// <summary>
-        /// Set false when loading begins and true in LoadingComplete. It gates LoadGameScene so
+        /// Set false when loading begins or the game scene starts, and true in LoadingComplete. It gates LoadGameScene so
         /// early taps do nothing.
         /// </summary>
         private bool _loadingCompleted;
@@ -175,6 +175,7 @@ namespace FENVIBEX.MoM
         {
             if (_loadingCompleted)
             {
+                _loadingCompleted = false;
                 // A new game fades to black and begins the game here. A saved game already began
                 // during loading, so only the quote screen is faded.
                 if (!GameData.IsSavedGame)
