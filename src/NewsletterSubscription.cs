@@ -55,11 +55,29 @@ public class NewsletterSubscription : MonoBehaviour
     {
         if (null != m_NewslettersList)
         {
-            // The list is cleared, then rebuilt by RefreshNewsletterList, while the user's
-            // subscriptions are fetched in parallel; if the user list returns first,
-            // FindItemByName finds no items and nothing gets ticked.
+            // The list is cleared and rebuilt first; the user's subscriptions are fetched
+            // once the rebuilt list is in place so FindItemByName can find the items.
             m_NewslettersList.ClearList();
-            RefreshNewsletterList();
+            SubscriptionsGetListEndpoint ListRequest = new SubscriptionsGetListEndpoint("en", CoreApplication.Instance.OAuthGate);
+            ListRequest.Execute((UserSubscriptionGetSubscriptionData listData, WebError listError) =>
+            {
+                if (null == listError)
+                {
+                    m_NewslettersList.InitList(listData.Subscriptions);
+                }
+                else
+                {
+                    Debug.LogError($"Error {listError.status} while gathering the list of available subscription newsletter : {listError.error}");
+                }
+                _GetUserSubscriptions();
+            });
+        }
+    }
+
+    private void _GetUserSubscriptions()
+    {
+        if (null != m_NewslettersList)
+        {
             UserSubscriptionsGetListEndpoint Request = new UserSubscriptionsGetListEndpoint(null, CoreApplication.Instance.OAuthGate);
             Request.Execute((UserSubscriptionGetSubscriptionData subScriptionData, WebError webError) =>
             {
@@ -148,8 +166,10 @@ public class NewsletterSubscription : MonoBehaviour
 
     private void _OnSubscribe(bool p_State)
     {
-        // Sends an empty id array regardless of p_State.
-        UserSubscriptionsEditSubscriptionsEndpoint Request = new UserSubscriptionsEditSubscriptionsEndpoint(new int[0], null, CoreApplication.Instance.OAuthGate);
+        // Sends the ticked ids when subscribing, an empty id array otherwise.
+        UserSubscriptionsEditSubscriptionsEndpoint Request = (p_State && null != m_NewslettersList)
+            ? new UserSubscriptionsEditSubscriptionsEndpoint(m_NewslettersList.SelectedList, null, CoreApplication.Instance.OAuthGate)
+            : new UserSubscriptionsEditSubscriptionsEndpoint(new int[0], null, CoreApplication.Instance.OAuthGate);
         Request.Execute((WebError webError) =>
         {
             if (null == webError)
