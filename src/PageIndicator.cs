@@ -74,8 +74,8 @@ public class PageIndicator : MonoBehaviour
 			else
 			{
 				DestroyPipIndicators();
-				// This first Reposition runs before Destroy has taken effect at frame end, so it
-				// can still count the old pips.
+				// This first Reposition runs before Destroy has taken effect at frame end; the old
+				// pips are already detached from the table.
 				IndicatorTable.Reposition();
 				// Create Sprites as child Sprites to Table Object
 				EmptyPageSprites = new GameObject[numOfPages];
@@ -118,6 +118,7 @@ public class PageIndicator : MonoBehaviour
 			{
 				// Every entry must be non-null, or this throws. The array itself is kept, still
 				// holding destroyed objects, until it is replaced.
+				if (EmptyPageSprites[i] != null) EmptyPageSprites[i].transform.parent = null;
 				Destroy( EmptyPageSprites[i].gameObject );
 			}
 		}
