@@ -122,7 +122,7 @@ public class PicturePuzzlePiece : MonoBehaviour
       return;
     // The object now under the pointer decides the hover target; a pointer over no tile reports
     // null.
-    PicturePuzzlePiece component = UICamera.hoveredObject.GetComponent<PicturePuzzlePiece>();
+    PicturePuzzlePiece component = (UnityEngine.Object) UICamera.hoveredObject == (UnityEngine.Object) null ? (PicturePuzzlePiece) null : UICamera.hoveredObject.GetComponent<PicturePuzzlePiece>();
     if ((UnityEngine.Object) component == (UnityEngine.Object) null)
       this.HoverPiece((PicturePuzzlePiece) null);
     else
