@@ -585,7 +585,8 @@ namespace TorsaNix.UserInterface.SSO
         {
             PanelResetPassword.gameObject.SetActive(true);
             PanelResetPassword.PlayForward();
-            // Unlike the acknowledgement path, onFinished is not cleared first here.
+            // As on the acknowledgement path, onFinished is replaced with a fresh list first.
+            PanelLogin.onFinished = new System.Collections.Generic.List<EventDelegate>();
             PanelLogin.SetOnFinished(OnLoginDialogHidden);
             PanelLogin.PlayReverse();            
         }
@@ -649,6 +650,7 @@ namespace TorsaNix.UserInterface.SSO
         {
             Abort();
             AudioController.PlaySound(SoundID.UI_PaperSlideOut);
+            PanelSSOManager.onFinished = new System.Collections.Generic.List<EventDelegate>();
             PanelSSOManager.SetOnFinished(OnSSODialogHidden);
             PanelSSOManager.PlayReverse();
 
@@ -664,6 +666,7 @@ namespace TorsaNix.UserInterface.SSO
             // earlier visit.
             ButtonSignIn.isEnabled = AreRequirementsMet;
 
+            PanelWelcomeDialog.onFinished = new System.Collections.Generic.List<EventDelegate>();
             PanelWelcomeDialog.SetOnFinished(OnWelcomeDialogHidden);
             PanelWelcomeDialog.PlayReverse();
         }
@@ -728,6 +731,7 @@ namespace TorsaNix.UserInterface.SSO
             PanelLogin.PlayForward();
             ButtonSignIn.isEnabled = AreRequirementsMet;
 
+            PanelResetPassword.onFinished = new System.Collections.Generic.List<EventDelegate>();
             PanelResetPassword.SetOnFinished(OnResetPasswordDialogHidden);
             PanelResetPassword.PlayReverse();
         }
@@ -792,6 +796,7 @@ namespace TorsaNix.UserInterface.SSO
             PanelWelcomeDialog.gameObject.SetActive(true);
             PanelWelcomeDialog.PlayForward();
 
+            PanelLogin.onFinished = new System.Collections.Generic.List<EventDelegate>();
             PanelLogin.SetOnFinished(OnLoginDialogHidden);
             PanelLogin.PlayReverse();
         }
@@ -814,6 +819,7 @@ namespace TorsaNix.UserInterface.SSO
                 // attached to a panel that is already hidden.
                 if (PanelLogin.gameObject.activeInHierarchy)
                 {
+                    PanelLogin.onFinished = new System.Collections.Generic.List<EventDelegate>();
                     PanelLogin.SetOnFinished(OnLoginDialogHidden);
                     PanelLogin.PlayReverse();
                 }
@@ -852,6 +858,7 @@ namespace TorsaNix.UserInterface.SSO
             CoreApplication.Instance.OAuthGate.LogOut();
             CoreApplication.Instance.DisposeAWS();
 
+            PanelUserInfo.onFinished = new System.Collections.Generic.List<EventDelegate>();
             PanelUserInfo.SetOnFinished(OnUserInfoDialogHidden);
             PanelUserInfo.PlayReverse();
             ConnectedIndicator.SetActive(false);
