@@ -24,16 +24,16 @@ public class InvestigatorModel : ModelBase, IComparable
     if (obj == null)
       return 1;
     InvestigatorModel investigatorModel = obj as InvestigatorModel;
-    return !((UnityEngine.Object) investigatorModel != (UnityEngine.Object) null) ? throw new ArgumentException("Argument is not an Investigator Model cannot compare.") : Localization.Get(this.Name.Key, true).CompareTo(Localization.Get(investigatorModel.Name.Key, true));
+    return investigatorModel == null ? throw new ArgumentException("Argument is not an Investigator Model cannot compare.") : Localization.Get(this.Name.Key, true).CompareTo(Localization.Get(investigatorModel.Name.Key, true));
   }
 
   /// <summary>
   /// Portrait paths are built from the asset name, so renaming the asset needs the Resources files
   /// renamed to match.
   /// </summary>
-  public string ImagePath => "Textures/Investigators/OvalPortraits/Oval_" + ((UnityEngine.Object) this).name;
+  public string ImagePath => "Textures/Investigators/OvalPortraits/Oval_" + this.name;
 
-  public string IconPath => "Textures/Investigators/CirclePortraits/Circle_" + ((UnityEngine.Object) this).name;
+  public string IconPath => "Textures/Investigators/CirclePortraits/Circle_" + this.name;
 
   public Texture2D LoadImage() => Resources.Load<Texture2D>(this.ImagePath);
 

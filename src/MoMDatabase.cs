@@ -48,21 +48,21 @@ public class MoMDatabase : ScriptableObject
   /// <summary>
   /// Returns null when no scenarios are set or none has this Id; the first match wins.
   /// </summary>
-  public Scenario GetScenario(int id) => this._scenarios == null ? (Scenario) null : ((IEnumerable<Scenario>) this._scenarios).FirstOrDefault<Scenario>((Func<Scenario, bool>) (s => (UnityEngine.Object) s != (UnityEngine.Object) null && s.Id == id));
+  public Scenario GetScenario(int id) => this._scenarios == null ? (Scenario) null : ((IEnumerable<Scenario>) this._scenarios).FirstOrDefault<Scenario>((Func<Scenario, bool>) (s => s != null && s.Id == id));
 
   /// <summary>
   /// The name key is matched without regard to case.
   /// </summary>
-  public Scenario GetScenarioByName(string scenarioNameKey) => this._scenarios == null ? (Scenario) null : ((IEnumerable<Scenario>) this._scenarios).FirstOrDefault<Scenario>((Func<Scenario, bool>) (s => (UnityEngine.Object) s != (UnityEngine.Object) null && s.Name != null && string.Compare(s.Name.Key, scenarioNameKey, true) == 0));
+  public Scenario GetScenarioByName(string scenarioNameKey) => this._scenarios == null ? (Scenario) null : ((IEnumerable<Scenario>) this._scenarios).FirstOrDefault<Scenario>((Func<Scenario, bool>) (s => s != null && s.Name != null && string.Compare(s.Name.Key, scenarioNameKey, true) == 0));
 
   /// <summary>
   /// Finds the scenario that has any variant loading this scene.
   /// </summary>
   public Scenario GetScenarioBySceneName(string sceneName) => this._scenarios == null ? (Scenario) null : ((IEnumerable<Scenario>) this._scenarios).FirstOrDefault<Scenario>((Func<Scenario, bool>) (s =>
   {
-    if ((UnityEngine.Object) s == (UnityEngine.Object) null)
+    if (s == null)
       return false;
-    return !((UnityEngine.Object) s == (UnityEngine.Object) null) && ((IEnumerable<ScenarioVariant>) s.Variants).Any<ScenarioVariant>((Func<ScenarioVariant, bool>) (sv => (UnityEngine.Object) sv != (UnityEngine.Object) null && sv.SceneName == sceneName));
+    return s != null && ((IEnumerable<ScenarioVariant>) s.Variants).Any<ScenarioVariant>((Func<ScenarioVariant, bool>) (sv => sv != null && sv.SceneName == sceneName));
   }));
 
   /// <summary>
@@ -73,10 +73,10 @@ public class MoMDatabase : ScriptableObject
     ScenarioVariant variantByName = (ScenarioVariant) null;
     for (int index = 0; index < this._scenarios.Length; ++index)
     {
-      if ((UnityEngine.Object) this._scenarios[index] != (UnityEngine.Object) null)
+      if (this._scenarios[index] != null)
       {
         variantByName = this._scenarios[index].GetVariantByName(sceneName);
-        if ((UnityEngine.Object) variantByName != (UnityEngine.Object) null)
+        if (variantByName != null)
           return variantByName;
       }
     }
@@ -135,7 +135,7 @@ public class MoMDatabase : ScriptableObject
   {
     if (this._puzzlesSlide == null)
       return (SlidePuzzleModel) null;
-    IEnumerable<SlidePuzzleModel> source1 = ((IEnumerable<SlidePuzzleModel>) this._puzzlesSlide).Where<SlidePuzzleModel>((Func<SlidePuzzleModel, bool>) (puzzle => (UnityEngine.Object) puzzle != (UnityEngine.Object) null && puzzle.Size == size));
+    IEnumerable<SlidePuzzleModel> source1 = ((IEnumerable<SlidePuzzleModel>) this._puzzlesSlide).Where<SlidePuzzleModel>((Func<SlidePuzzleModel, bool>) (puzzle => puzzle != null && puzzle.Size == size));
     if (source1 == null)
       return (SlidePuzzleModel) null;
     if (source1.Count<SlidePuzzleModel>() == 0)
@@ -147,7 +147,7 @@ public class MoMDatabase : ScriptableObject
   /// <summary>
   /// Returns -1 when no slide puzzles are set, 0 when none match.
   /// </summary>
-  public int GetSlidePuzzleCountofSize(PicturePuzzleManager.PicturePuzzleType size, int difficulty) => this._puzzlesSlide == null ? -1 : ((IEnumerable<SlidePuzzleModel>) this._puzzlesSlide).Where<SlidePuzzleModel>((Func<SlidePuzzleModel, bool>) (puzzle => (UnityEngine.Object) puzzle != (UnityEngine.Object) null && puzzle.Size == size && puzzle.Difficulty == difficulty)).Count<SlidePuzzleModel>();
+  public int GetSlidePuzzleCountofSize(PicturePuzzleManager.PicturePuzzleType size, int difficulty) => this._puzzlesSlide == null ? -1 : ((IEnumerable<SlidePuzzleModel>) this._puzzlesSlide).Where<SlidePuzzleModel>((Func<SlidePuzzleModel, bool>) (puzzle => puzzle != null && puzzle.Size == size && puzzle.Difficulty == difficulty)).Count<SlidePuzzleModel>();
 
   /// <summary>
   /// Falls back to any lock puzzle when none is in the difficulty range.
@@ -156,11 +156,11 @@ public class MoMDatabase : ScriptableObject
   {
     if (this._puzzlesLock == null)
       return (LockPuzzleModel) null;
-    IEnumerable<LockPuzzleModel> source = ((IEnumerable<LockPuzzleModel>) this._puzzlesLock).Where<LockPuzzleModel>((Func<LockPuzzleModel, bool>) (puzzle => (UnityEngine.Object) puzzle != (UnityEngine.Object) null && puzzle.Difficulty >= minDifficulty && puzzle.Difficulty <= maxDifficulty));
+    IEnumerable<LockPuzzleModel> source = ((IEnumerable<LockPuzzleModel>) this._puzzlesLock).Where<LockPuzzleModel>((Func<LockPuzzleModel, bool>) (puzzle => puzzle != null && puzzle.Difficulty >= minDifficulty && puzzle.Difficulty <= maxDifficulty));
     return source == null || source.Count<LockPuzzleModel>() == 0 ? ((IEnumerable<LockPuzzleModel>) this._puzzlesLock).GetRandomElement<LockPuzzleModel>() : source.GetRandomElement<LockPuzzleModel>();
   }
 
-  public int GetLockPuzzleCountofDifficulty(int difficulty) => this._puzzlesLock == null ? -1 : ((IEnumerable<LockPuzzleModel>) this._puzzlesLock).Where<LockPuzzleModel>((Func<LockPuzzleModel, bool>) (puzzle => (UnityEngine.Object) puzzle != (UnityEngine.Object) null && puzzle.Difficulty == difficulty)).Count<LockPuzzleModel>();
+  public int GetLockPuzzleCountofDifficulty(int difficulty) => this._puzzlesLock == null ? -1 : ((IEnumerable<LockPuzzleModel>) this._puzzlesLock).Where<LockPuzzleModel>((Func<LockPuzzleModel, bool>) (puzzle => puzzle != null && puzzle.Difficulty == difficulty)).Count<LockPuzzleModel>();
 
   /// <summary>
   /// Same rule as the slide puzzle: size must match, difficulty range is a preference.
@@ -169,7 +169,7 @@ public class MoMDatabase : ScriptableObject
   {
     if (this._puzzlesTower == null)
       return (TowerPuzzleModel) null;
-    IEnumerable<TowerPuzzleModel> source1 = ((IEnumerable<TowerPuzzleModel>) this._puzzlesTower).Where<TowerPuzzleModel>((Func<TowerPuzzleModel, bool>) (puzzle => (UnityEngine.Object) puzzle != (UnityEngine.Object) null && puzzle.Size == size));
+    IEnumerable<TowerPuzzleModel> source1 = ((IEnumerable<TowerPuzzleModel>) this._puzzlesTower).Where<TowerPuzzleModel>((Func<TowerPuzzleModel, bool>) (puzzle => puzzle != null && puzzle.Size == size));
     if (source1 == null)
       return (TowerPuzzleModel) null;
     if (source1.Count<TowerPuzzleModel>() == 0)
@@ -178,7 +178,7 @@ public class MoMDatabase : ScriptableObject
     return source2 == null || source2.Count<TowerPuzzleModel>() == 0 ? source1.GetRandomElement<TowerPuzzleModel>() : source2.GetRandomElement<TowerPuzzleModel>();
   }
 
-  public int GetTowerPuzzleCountofDifficulty(int difficulty) => this._puzzlesTower == null ? -1 : ((IEnumerable<TowerPuzzleModel>) this._puzzlesTower).Where<TowerPuzzleModel>((Func<TowerPuzzleModel, bool>) (puzzle => (UnityEngine.Object) puzzle != (UnityEngine.Object) null && puzzle.Difficulty == difficulty)).Count<TowerPuzzleModel>();
+  public int GetTowerPuzzleCountofDifficulty(int difficulty) => this._puzzlesTower == null ? -1 : ((IEnumerable<TowerPuzzleModel>) this._puzzlesTower).Where<TowerPuzzleModel>((Func<TowerPuzzleModel, bool>) (puzzle => puzzle != null && puzzle.Difficulty == difficulty)).Count<TowerPuzzleModel>();
 
   /// <summary>
   /// Falls back to any pipe puzzle when none is in the difficulty range.
@@ -187,11 +187,11 @@ public class MoMDatabase : ScriptableObject
   {
     if (this._puzzlesPipe == null)
       return (PipePuzzleModel) null;
-    IEnumerable<PipePuzzleModel> source = ((IEnumerable<PipePuzzleModel>) this._puzzlesPipe).Where<PipePuzzleModel>((Func<PipePuzzleModel, bool>) (puzzle => (UnityEngine.Object) puzzle != (UnityEngine.Object) null && puzzle.Difficulty >= minDifficulty && puzzle.Difficulty <= maxDifficulty));
+    IEnumerable<PipePuzzleModel> source = ((IEnumerable<PipePuzzleModel>) this._puzzlesPipe).Where<PipePuzzleModel>((Func<PipePuzzleModel, bool>) (puzzle => puzzle != null && puzzle.Difficulty >= minDifficulty && puzzle.Difficulty <= maxDifficulty));
     return source == null || source.Count<PipePuzzleModel>() == 0 ? ((IEnumerable<PipePuzzleModel>) this._puzzlesPipe).GetRandomElement<PipePuzzleModel>() : source.GetRandomElement<PipePuzzleModel>();
   }
 
-  public int GetPipePuzzleCountofDifficulty(int difficulty) => this._puzzlesPipe == null ? -1 : ((IEnumerable<PipePuzzleModel>) this._puzzlesPipe).Where<PipePuzzleModel>((Func<PipePuzzleModel, bool>) (puzzle => (UnityEngine.Object) puzzle != (UnityEngine.Object) null && puzzle.Difficulty == difficulty)).Count<PipePuzzleModel>();
+  public int GetPipePuzzleCountofDifficulty(int difficulty) => this._puzzlesPipe == null ? -1 : ((IEnumerable<PipePuzzleModel>) this._puzzlesPipe).Where<PipePuzzleModel>((Func<PipePuzzleModel, bool>) (puzzle => puzzle != null && puzzle.Difficulty == difficulty)).Count<PipePuzzleModel>();
 
   /// <summary>
   /// Keeps the events whose type is in the given list.
@@ -205,7 +205,7 @@ public class MoMDatabase : ScriptableObject
   public IEnumerable<MythosEventModel> GetMythosEventsForType(
     MythosEventTypeModel type)
   {
-    return ((IEnumerable<MythosEventModel>) this._mythosEvents).Where<MythosEventModel>((Func<MythosEventModel, bool>) (e => (UnityEngine.Object) type == (UnityEngine.Object) e.Type));
+    return ((IEnumerable<MythosEventModel>) this._mythosEvents).Where<MythosEventModel>((Func<MythosEventModel, bool>) (e => type == e.Type));
   }
 
   /// <summary>
@@ -224,7 +224,7 @@ public class MoMDatabase : ScriptableObject
     {
       for (int index = 0; index < this._items.Length; ++index)
       {
-        if ((UnityEngine.Object) this._items[index] != (UnityEngine.Object) null)
+        if (this._items[index] != null)
           this._items[index].UnloadAssets();
       }
     }
@@ -232,7 +232,7 @@ public class MoMDatabase : ScriptableObject
     {
       for (int index = 0; index < this._monsters.Length; ++index)
       {
-        if ((UnityEngine.Object) this._monsters[index] != (UnityEngine.Object) null)
+        if (this._monsters[index] != null)
           this._monsters[index].UnloadAssets();
       }
     }
@@ -240,7 +240,7 @@ public class MoMDatabase : ScriptableObject
       return;
     for (int index = 0; index < this._mythosEvents.Length; ++index)
     {
-      if ((UnityEngine.Object) this._mythosEvents[index] != (UnityEngine.Object) null && this._mythosEvents[index].MythosEventLogic != null && this._mythosEvents[index].MythosEventLogic.IsLoaded)
+      if (this._mythosEvents[index] != null && this._mythosEvents[index].MythosEventLogic != null && this._mythosEvents[index].MythosEventLogic.IsLoaded)
         this._mythosEvents[index].MythosEventLogic.Unload();
     }
   }

@@ -95,7 +95,7 @@ public class PicturePuzzlePiece : MonoBehaviour
       Transform cachedTransform = UICamera.currentCamera.transform;
       // The drag plane faces the camera, or the panel when panelRegion is set, and passes through
       // the touch point, so drags stay in the tile's plane.
-      this.mPlane = new Plane((!((UnityEngine.Object) this.panelRegion != (UnityEngine.Object) null) ? cachedTransform.rotation : this.panelRegion.cachedTransform.rotation) * Vector3.back, UICamera.lastWorldPosition);
+      this.mPlane = new Plane((this.panelRegion == null ? cachedTransform.rotation : this.panelRegion.cachedTransform.rotation) * Vector3.back, UICamera.lastWorldPosition);
     }
     else
     {
@@ -122,8 +122,8 @@ public class PicturePuzzlePiece : MonoBehaviour
       return;
     // The object now under the pointer decides the hover target; a pointer over no tile reports
     // null.
-    PicturePuzzlePiece component = (UnityEngine.Object) UICamera.hoveredObject == (UnityEngine.Object) null ? (PicturePuzzlePiece) null : UICamera.hoveredObject.GetComponent<PicturePuzzlePiece>();
-    if ((UnityEngine.Object) component == (UnityEngine.Object) null)
+    PicturePuzzlePiece component = UICamera.hoveredObject == null ? (PicturePuzzlePiece) null : UICamera.hoveredObject.GetComponent<PicturePuzzlePiece>();
+    if (component == null)
       this.HoverPiece((PicturePuzzlePiece) null);
     else
       this.HoverPiece(component);
@@ -163,7 +163,7 @@ public class PicturePuzzlePiece : MonoBehaviour
   {
     // With a panel, the position is accumulated in mTargetPos and rounded to whole local units,
     // with Z at -10 to draw above the other tiles.
-    if ((UnityEngine.Object) this.panelRegion != (UnityEngine.Object) null)
+    if (this.panelRegion != null)
     {
       this.mTargetPos += worldDelta;
       ((Component) this).gameObject.transform.position = this.mTargetPos;
