@@ -56,7 +56,7 @@ public class PicturePuzzlePiece : MonoBehaviour
   /// Cached once in Start, so the widget must be on this same GameObject or the alpha changes in
   /// OnPress will fail.
   /// </summary>
-  private void Start() => this._puzzleWidget = ((Component) this).gameObject.GetComponent<UIWidget>();
+  private void Start() => this._puzzleWidget = this.gameObject.GetComponent<UIWidget>();
 
   /// <summary>
   /// Snaps to RestPosition first so the tween below runs from there to the same point, which leaves
@@ -64,9 +64,9 @@ public class PicturePuzzlePiece : MonoBehaviour
   /// </summary>
   public void Initialize()
   {
-    ((Component) this).transform.localPosition = this.RestPosition;
+    this.transform.localPosition = this.RestPosition;
     this.TweenToRestPosition();
-    this.PuzzlePieceCollider = ((Component) this).gameObject.GetComponent<BoxCollider>();
+    this.PuzzlePieceCollider = this.gameObject.GetComponent<BoxCollider>();
   }
 
   private void OnPress(bool pressed)
@@ -74,7 +74,7 @@ public class PicturePuzzlePiece : MonoBehaviour
     float timeScale = Time.timeScale;
     // Ignores input while the game is slowed below 0.01 but not fully paused, and while this
     // component or its object is inactive.
-    if ((double) timeScale < 0.00999999977648258 && (double) timeScale != 0.0 || !this.enabled || !NGUITools.GetActive(((Component) this).gameObject))
+    if (timeScale < 0.01f && timeScale != 0f || !this.enabled || !NGUITools.GetActive(this.gameObject))
       return;
     if (pressed)
     {
@@ -122,20 +122,20 @@ public class PicturePuzzlePiece : MonoBehaviour
       return;
     // The object now under the pointer decides the hover target; a pointer over no tile reports
     // null.
-    PicturePuzzlePiece component = UICamera.hoveredObject == null ? (PicturePuzzlePiece) null : UICamera.hoveredObject.GetComponent<PicturePuzzlePiece>();
+    PicturePuzzlePiece component = UICamera.hoveredObject == null ? null : UICamera.hoveredObject.GetComponent<PicturePuzzlePiece>();
     if (component == null)
-      this.HoverPiece((PicturePuzzlePiece) null);
+      this.HoverPiece(null);
     else
       this.HoverPiece(component);
   }
 
   private void OnDrag(Vector2 delta)
   {
-    if (!this.mPressed || this.mTouchID != UICamera.currentTouchID || !this.enabled || !NGUITools.GetActive(((Component) this).gameObject))
+    if (!this.mPressed || this.mTouchID != UICamera.currentTouchID || !this.enabled || !NGUITools.GetActive(this.gameObject))
       return;
     // Lets NGUI decide from drag distance whether the release still counts as a click.
     UICamera.currentTouch.clickNotification = UICamera.ClickNotification.BasedOnDelta;
-    Ray ray = UICamera.currentCamera.ScreenPointToRay((Vector3) UICamera.currentTouch.pos);
+    Ray ray = UICamera.currentCamera.ScreenPointToRay(UICamera.currentTouch.pos);
     float enter = 0.0f;
     if (!this.mPlane.Raycast(ray, out enter))
       return;
@@ -149,12 +149,12 @@ public class PicturePuzzlePiece : MonoBehaviour
       this.mStarted = true;
       worldDelta = Vector3.zero;
     }
-    if ((double) worldDelta.x != 0.0 || (double) worldDelta.y != 0.0)
+    if (worldDelta.x != 0f || worldDelta.y != 0f)
     {
-      worldDelta = ((Component) this).gameObject.transform.InverseTransformDirection(worldDelta);
+      worldDelta = this.gameObject.transform.InverseTransformDirection(worldDelta);
       // The scale (1,1,0) removes local Z, so the tile moves only across its own plane.
       worldDelta.Scale(this.scale);
-      worldDelta = ((Component) this).gameObject.transform.TransformDirection(worldDelta);
+      worldDelta = this.gameObject.transform.TransformDirection(worldDelta);
     }
     this.Move(worldDelta);
   }
@@ -166,15 +166,15 @@ public class PicturePuzzlePiece : MonoBehaviour
     if (this.panelRegion != null)
     {
       this.mTargetPos += worldDelta;
-      ((Component) this).gameObject.transform.position = this.mTargetPos;
-      Vector3 localPosition = ((Component) this).gameObject.transform.localPosition;
+      this.gameObject.transform.position = this.mTargetPos;
+      Vector3 localPosition = this.gameObject.transform.localPosition;
       localPosition.x = Mathf.Round(localPosition.x);
       localPosition.y = Mathf.Round(localPosition.y);
       localPosition.z = -10f;
-      ((Component) this).gameObject.transform.localPosition = localPosition;
+      this.gameObject.transform.localPosition = localPosition;
     }
     else
-      ((Component) this).gameObject.transform.position += worldDelta;
+      this.gameObject.transform.position += worldDelta;
   }
 
   /// <summary>
@@ -183,13 +183,13 @@ public class PicturePuzzlePiece : MonoBehaviour
   /// </summary>
   private void CancelMovement()
   {
-    Vector3 localPosition = ((Component) this).gameObject.transform.localPosition;
-    localPosition.x = (float) Mathf.RoundToInt(localPosition.x);
-    localPosition.y = (float) Mathf.RoundToInt(localPosition.y);
+    Vector3 localPosition = this.gameObject.transform.localPosition;
+    localPosition.x = Mathf.RoundToInt(localPosition.x);
+    localPosition.y = Mathf.RoundToInt(localPosition.y);
     localPosition.z = 0.0f;
-    localPosition.z = (float) Mathf.RoundToInt(localPosition.z);
-    ((Component) this).gameObject.transform.localPosition = localPosition;
-    this.mTargetPos = ((Component) this).gameObject.transform.position;
+    localPosition.z = Mathf.RoundToInt(localPosition.z);
+    this.gameObject.transform.localPosition = localPosition;
+    this.mTargetPos = this.gameObject.transform.position;
   }
 
   private void TweenToPosition(Vector3 endPos)
@@ -197,8 +197,8 @@ public class PicturePuzzlePiece : MonoBehaviour
     this.IsTweening = true;
     this.TweenPos.to = endPos;
     // Starts from where the tile is now, so a tween after a drag runs from the drop point.
-    this.TweenPos.from = ((Component) this).transform.localPosition;
-    FENVIBEXTools.ResetPlayForward((UITweener) this.TweenPos);
+    this.TweenPos.from = this.transform.localPosition;
+    FENVIBEXTools.ResetPlayForward(this.TweenPos);
   }
 
   public void TweenToRestPosition() => this.TweenToPosition(this.RestPosition);
