@@ -84,18 +84,18 @@ public class AvailableComponentsManager
   {
     if (model == null || this._featureCounts == null || !this._featureCounts.ContainsKey(model))
       return;
-    int num = this._featureCounts[model];
-    if (num <= 0)
+    int count = this._featureCounts[model];
+    if (count <= 0)
       return;
-    this._featureCounts[model] = Mathf.Max(num - 1, 0);
+    this._featureCounts[model] = Mathf.Max(count - 1, 0);
   }
 
   public void UseAll(FeatureModel model)
   {
     if (this._featureCounts == null || !this._featureCounts.ContainsKey(model))
       return;
-    int num2 = this._featureCounts[model];
-    if (num2 <= 0)
+    int count = this._featureCounts[model];
+    if (count <= 0)
       return;
     this._featureCounts[model] = 0;
   }

@@ -68,17 +68,17 @@ namespace FENVIBEX.MoM
                         // others, so the sum stays 1. Example with four at 0.25: picked drops to
                         // 0.04, the others rise to 0.32 each. With one investigator the divisor is
                         // zero, but that value is never applied.
-                        float num = RandomSelectionWeights[randomWeightedIndex] * 0.84f;
-                        float num2 = num / (float)(RandomSelectionWeights.Count - 1);
+                        float weightTaken = RandomSelectionWeights[randomWeightedIndex] * 0.84f;
+                        float weightShare = weightTaken / (float)(RandomSelectionWeights.Count - 1);
                         for (int i = 0; i < RandomSelectionWeights.Count; i++)
                         {
                             if (i == randomWeightedIndex)
                             {
-                                RandomSelectionWeights[i] -= num;
+                                RandomSelectionWeights[i] -= weightTaken;
                             }
                             else
                             {
-                                RandomSelectionWeights[i] += num2;
+                                RandomSelectionWeights[i] += weightShare;
                             }
                         }
                     }

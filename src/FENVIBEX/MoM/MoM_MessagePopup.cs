@@ -162,7 +162,7 @@ namespace FENVIBEX.MoM
             InitializePopup(messageLocalization, style, placement);
             // Counts the buttons that will be visible: non-null items, minus flagged items whose
             // flag is false, plus a cancel button that has an event.
-            int num = 0;
+            int visibleButtonCount = 0;
             for (int i = 0; i < items.Length; i++)
             {
                 if (items[i] == null)
@@ -172,18 +172,18 @@ namespace FENVIBEX.MoM
 
                 if (!(items[i] is MessageChoiceItemWithFlag messageChoiceItemWithFlag) || messageChoiceItemWithFlag.Value)
                 {
-                    num++;
+                    visibleButtonCount++;
                 }
             }
 
             if (cancelChoice != null && cancelChoice.Event != null)
             {
-                num++;
+                visibleButtonCount++;
             }
 
             // With more than four buttons the popup is moved from y 100 to y 200 so the taller
             // stack fits.
-            if (num > 4)
+            if (visibleButtonCount > 4)
             {
                 base.transform.localPosition = new Vector3(0f, 200f, 0f); ;
             }
@@ -436,9 +436,9 @@ namespace FENVIBEX.MoM
                 // Icon width is scaled against a reference of 0.29257143 world units, which maps
                 // to 88 px. A sprite that is twice as wide gives 176 px. With no sprite the scale
                 // is 1.
-                float num = ((style.NodeSprite != null) ? ((float)style.NodeSprite.rect.width / style.NodeSprite.pixelsPerUnit) : 0.29257143f);
-                float num2 = num / 0.29257143f;
-                int width = (int)(88f * num2);
+                float spriteWorldWidth = ((style.NodeSprite != null) ? ((float)style.NodeSprite.rect.width / style.NodeSprite.pixelsPerUnit) : 0.29257143f);
+                float widthScale = spriteWorldWidth / 0.29257143f;
+                int width = (int)(88f * widthScale);
                 uI2DSprite.width = width;
                 if (uISprite != null)
                 {

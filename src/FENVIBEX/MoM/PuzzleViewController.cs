@@ -143,13 +143,13 @@ namespace FENVIBEX.MoM
             // only the latest caller is told.
             this._callback = callbackPuzzleClosed;
             this.puzzleClosed = false;
-            GameObject obj2 = NGUITools.AddChild(base.gameObject, this.PicturePuzzlePrefab);
-            PicturePuzzleView component = obj2.GetComponent<PicturePuzzleView>();
-            if (component != null)
+            GameObject puzzleObject = NGUITools.AddChild(base.gameObject, this.PicturePuzzlePrefab);
+            PicturePuzzleView puzzleView = puzzleObject.GetComponent<PicturePuzzleView>();
+            if (puzzleView != null)
             {
-                component.CreatePicturePuzzle(saveData);
-                component.Show();
-                this.CurrentPuzzle = component;
+                puzzleView.CreatePicturePuzzle(saveData);
+                puzzleView.Show();
+                this.CurrentPuzzle = puzzleView;
                 // The handler is subscribed after Show, so a close raised during creation is not
                 // reported.
                 this.CurrentPuzzle.PuzzleClosed -= this.OnPuzzleClosed;
@@ -161,14 +161,14 @@ namespace FENVIBEX.MoM
         {
             this._callback = callbackPuzzleClosed;
             this.puzzleClosed = false;
-            GameObject obj2 = NGUITools.AddChild(base.gameObject, this.LockPuzzlePrefab);
-            LockPuzzleView component = obj2.GetComponent<LockPuzzleView>();
+            GameObject puzzleObject = NGUITools.AddChild(base.gameObject, this.LockPuzzlePrefab);
+            LockPuzzleView puzzleView = puzzleObject.GetComponent<LockPuzzleView>();
 
-            if (component != null)
+            if (puzzleView != null)
             {                
-                component.CreateLockPuzzle(saveData);
-                component.Show();
-                this.CurrentPuzzle = component;
+                puzzleView.CreateLockPuzzle(saveData);
+                puzzleView.Show();
+                this.CurrentPuzzle = puzzleView;
                 this.CurrentPuzzle.PuzzleClosed -= this.OnPuzzleClosed;
                 this.CurrentPuzzle.PuzzleClosed += this.OnPuzzleClosed;
             }
@@ -178,17 +178,17 @@ namespace FENVIBEX.MoM
         {
             this._callback = callbackPuzzleClosed;
             this.puzzleClosed = false;
-            GameObject obj2 = NGUITools.AddChild(base.gameObject, this.CodePuzzlePrefab);
-            CodePuzzleView component = obj2.GetComponent<CodePuzzleView>();
+            GameObject puzzleObject = NGUITools.AddChild(base.gameObject, this.CodePuzzlePrefab);
+            CodePuzzleView puzzleView = puzzleObject.GetComponent<CodePuzzleView>();
            
-            if (component != null)
+            if (puzzleView != null)
             {
                 // Only this view type is moved to the PuzzleUI layer here, and only its root
                 // object.
-                component.gameObject.layer = LayerMask.NameToLayer("PuzzleUI");
-                component.CreateCodePuzzle(saveData);
-                component.Show();
-                this.CurrentPuzzle = component;
+                puzzleView.gameObject.layer = LayerMask.NameToLayer("PuzzleUI");
+                puzzleView.CreateCodePuzzle(saveData);
+                puzzleView.Show();
+                this.CurrentPuzzle = puzzleView;
                 this.CurrentPuzzle.PuzzleClosed -= this.OnPuzzleClosed;
                 this.CurrentPuzzle.PuzzleClosed += this.OnPuzzleClosed;
             }
@@ -198,13 +198,13 @@ namespace FENVIBEX.MoM
         {
             this._callback = callbackPuzzleClosed;
             this.puzzleClosed = false;
-            GameObject obj2 = NGUITools.AddChild(base.gameObject, this.TowerPuzzlePrefab);
-            TowerPuzzleView component = obj2.GetComponent<TowerPuzzleView>();
-            if (component != null)
+            GameObject puzzleObject = NGUITools.AddChild(base.gameObject, this.TowerPuzzlePrefab);
+            TowerPuzzleView puzzleView = puzzleObject.GetComponent<TowerPuzzleView>();
+            if (puzzleView != null)
             {
-               component.CreateTowerPuzzle(saveData);
-                component.Show();
-                this.CurrentPuzzle = component;
+               puzzleView.CreateTowerPuzzle(saveData);
+                puzzleView.Show();
+                this.CurrentPuzzle = puzzleView;
                 this.CurrentPuzzle.PuzzleClosed -= this.OnPuzzleClosed;
                 this.CurrentPuzzle.PuzzleClosed += this.OnPuzzleClosed;
             }
@@ -214,13 +214,13 @@ namespace FENVIBEX.MoM
         {
             this._callback = callbackPuzzleClosed;
             this.puzzleClosed = false;
-            GameObject obj2 = NGUITools.AddChild(base.gameObject, this.PipePuzzlePrefab);
-            PipePuzzleView component = obj2.GetComponent<PipePuzzleView>();
-            if (component != null)
+            GameObject puzzleObject = NGUITools.AddChild(base.gameObject, this.PipePuzzlePrefab);
+            PipePuzzleView puzzleView = puzzleObject.GetComponent<PipePuzzleView>();
+            if (puzzleView != null)
             {
-                component.CreatePipePuzzle(saveData);
-                component.Show();
-                this.CurrentPuzzle = component;
+                puzzleView.CreatePipePuzzle(saveData);
+                puzzleView.Show();
+                this.CurrentPuzzle = puzzleView;
                 this.CurrentPuzzle.PuzzleClosed -= this.OnPuzzleClosed;
                 this.CurrentPuzzle.PuzzleClosed += this.OnPuzzleClosed;
             }
@@ -230,13 +230,13 @@ namespace FENVIBEX.MoM
         {
             this._callback = callbackPuzzleClosed;
             this.puzzleClosed = false;
-            GameObject obj2 = NGUITools.AddChild(base.gameObject, this.RotatePuzzlePrefab);
-            RotatePuzzleView component = obj2.GetComponent<RotatePuzzleView>();
-            if (component != null)
+            GameObject puzzleObject = NGUITools.AddChild(base.gameObject, this.RotatePuzzlePrefab);
+            RotatePuzzleView puzzleView = puzzleObject.GetComponent<RotatePuzzleView>();
+            if (puzzleView != null)
             {
-                component.CreateRotatePuzzle(saveData);
-                component.Show();
-                this.CurrentPuzzle = component;
+                puzzleView.CreateRotatePuzzle(saveData);
+                puzzleView.Show();
+                this.CurrentPuzzle = puzzleView;
                 this.CurrentPuzzle.PuzzleClosed -= this.OnPuzzleClosed;
                 this.CurrentPuzzle.PuzzleClosed += this.OnPuzzleClosed;
             }
