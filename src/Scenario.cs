@@ -167,14 +167,14 @@ public class Scenario : ModelBase
   {
     if (this.GeneratedStartingItems != null)
       this.GeneratedStartingItems.Clear();
-    List<ItemModel> itemModelList1 = new List<ItemModel>(16 /*0x10*/);
-    List<InitialItemRandom> initialItemRandomList = new List<InitialItemRandom>(16 /*0x10*/);
+    List<ItemModel> fixedItems = new List<ItemModel>(16);
+    List<InitialItemRandom> randomItemRules = new List<InitialItemRandom>(16);
     if (this._initialItemsToSpawn != null)
-      itemModelList1.AddRange((IEnumerable<ItemModel>) this._initialItemsToSpawn);
+      fixedItems.AddRange(this._initialItemsToSpawn);
     if (this._initialItemsAlreadyInScene != null)
-      itemModelList1.AddRange((IEnumerable<ItemModel>) this._initialItemsAlreadyInScene);
+      fixedItems.AddRange(this._initialItemsAlreadyInScene);
     if (this.InitialItemsRandom != null)
-      initialItemRandomList.AddRange((IEnumerable<InitialItemRandom>) this.InitialItemsRandom);
+      randomItemRules.AddRange(this.InitialItemsRandom);
     if (investigators != null)
     {
       for (int index = 0; index < investigators.Count; ++index)
@@ -182,43 +182,43 @@ public class Scenario : ModelBase
         if (investigators[index] != null)
         {
           if (investigators[index].SpecificStartingItems != null)
-            itemModelList1.AddRange((IEnumerable<ItemModel>) investigators[index].SpecificStartingItems);
+            fixedItems.AddRange(investigators[index].SpecificStartingItems);
           if (investigators[index].RandomStartingItems != null)
-            initialItemRandomList.AddRange((IEnumerable<InitialItemRandom>) investigators[index].RandomStartingItems);
+            randomItemRules.AddRange(investigators[index].RandomStartingItems);
         }
       }
     }
     // Blacklist and reserved arrays must be non-null here; unlike the other arrays they are not
     // guarded.
-    List<ItemModel> list = new List<ItemModel>(MoMDBManager.CollectionManager.GetAvailableItems().Where<ItemModel>((Func<ItemModel, bool>) (item => !((IEnumerable<ItemModel>) this._blacklistedItems).Contains<ItemModel>(item) && !((IEnumerable<ItemModel>) this._reservedItems).Contains<ItemModel>(item))));
-    List<ItemModel> itemModelList2 = new List<ItemModel>(16 /*0x10*/);
-    foreach (ItemModel itemModel in itemModelList1)
+    List<ItemModel> itemPool = new List<ItemModel>(MoMDBManager.CollectionManager.GetAvailableItems().Where<ItemModel>((Func<ItemModel, bool>) (item => !((IEnumerable<ItemModel>) this._blacklistedItems).Contains<ItemModel>(item) && !((IEnumerable<ItemModel>) this._reservedItems).Contains<ItemModel>(item))));
+    List<ItemModel> startingItems = new List<ItemModel>(16);
+    foreach (ItemModel itemModel in fixedItems)
     {
       if (itemModel != null)
       {
         // Fixed items leave the random pool so a random draw cannot duplicate them. A fixed item
         // listed twice is still added twice.
-        list.Remove(itemModel);
-        itemModelList2.Add(itemModel);
+        itemPool.Remove(itemModel);
+        startingItems.Add(itemModel);
       }
     }
-    ItemModel itemModel1 = (ItemModel) null;
-    foreach (InitialItemRandom initialItemRandom in initialItemRandomList)
+    ItemModel randomItem = null;
+    foreach (InitialItemRandom initialItemRandom in randomItemRules)
     {
       if (initialItemRandom != null)
       {
-        itemModel1 = MoM_ItemManager.GetRandomItem((IEnumerable<ItemModel>) list, initialItemRandom.Filter, initialItemRandom.IncludeTraits, initialItemRandom.ExcludeTraits);
-        if (!(itemModel1 == null))
+        randomItem = MoM_ItemManager.GetRandomItem((IEnumerable<ItemModel>) itemPool, initialItemRandom.Filter, initialItemRandom.IncludeTraits, initialItemRandom.ExcludeTraits);
+        if (randomItem != null)
         {
           // Removing each draw keeps later draws distinct. A filter that matches nothing adds no
           // item.
-          list.Remove(itemModel1);
-          itemModelList2.Add(itemModel1);
+          itemPool.Remove(randomItem);
+          startingItems.Add(randomItem);
         }
       }
     }
-    this.GeneratedStartingItems = new List<ItemModel>((IEnumerable<ItemModel>) itemModelList2);
-    return itemModelList2;
+    this.GeneratedStartingItems = new List<ItemModel>(startingItems);
+    return startingItems;
   }
 
   [Serializable]
