@@ -287,21 +287,21 @@ namespace FENVIBEX.MoM
             {
                 Camera main = Camera.main;
                 Camera mainCamera = UICamera.mainCamera;
-                Transform transform = ((_placement.Pivot == FENVIBEX.Common.PopupPlacement.PopupCenterOn.InsideIcon) ? _spriteIconInside.transform : _spriteIconOutside.transform);
+                Transform iconTransform = ((_placement.Pivot == FENVIBEX.Common.PopupPlacement.PopupCenterOn.InsideIcon) ? _spriteIconInside.transform : _spriteIconOutside.transform);
                 // Viewport offset from the popup's anchor to the icon that should sit over the
                 // board spot.
-                Vector3 vector = mainCamera.WorldToViewportPoint((base.transform.parent != null) ? base.transform.parent.position : base.transform.position) - mainCamera.WorldToViewportPoint(transform.position);
+                Vector3 iconViewportOffset = mainCamera.WorldToViewportPoint((base.transform.parent != null) ? base.transform.parent.position : base.transform.position) - mainCamera.WorldToViewportPoint(iconTransform.position);
                 // First estimate of the camera target, based on the current camera and zoom.
-                Vector3 cameraPosition = main.ViewportToWorldPoint(main.WorldToViewportPoint(_placement.WorldPosition) + vector);
+                Vector3 cameraPosition = main.ViewportToWorldPoint(main.WorldToViewportPoint(_placement.WorldPosition) + iconViewportOffset);
                 Vector3 focalPointPosition = FENVIBEX.Common.CameraController.FocalPoint.position;
                 float zoomPercentage = FENVIBEX.Common.CameraController.ZoomPercentage;
                 // The camera is snapped to zoom 1 temporarily so the offset can be measured again
                 // at that zoom; the original focus and zoom are restored next, so the visible move
                 // is a smooth tween from the untouched view.
                 FENVIBEX.Common.CameraController.SnapCameraTo(cameraPosition, 1f);
-                Vector3 cameraPosition2 = main.ViewportToWorldPoint(main.WorldToViewportPoint(_placement.WorldPosition) + vector);
+                Vector3 cameraTargetAtZoom1 = main.ViewportToWorldPoint(main.WorldToViewportPoint(_placement.WorldPosition) + iconViewportOffset);
                 FENVIBEX.Common.CameraController.SnapCameraTo(focalPointPosition, zoomPercentage);
-                FENVIBEX.Common.CameraController.MoveCameraTo(cameraPosition2, 1f, 1f, OnCameraMoveFinished);
+                FENVIBEX.Common.CameraController.MoveCameraTo(cameraTargetAtZoom1, 1f, 1f, OnCameraMoveFinished);
             }
             else
             {
@@ -364,8 +364,8 @@ namespace FENVIBEX.MoM
         /// </summary>
         private void InitializePorthole(FENVIBEX.Common.PopupStyle style, FENVIBEX.Common.PopupPlacement placement)
         {
-            UI2DSprite uI2DSprite = null;
-            UISprite uISprite = null;
+            UI2DSprite iconSprite = null;
+            UISprite extraSprite = null;
             if (_spriteIconInside != null)
             {
                 _spriteIconInside.gameObject.SetActive(value: false);
@@ -381,7 +381,7 @@ namespace FENVIBEX.MoM
                 _spriteExtraOutside.gameObject.SetActive(value: false);
             }
 
-            if ((bool)_spriteExtraInside)
+            if (_spriteExtraInside != null)
             {
                 _spriteExtraInside.gameObject.SetActive(value: false);
             }
@@ -392,18 +392,18 @@ namespace FENVIBEX.MoM
                 {
                     if (placement.Pivot == FENVIBEX.Common.PopupPlacement.PopupCenterOn.InsideIcon)
                     {
-                        uI2DSprite = _spriteIconInside;
+                        iconSprite = _spriteIconInside;
                         if (!string.IsNullOrEmpty(style.SpriteExtraName))
                         {
-                            uISprite = _spriteExtraInside;
+                            extraSprite = _spriteExtraInside;
                         }
                     }
                     else
                     {
-                        uI2DSprite = _spriteIconOutside;
+                        iconSprite = _spriteIconOutside;
                         if (!string.IsNullOrEmpty(style.SpriteExtraName))
                         {
-                            uISprite = _spriteExtraOutside;
+                            extraSprite = _spriteExtraOutside;
                         }
                     }
                 }
@@ -411,11 +411,11 @@ namespace FENVIBEX.MoM
                 {
                     if (placement.Pivot == FENVIBEX.Common.PopupPlacement.PopupCenterOn.InsideIcon)
                     {
-                        uI2DSprite = _spriteIconInside;
+                        iconSprite = _spriteIconInside;
                     }
                     else
                     {
-                        uI2DSprite = _spriteIconOutside;
+                        iconSprite = _spriteIconOutside;
                     }
                 }
             }
@@ -429,48 +429,48 @@ namespace FENVIBEX.MoM
                 _spriteIconInside.transform.localPosition = localPosition;
             }
 
-            if (uI2DSprite != null)
+            if (iconSprite != null)
             {
-                uI2DSprite.gameObject.SetActive(value: true);
-                uI2DSprite.sprite2D = style.NodeSprite;
+                iconSprite.gameObject.SetActive(value: true);
+                iconSprite.sprite2D = style.NodeSprite;
                 // Icon width is scaled against a reference of 0.29257143 world units, which maps
                 // to 88 px. A sprite that is twice as wide gives 176 px. With no sprite the scale
                 // is 1.
                 float spriteWorldWidth = ((style.NodeSprite != null) ? ((float)style.NodeSprite.rect.width / style.NodeSprite.pixelsPerUnit) : 0.29257143f);
                 float widthScale = spriteWorldWidth / 0.29257143f;
                 int width = (int)(88f * widthScale);
-                uI2DSprite.width = width;
-                if (uISprite != null)
+                iconSprite.width = width;
+                if (extraSprite != null)
                 {
-                    uISprite.gameObject.SetActive(value: true);
-                    uISprite.spriteName = style.SpriteExtraName;
+                    extraSprite.gameObject.SetActive(value: true);
+                    extraSprite.spriteName = style.SpriteExtraName;
                 }
             }
 
-            UILabel component = _localizedText.GetComponent<UILabel>();
-            if (component != null)
+            UILabel label = _localizedText.GetComponent<UILabel>();
+            if (label != null)
             {
                 
-                Vector3 localPosition2 = component.transform.localPosition;
+                Vector3 labelPosition = label.transform.localPosition;
                 if (placement.Pivot == FENVIBEX.Common.PopupPlacement.PopupCenterOn.InsideIcon)
                 {
-                    localPosition2.x = 70f;
-                    component.transform.localPosition = localPosition2;
+                    labelPosition.x = 70f;
+                    label.transform.localPosition = labelPosition;
                     // With the inside icon, the text is shifted right and made narrower
                     // (background minus 160, or 504 with no background). Otherwise it is centred
                     // (minus 70, or 590).
-                    component.width = ((_widgetBackground != null) ? (_widgetBackground.width - 160) : 504);
-                    component.alignment = NGUIText.Alignment.Left;
+                    label.width = ((_widgetBackground != null) ? (_widgetBackground.width - 160) : 504);
+                    label.alignment = NGUIText.Alignment.Left;
                 }
                 else
                 {
-                    localPosition2.x = 0f;
-                    component.transform.localPosition = localPosition2;
-                    component.width = ((_widgetBackground != null) ? (_widgetBackground.width - 70) : 590);
-                    component.alignment = NGUIText.Alignment.Center;
+                    labelPosition.x = 0f;
+                    label.transform.localPosition = labelPosition;
+                    label.width = ((_widgetBackground != null) ? (_widgetBackground.width - 70) : 590);
+                    label.alignment = NGUIText.Alignment.Center;
                 }
 
-                component.UpdateAnchors();
+                label.UpdateAnchors();
             }
         }
 

@@ -178,7 +178,7 @@ namespace FENVIBEX.MoM
             }
             // Reports the tile now under the pointer, or null when the pointer is not over a tile,
             // so the owner can clear its hover target.
-            PipePuzzlePiece pipePiece = (UICamera.hoveredObject != null) ? UICamera.hoveredObject.GetComponent<PipePuzzlePiece>() as PipePuzzlePiece : null;
+            PipePuzzlePiece pipePiece = (UICamera.hoveredObject != null) ? UICamera.hoveredObject.GetComponent<PipePuzzlePiece>() : null;
             if (pipePiece == null)
             {
                 this.HoverPiece.Invoke(null);
