@@ -85,19 +85,19 @@ public class MoMDatabase : ScriptableObject
 
   public IEnumerable<string> GetIAPSKUs()
   {
-    List<string> stringList = new List<string>();
+    List<string> skus = new List<string>();
     // Only IAP scenarios, and only non-empty SKUs, are returned.
-    IEnumerable<Scenario> source = ((IEnumerable<Scenario>) this._scenarios).Where<Scenario>((Func<Scenario, bool>) (s => s.IsIAP));
-    if (source != null)
+    IEnumerable<Scenario> iapScenarios = ((IEnumerable<Scenario>) this._scenarios).Where<Scenario>((Func<Scenario, bool>) (s => s.IsIAP));
+    if (iapScenarios != null)
     {
-      foreach (Scenario scenario in source)
+      foreach (Scenario scenario in iapScenarios)
       {
         string sku = scenario.GetSKU();
         if (!string.IsNullOrEmpty(sku))
-          stringList.Add(sku);
+          skus.Add(sku);
       }
     }
-    return (IEnumerable<string>) stringList;
+    return (IEnumerable<string>) skus;
   }
 
   public ProductModel GetProductByCode(string code) => ((IEnumerable<ProductModel>) this.GetProducts()).FirstOrDefault<ProductModel>((Func<ProductModel, bool>) (p => p.ProductCode == code));
@@ -119,10 +119,10 @@ public class MoMDatabase : ScriptableObject
   {
     HashSet<InvestigatorModel> investigators = new HashSet<InvestigatorModel>();
     Dictionary<ProductModel, int> productCollection = UserCollectionManager.GetProductCollection();
-    foreach (ProductModel key in productCollection.Keys)
+    foreach (ProductModel product in productCollection.Keys)
     {
-      if (productCollection[key] > 0)
-        investigators.UnionWith((IEnumerable<InvestigatorModel>) key.Investigators);
+      if (productCollection[product] > 0)
+        investigators.UnionWith((IEnumerable<InvestigatorModel>) product.Investigators);
     }
     return investigators.OrderBy<InvestigatorModel, string>((Func<InvestigatorModel, string>) (i => Localization.Get(i.Name.Key, true)));
   }
@@ -135,13 +135,13 @@ public class MoMDatabase : ScriptableObject
   {
     if (this._puzzlesSlide == null)
       return (SlidePuzzleModel) null;
-    IEnumerable<SlidePuzzleModel> source1 = ((IEnumerable<SlidePuzzleModel>) this._puzzlesSlide).Where<SlidePuzzleModel>((Func<SlidePuzzleModel, bool>) (puzzle => puzzle != null && puzzle.Size == size));
-    if (source1 == null)
+    IEnumerable<SlidePuzzleModel> sizeMatches = ((IEnumerable<SlidePuzzleModel>) this._puzzlesSlide).Where<SlidePuzzleModel>((Func<SlidePuzzleModel, bool>) (puzzle => puzzle != null && puzzle.Size == size));
+    if (sizeMatches == null)
       return (SlidePuzzleModel) null;
-    if (source1.Count<SlidePuzzleModel>() == 0)
+    if (sizeMatches.Count<SlidePuzzleModel>() == 0)
       return (SlidePuzzleModel) null;
-    IEnumerable<SlidePuzzleModel> source2 = source1.Where<SlidePuzzleModel>((Func<SlidePuzzleModel, bool>) (puzzle => puzzle.Difficulty >= minDifficulty && puzzle.Difficulty <= maxDifficulty));
-    return source2 == null || source2.Count<SlidePuzzleModel>() == 0 ? source1.GetRandomElement<SlidePuzzleModel>() : source2.GetRandomElement<SlidePuzzleModel>();
+    IEnumerable<SlidePuzzleModel> difficultyMatches = sizeMatches.Where<SlidePuzzleModel>((Func<SlidePuzzleModel, bool>) (puzzle => puzzle.Difficulty >= minDifficulty && puzzle.Difficulty <= maxDifficulty));
+    return difficultyMatches == null || difficultyMatches.Count<SlidePuzzleModel>() == 0 ? sizeMatches.GetRandomElement<SlidePuzzleModel>() : difficultyMatches.GetRandomElement<SlidePuzzleModel>();
   }
 
   /// <summary>
@@ -169,13 +169,13 @@ public class MoMDatabase : ScriptableObject
   {
     if (this._puzzlesTower == null)
       return (TowerPuzzleModel) null;
-    IEnumerable<TowerPuzzleModel> source1 = ((IEnumerable<TowerPuzzleModel>) this._puzzlesTower).Where<TowerPuzzleModel>((Func<TowerPuzzleModel, bool>) (puzzle => puzzle != null && puzzle.Size == size));
-    if (source1 == null)
+    IEnumerable<TowerPuzzleModel> sizeMatches = ((IEnumerable<TowerPuzzleModel>) this._puzzlesTower).Where<TowerPuzzleModel>((Func<TowerPuzzleModel, bool>) (puzzle => puzzle != null && puzzle.Size == size));
+    if (sizeMatches == null)
       return (TowerPuzzleModel) null;
-    if (source1.Count<TowerPuzzleModel>() == 0)
+    if (sizeMatches.Count<TowerPuzzleModel>() == 0)
       return (TowerPuzzleModel) null;
-    IEnumerable<TowerPuzzleModel> source2 = source1.Where<TowerPuzzleModel>((Func<TowerPuzzleModel, bool>) (puzzle => puzzle.Difficulty >= minDifficulty && puzzle.Difficulty <= maxDifficulty));
-    return source2 == null || source2.Count<TowerPuzzleModel>() == 0 ? source1.GetRandomElement<TowerPuzzleModel>() : source2.GetRandomElement<TowerPuzzleModel>();
+    IEnumerable<TowerPuzzleModel> difficultyMatches = sizeMatches.Where<TowerPuzzleModel>((Func<TowerPuzzleModel, bool>) (puzzle => puzzle.Difficulty >= minDifficulty && puzzle.Difficulty <= maxDifficulty));
+    return difficultyMatches == null || difficultyMatches.Count<TowerPuzzleModel>() == 0 ? sizeMatches.GetRandomElement<TowerPuzzleModel>() : difficultyMatches.GetRandomElement<TowerPuzzleModel>();
   }
 
   public int GetTowerPuzzleCountofDifficulty(int difficulty) => this._puzzlesTower == null ? -1 : ((IEnumerable<TowerPuzzleModel>) this._puzzlesTower).Where<TowerPuzzleModel>((Func<TowerPuzzleModel, bool>) (puzzle => puzzle != null && puzzle.Difficulty == difficulty)).Count<TowerPuzzleModel>();
