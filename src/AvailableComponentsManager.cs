@@ -32,23 +32,23 @@ public class AvailableComponentsManager
     }
     else
     {
-      foreach (KeyValuePair<ProductModel, int> keyValuePair in productCollection)
+      foreach (KeyValuePair<ProductModel, int> productEntry in productCollection)
       {
-        if (keyValuePair.Value > 0)
+        if (productEntry.Value > 0)
         {
-          foreach (MonsterComponentEntry monster in keyValuePair.Key.Monsters)
+          foreach (MonsterComponentEntry monsterEntry in productEntry.Key.Monsters)
           {
             // The same monster can appear in several products, so counts add up. For example, two
             // owned products each holding 2 of one monster give 4.
-            if (!this._featureCounts.ContainsKey((FeatureModel) monster.monster))
-              this._featureCounts.Add((FeatureModel) monster.monster, monster.count);
+            if (!this._featureCounts.ContainsKey(monsterEntry.monster))
+              this._featureCounts.Add(monsterEntry.monster, monsterEntry.count);
             else
-              this._featureCounts[monster.monster] += monster.count;
+              this._featureCounts[monsterEntry.monster] += monsterEntry.count;
           }
-          foreach (ItemComponentEntry itemComponentEntry in keyValuePair.Key.Items)
+          foreach (ItemComponentEntry itemComponentEntry in productEntry.Key.Items)
           {
-            if (!this._featureCounts.ContainsKey((FeatureModel) itemComponentEntry.item))
-              this._featureCounts.Add((FeatureModel) itemComponentEntry.item, itemComponentEntry.count);
+            if (!this._featureCounts.ContainsKey(itemComponentEntry.item))
+              this._featureCounts.Add(itemComponentEntry.item, itemComponentEntry.count);
             else
               this._featureCounts[itemComponentEntry.item] += itemComponentEntry.count;
           }
@@ -69,7 +69,7 @@ public class AvailableComponentsManager
       {
         if (featureCount.Value > 0)
         {
-          if (featureCount.Key is MonsterModel key && key != null && (requiredTraits == MonsterTraits.None || key.HasAllTraits(requiredTraits)) && (forbiddenTraits == MonsterTraits.None || !key.HasAnyTraits(forbiddenTraits)))
+          if (featureCount.Key is MonsterModel monster && monster != null && (requiredTraits == MonsterTraits.None || monster.HasAllTraits(requiredTraits)) && (forbiddenTraits == MonsterTraits.None || !monster.HasAnyTraits(forbiddenTraits)))
             return true;
         }
       }

@@ -146,8 +146,8 @@ public class UserCollectionManager : SingletonBehaviour<UserCollectionManager>
       return false;
     // Equivalent codes are tried only when the product itself is not owned and the caller asks for
     // it.
-    bool flag = instance._userCollection.ContainsKey(product) && instance._userCollection[product] > 0;
-    if (!flag && checkEquivalentProduct && product.HasEquivalentProductCodes)
+    bool isOwned = instance._userCollection.ContainsKey(product) && instance._userCollection[product] > 0;
+    if (!isOwned && checkEquivalentProduct && product.HasEquivalentProductCodes)
     {
       foreach (string equivalentProductCode in product.EquivalentProductCodes)
       {
@@ -156,7 +156,7 @@ public class UserCollectionManager : SingletonBehaviour<UserCollectionManager>
           return true;
       }
     }
-    return flag;
+    return isOwned;
   }
 
   public static int Quantity(ProductModel p)
