@@ -339,9 +339,9 @@ namespace FENVIBEX.Common
 				
 				saveData.Timestamp = System.DateTime.Now.Ticks;
 			}
-			using (FileStream fileStream2 = new FileStream(kFilePath, FileMode.Create, FileAccess.ReadWrite, FileShare.None))
+			using (FileStream fileStream = new FileStream(kFilePath, FileMode.Create, FileAccess.ReadWrite, FileShare.None))
 			{
-				GameSerializer.s_binaryFormatter.Serialize(fileStream2, saveData);
+				GameSerializer.s_binaryFormatter.Serialize(fileStream, saveData);
 			}
 		}
 
@@ -653,15 +653,15 @@ namespace FENVIBEX.Common
 			}
 
 			serializedGame.NodeSaveData.Clear();
-			foreach (KeyValuePair<GameObject, NodeSerializer> keyValue2 in s_dictNodeSerializers)
+			foreach (KeyValuePair<GameObject, NodeSerializer> keyValue in s_dictNodeSerializers)
 			{
-				serializedGame.NodeSaveData[keyValue2.Value.FullObjectName] = keyValue2.Value.Save();
+				serializedGame.NodeSaveData[keyValue.Value.FullObjectName] = keyValue.Value.Save();
 			}
 
 			serializedGame.TileSaveData.Clear();
-			foreach (KeyValuePair<GameObject, TileSerializer> keyValue3 in s_dictTileSerializers)
+			foreach (KeyValuePair<GameObject, TileSerializer> keyValue in s_dictTileSerializers)
 			{
-				serializedGame.TileSaveData[keyValue3.Value.FullObjectName] = keyValue3.Value.Save();
+				serializedGame.TileSaveData[keyValue.Value.FullObjectName] = keyValue.Value.Save();
 			}
 
 			if (FsmVariables.GlobalVariables.BoolVariables != null)

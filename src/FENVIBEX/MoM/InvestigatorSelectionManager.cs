@@ -77,9 +77,9 @@ public class InvestigatorSelectionManager : MonoBehaviour
 	public void SetUpInvestigatorPages()
 	{
 		ResetInvestigatorPages();
-		GameObject gameObject = NGUITools.AddChild(InvestigatorScrollView.gameObject, InvestigatorGridPrefab);
-		UIGrid grid = gameObject.GetComponent<UIGrid>();
-		UICenterOnChild center = gameObject.GetComponent<UICenterOnChild>();
+		GameObject gridObject = NGUITools.AddChild(InvestigatorScrollView.gameObject, InvestigatorGridPrefab);
+		UIGrid grid = gridObject.GetComponent<UIGrid>();
+		UICenterOnChild center = gridObject.GetComponent<UICenterOnChild>();
 		if (grid == null)
 		{
 			return;

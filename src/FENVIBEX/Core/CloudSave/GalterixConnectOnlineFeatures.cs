@@ -52,8 +52,8 @@ namespace FENVIBEX.Core.CloudSave
         }
 
         public static void GetReceipts() {
-            var userOnlineFeatureAddRemoveFeaturesEndpoint = new UserOnlineFeatureGetReceiptsEndpoint("3", CoreApplication.Instance.OAuthGate.UserDetails.UserId, CoreApplication.Instance.OAuthGate);
-            userOnlineFeatureAddRemoveFeaturesEndpoint.Execute((data, webError) => {
+            var userOnlineFeatureGetReceiptsEndpoint = new UserOnlineFeatureGetReceiptsEndpoint("3", CoreApplication.Instance.OAuthGate.UserDetails.UserId, CoreApplication.Instance.OAuthGate);
+            userOnlineFeatureGetReceiptsEndpoint.Execute((data, webError) => {
                 if (webError != null) {
                     FENVIBEXDebug.LogError(string.Format("Error {3} while granting '{0}' to {1} : {2}", data, CoreApplication.Instance.OAuthGate.UserDetails.LoginName, webError.error, webError.status));
                 }
