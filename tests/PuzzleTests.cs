@@ -320,6 +320,24 @@ namespace Tests
 			SolvedAndReported(h, view);
 		}
 
+		// A socketed piece dragged and dropped back onto its own socket stays there with its symbol.
+		[Fact]
+		public void CodePieceDroppedOnItsOwnSocketStays()
+		{
+			Host h = Scene();
+			CodePrefabs(h);
+			Scenario(h, "DisplayCodePuzzle", "\"SolutionSize\":3,\"SymbolSize\":4,\"PuzzleSkin\":\"CombinationLock\",\"PredeterminedSolution\":\"102\"");
+			CodePuzzleView view = Open<CodePuzzleView>(h);
+			Enter(view, 2);
+			CodePuzzleGuessSocket socket = view.CodePuzzle.GuessSocketManager.GuessSocketGrid.GetComponentsInChildren<CodePuzzleGuessSocket>()[0];
+			Assert.True(socket.IsOccupied);
+
+			DragOnto(socket.SocketedPiece, socket.gameObject);
+			Assert.True(socket.IsOccupied);
+			Assert.Equal(2, socket.SocketValue);
+			Assert.Single(socket.GetComponentsInChildren<CodePuzzleCodePiece>());
+		}
+
 		// ------------------------------------------------------------------ slide / picture puzzle
 
 		static GameObject SlideGrid(Host h, string name, int count)
@@ -419,6 +437,30 @@ namespace Tests
 			view = Open<PicturePuzzleView>(h);
 			Assert.Equal("1", view.LabelTotalMoves.text);
 			Assert.Equal(new[] { 0, 1, 2, 3, 4, 8, 6, 7, 5 }, ((DisplaySlidePuzzle)h.Action).CurrentLayout);
+		}
+
+		// A scenario whose closed slide puzzle leads straight to a pipe puzzle: the pipe puzzle
+		// opened from the closing callback stays open as the current puzzle.
+		[Fact]
+		public void PuzzleOpenedWhenAnotherClosesStaysOpen()
+		{
+			Host h = Scene();
+			SlidePrefabs(h);
+			PipePrefabs(h);
+			h.Fsm = Obj("Scenario").AddComponent<PlayMakerFSM>();
+			h.Fsm.LoadFromJson("{\"name\":\"Scenario\",\"states\":[" +
+				"{\"name\":\"Slide\",\"actions\":[{\"type\":\"FENVIBEX.MoM.Actions.DisplaySlidePuzzle\",\"fields\":{\"FailEvent\":\"FAIL\",\"Size\":\"Puzzle3x3\",\"DifficultyMin\":1,\"DifficultyMax\":1}}]," +
+				"\"transitions\":[{\"event\":\"FAIL\",\"to\":\"Pipe\"}]}," +
+				"{\"name\":\"Pipe\",\"actions\":[{\"type\":\"FENVIBEX.MoM.Actions.DisplayPipePuzzle\",\"fields\":{\"DifficultyMin\":1,\"DifficultyMax\":1,\"PuzzleSkin\":\"Pipes\"}}]}]}");
+			Engine.Run(6);
+			PicturePuzzleView slide = Open<PicturePuzzleView>(h);
+
+			UICamera.Click(slide.transform.Find("Close").gameObject);
+			Assert.True(Engine.RunUntil(() => h.State == "Pipe", 60));
+			Engine.Run(6);
+			PipePuzzleView pipe = Open<PipePuzzleView>(h);
+			Assert.True(pipe != null && pipe.gameObject.activeInHierarchy);
+			Assert.True(slide == null);
 		}
 
 		// ------------------------------------------------------------------ tower puzzle
@@ -529,18 +571,22 @@ namespace Tests
 			Assert.Equal(3, dials.Count(d => d.Orientation != RotatePuzzleManager.RotatePuzzleData.RotateDialOrientation.Orientation_0));
 		}
 
-		// Difficulty 3 turns each of the three lower rings one step. Each is selected and turned
+		// Difficulty 3 turns each of the three lower rings one step, 21 turns each seven steps: both
+		// leave every ring at a named orientation one step off 0. Each is selected and turned
 		// back to 0; a second turn of a ring still turning is refused. The open puzzle is
 		// registered for saving (DisplayRotatePuzzle never registered it) and dropped once solved.
-		[Fact]
-		public void RotatePuzzleIsSolvedWithAllRingsAtZero()
+		[Theory]
+		[InlineData(3)]
+		[InlineData(21)]
+		public void RotatePuzzleIsSolvedWithAllRingsAtZero(int difficulty)
 		{
 			Host h = Scene();
 			RotatePrefabs(h);
-			Scenario(h, "DisplayRotatePuzzle", "\"PuzzleSkin\":\"Stone\",\"Difficulty\":3,\"SymbolsUsed\":4,\"DialSymbolsHidden\":0,\"SolutionSymbolsHidden\":0");
+			Scenario(h, "DisplayRotatePuzzle", "\"PuzzleSkin\":\"Stone\",\"Difficulty\":" + difficulty + ",\"SymbolsUsed\":4,\"DialSymbolsHidden\":0,\"SolutionSymbolsHidden\":0");
 			RotatePuzzleView view = Open<RotatePuzzleView>(h);
 			Assert.IsType<SavedPuzzleRotate>(MoM_PuzzleManager.GetSavedPuzzle(h.Action));
 			RotatePuzzleDial[] dials = view.GetComponentsInChildren<RotatePuzzleDial>().OrderBy(d => d.Index).ToArray();
+			Assert.All(dials, d => Assert.True(Enum.IsDefined(typeof(RotatePuzzleManager.RotatePuzzleData.RotateDialOrientation), d.Orientation), "orientation " + (int)d.Orientation));
 			GameObject right = view.transform.Find("Right").gameObject;
 			GameObject left = view.transform.Find("Left").gameObject;
 
@@ -613,6 +659,30 @@ namespace Tests
 			Assert.Equal(PipePuzzleManager.PuzzlePipeData.PipeOrientation.Orientation_90, p[5].Orientation);
 			Assert.Equal("1", view.LabelTotalMoves.text);
 			SolvedAndReported(h, view);
+		}
+
+		// Turning a tile off the path while the solved puzzle plays its completion does not
+		// complete it a second time.
+		[Fact]
+		public void PipePuzzleCompletesOnceWhenATileTurnsAfterTheWin()
+		{
+			Host h = Scene();
+			PipePrefabs(h);
+			Scenario(h, "DisplayPipePuzzle", "\"DifficultyMin\":1,\"DifficultyMax\":1,\"PuzzleSkin\":\"Pipes\"");
+			PipePuzzleView view = Open<PipePuzzleView>(h);
+			PipePuzzlePiece[] p = view.GetComponentsInChildren<PipePuzzlePiece>().OrderBy(x => x.Index).ToArray();
+			GameObject right = view.transform.Find("Right").gameObject;
+			UICamera.Click(p[5].gameObject);
+			Engine.Run(6);
+			UICamera.Click(right);
+			Engine.Run(6);
+
+			UICamera.Click(p[0].gameObject);
+			Engine.Run(6);
+			UICamera.Click(right);
+			Assert.Equal("2", view.LabelTotalMoves.text);
+			SolvedAndReported(h, view);
+			Assert.Single(Debug.Lines, l => l == "Puzzle Completed!");
 		}
 	}
 }
