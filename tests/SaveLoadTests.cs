@@ -188,6 +188,37 @@ namespace Tests
 		}
 	
 
+		// An objective that was set and saved, then cleared before the next save, does not come
+		// back when that later save is continued.
+		[Fact]
+		public void ClearedObjectiveStaysClearedAfterContinue()
+		{
+			ResetWorld();
+			var levelLoader = new GameObject("PersistantGameObject");
+			levelLoader.AddComponent<MoM_LevelLoader>();
+			UnityEngine.Object.DontDestroyOnLoad(levelLoader);
+			GameData.Initialize(NewGameModel());
+			EnterScenario();
+			GameController.EndCurrentPhase(true); // Setup -> Investigator, round 1
+
+			GameController.CurrentObjective = new LocalizationPacket("VIGIL_GOAL");
+			GameController.Save();
+			Engine.Run(10);
+			Assert.True(File.Exists(GameSerializer.GetSaveFilePath()));
+
+			// The objective is cleared; Save & Quit writes the game again.
+			GameController.CurrentObjective = null;
+			GameController.QuitToTitlescreen(true);
+			Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "TitleScreen", 120));
+			Engine.Run(5);
+
+			GameData.Initialize(GameData.LoadSavedGameData());
+			EnterScenario();
+			Engine.Run(20);
+			Assert.Equal(GamePhase.Investigator, GameController.CurrentPhase);
+			Assert.Null(GameController.CurrentObjective);
+		}
+
 		[Fact]
 		public void MissingOrDamagedSaveGivesTheLoadError()
 		{
