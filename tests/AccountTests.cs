@@ -18,7 +18,7 @@ using Xunit;
 
 namespace Tests
 {
-	// Accounts (issue 13): sign-in, new-account panels, settings and online features, newsletter,
+	// Accounts: sign-in, new-account panels, settings and online features, newsletter,
 	// the validation gate, on the in-process account service; the network probe answers from a
 	// listener on 127.0.0.1.
 	public class AccountTests

@@ -267,7 +267,7 @@ namespace Tests
 			}
 		}
 
-		// Job: a signed-in player saves a game: the save, the message log and the game data go to
+		// A signed-in player saves a game: the save, the message log and the game data go to
 		// the bucket (the "dev" bucket name handed out becomes "prod") under the player's Cognito
 		// identity and the slot GUID, each ETag the MD5 of the local file.
 		[Fact]
@@ -284,7 +284,7 @@ namespace Tests
 			Assert.Equal(CloudSaveTools.GetFileChecksum(GameData.GameDataPath), cloud[prefix + "GameData.dat"]);
 		}
 
-		// Job: at the sign-in sync a different cloud copy of the slot opens the conflict screen with
+		// At the sign-in sync a different cloud copy of the slot opens the conflict screen with
 		// both scenario names and dates (the cloud one newer); choosing the device download replaces
 		// the local save with the cloud copy.
 		[Fact]
@@ -310,7 +310,7 @@ namespace Tests
 			Assert.Equal("Cloud Scenario", GameSerializer.GetSaveScenarioName());
 		}
 
-		// Job: clearing the save deletes the slot's files from the cloud and records its GUID in
+		// Clearing the save deletes the slot's files from the cloud and records its GUID in
 		// <identity>/DeletedGUIDs.
 		[Fact]
 		public void DeletedSlotIsRemovedAndListedInDeletedGUIDs()
@@ -326,7 +326,7 @@ namespace Tests
 				Assert.Contains(Guid1, reader.ReadToEnd());
 		}
 
-		// Job: with the servers stopped, the probe reports no connection; a save stays local, the
+		// With the servers stopped, the probe reports no connection; a save stays local, the
 		// sync is refused, and the failed reconnection shows the no-connection screen.
 		[Fact]
 		public void StoppedServerTakesTheNoConnectionPath()
@@ -363,7 +363,7 @@ namespace Tests
 			CloudServersFixture.PointAt(_servers.Moto.Url);
 		}
 
-		// Job: GameManagerSample's buttons upload its zip under the identity (title metadata), list
+		// GameManagerSample's buttons upload its zip under the identity (title metadata), list
 		// it, download it (unzipped; cover, song and lyrics loaded into its UI) and delete it. Its
 		// folders are relative to the working folder, whose Assets folder is the data path as in the
 		// editor.
@@ -419,7 +419,7 @@ namespace Tests
 			}
 		}
 
-		// Fault: the credentials' expiry is Cognito's epoch seconds, not DateTime ticks (year 1).
+		// The credentials' expiry is Cognito's epoch seconds, not DateTime ticks (year 1).
 		[Fact]
 		public void CredentialsExpireAtCognitosEpochSeconds()
 		{
@@ -430,7 +430,7 @@ namespace Tests
 			Assert.True(credentials.Expiration < DateTime.UtcNow.AddYears(10));
 		}
 
-		// Fault: an unreadable cloud save is cleaned up with its log, which is uploaded as "Log"
+		// An unreadable cloud save is cleaned up with its log, which is uploaded as "Log"
 		// (not "Log.txt"), and its game data; the sync then ends (no time-out) with the local copy kept.
 		[Fact]
 		public void UnreadableCloudSaveIsCleanedUpWithItsLog()
@@ -447,7 +447,7 @@ namespace Tests
 			Assert.True(GameSerializer.DoesSaveFileExist());
 		}
 
-		// Fault: Czech is stored as "cz"; the conflict screen shows its dates in Czech.
+		// Czech is stored as "cz"; the conflict screen shows its dates in Czech.
 		[Fact]
 		public void ConflictDatesShowInCzech()
 		{

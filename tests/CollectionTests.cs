@@ -7,7 +7,7 @@ using Xunit;
 namespace Tests
 {
 	/// <summary>
-	/// Issue 7, jobs 3 and 4 and the rest of job 1: the collection screen, the other-apps page and
+	/// The collection screen, the other-apps page and
 	/// the credits, and the main menu's New Game and language change, each built as the TitleScreen
 	/// scene would hold it after the real start-up and driven by clicks and frames.
 	/// </summary>
@@ -125,7 +125,7 @@ namespace Tests
 			StartupTests.RunStartUp();
 		}
 
-		// Job 3: the collection shows the base line two pages, the expansion unowned; tapping it
+		// The collection shows the base line two pages, the expansion unowned; tapping it
 		// opens its page (contents listed, "Disabled"); toggling marks it owned and stored, and from
 		// then on the expansion's scenario, investigator and monster count are available. The
 		// figures page offers the web store, opened through OpenURL.
@@ -213,7 +213,7 @@ namespace Tests
 			Assert.True(counts.Contains(MonsterTraits.None, MonsterTraits.None));
 		}
 
-		// ---- job 4: other apps and credits ----
+		// ---- Other apps and credits ----
 
 		// The other-apps page hides the three retired titles, loads the shown ones' art; an entry
 		// opens the product popup with its large art and More Info opens that title's store page.
@@ -296,7 +296,7 @@ namespace Tests
 			Assert.True(Engine.RunUntil(() => !creditsGo.activeSelf, 60));
 		}
 
-		// ---- job 1 leftovers: New Game and the language change ----
+		// ---- New Game and the language change ----
 
 		// New Game over a saved game asks first; Cancel stays on the title; Confirm asks the
 		// transition for the setup view, which replaces the title.

@@ -93,7 +93,7 @@ namespace Tests
 			return c;
 		}
 
-		// Job 1: Shift+` slides the console in and focuses its input once the tween ends; typed
+		// Shift+` slides the console in and focuses its input once the tween ends; typed
 		// lines are echoed with the answer. Outside a game every command gives the code's own
 		// message. While the input has focus Shift+` types, it does not close; unfocused it closes.
 		[Fact]
@@ -187,7 +187,7 @@ namespace Tests
 			Engine.Step();
 		}
 
-		// Job 2: five quick taps in the top-right corner add the console tab to the community hub
+		// Five quick taps in the top-right corner add the console tab to the community hub
 		// (launching it); a tap elsewhere does not count. DisplayConsoleContent selects the console
 		// tab a frame later; five more taps remove it.
 		[Fact]
@@ -217,7 +217,7 @@ namespace Tests
 			Assert.DoesNotContain(console, hub.Contents);
 		}
 
-		// Job 2, logging: a failed GalterixTester test is logged under "module-code"; a fatal report
+		// Logging: a failed GalterixTester test is logged under "module-code"; a fatal report
 		// throws after logging; a passed test builds no lazy message; a handler of the game's
 		// replaces all of it. FENVIBEXDebug and DebugBehaviour errors reach the log in every build,
 		// with the stack-trace setting put back.
@@ -282,7 +282,7 @@ namespace Tests
 			void Open_Update() { OpenUpdates++; }
 		}
 
-		// Job 4: the engine (added by RequireComponent) finds the state methods by name. A state
+		// The engine (added by RequireComponent) finds the state methods by name. A state
 		// with plain Exit/Enter changes at once; an Enter coroutine keeps the state "in transition"
 		// (no Update) until it ends; Update then runs each frame. Changing to the same state does
 		// nothing; a non-enum type and an unknown state are refused.
@@ -318,7 +318,7 @@ namespace Tests
 
 		// ------------------------------------------------------------------ debug game
 
-		// Job 6: the VIGIL_V1 variant scene opened directly, holding the persistent object and
+		// The VIGIL_V1 variant scene opened directly, holding the persistent object and
 		// GameData with its inspector investigators, starts a debug game of that scenario and
 		// variant once start-up has the database; start-up leaves the scene as it is.
 		[Fact]

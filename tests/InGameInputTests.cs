@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>Issue 8, map job: which mouse presses InputController passes on to the node under them.</summary>
+	/// <summary>Which mouse presses InputController passes on to the node under them.</summary>
 	public class InGameInputTests
 	{
 		// In the investigator phase, with the door revealed in the middle of the screen: a press

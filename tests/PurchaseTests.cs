@@ -18,7 +18,7 @@ namespace Tests
 			return string.Concat(MD5.HashData(Encoding.UTF8.GetBytes(s)).Select(b => b.ToString("x2")));
 		}
 
-		// Issue 12: start-up finds the paid scenario's DLC not licensed; the scenario page shows it
+		// Start-up finds the paid scenario's DLC not licensed; the scenario page shows it
 		// locked with a price, Continue on it and Continue of its save are refused. Once Steam
 		// reports the DLC installed, the purchase hash is written and the same scenario is unlocked
 		// and can be started and continued.
@@ -56,7 +56,7 @@ namespace Tests
 			Assert.Equal(ErrorCode.NO_ERROR, w.Transition.TransitionToSavedGameScreen());
 		}
 
-		// Issue 12: on a device that restores purchases, Restore asks the store; the store stand-in
+		// On a device that restores purchases, Restore asks the store; the store stand-in
 		// knows no purchase and fails, and the restore dialog ends in its failed state (the store's
 		// answer is only logged by IAPManager.OnRestore, so the dialog's time-out gives it).
 		[Fact]

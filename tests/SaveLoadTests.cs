@@ -15,7 +15,7 @@ using Xunit;
 namespace Tests
 {
 	/// <summary>
-	/// Issue 11: a game in progress, GameData.dat and the message log are written and read back.
+	/// A game in progress, GameData.dat and the message log are written and read back.
 	/// The scenario scene is not written: BuildScenarioScene makes the objects it would hold.
 	/// </summary>
 	public class SaveLoadTests
