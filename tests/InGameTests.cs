@@ -63,6 +63,31 @@ namespace Tests
 			InGameSceneHelper.SetField(view, "_phaseTransitioner", banners);
 		}
 
+		/// <summary>
+		/// The monster menu's message views: an idle one, and the discard popup (text, background,
+		/// and a footer with a Cancel button) that the Discard button of the selected view opens.
+		/// </summary>
+		static GameObject AddDiscardDialogue(MoM_MonsterMenuViewManager menu)
+		{
+			menu.MessageView = Child(menu.gameObject, "Message").AddComponent<MoM_MenuMessageView>();
+			menu.MessageView.gameObject.SetActive(false);
+			MoM_MenuMessageView popup = Child(menu.gameObject, "DiscardPopup").AddComponent<MoM_MenuMessageView>();
+			GameObject text = Child(popup.gameObject, "Text");
+			text.AddComponent<UILabel>();
+			InGameSceneHelper.SetField(popup, "_localizedText", text.AddComponent<LocalizedTextNGUI>());
+			InGameSceneHelper.SetField(popup, "_messageBG", Child(popup.gameObject, "BG").AddComponent<UISprite>());
+			MoM_MessageButtonController buttons = Child(popup.gameObject, "Buttons").AddComponent<MoM_MessageButtonController>();
+			GameObject cancel = Child(buttons.gameObject, "Cancel");
+			cancel.AddComponent<UIEventTrigger>();
+			InGameSceneHelper.SetField(buttons, "_buttonCancel", cancel.AddComponent<GameViewButton>());
+			InGameSceneHelper.SetField(popup, "_buttonController", buttons);
+			popup.gameObject.SetActive(false);
+			menu.DiscardMonsterMessageView = popup;
+			GameObject discard = Child(menu.SelectedMonsterView.gameObject, "Discard");
+			discard.AddComponent<UIButton>().onClick.Add(new EventDelegate(menu, "OnDiscardButtonClicked"));
+			return discard;
+		}
+
 		// Job 1: StartGame plays the game's ambience and sends BEGIN SCENARIO; the story adds
 		// threat and ends Setup (round 1).
 		// Ending the investigator phase shows the mythos banner and label and runs the mythos FSM
@@ -361,6 +386,77 @@ namespace Tests
 
 			Assert.Contains(shown, i => i.Name.Key == "ITEM_WARD");
 			Assert.All(shown, i => Assert.True(MoM_ItemManager.IsItemInPlay(i), i.Name.Key));
+		}
+
+		// A monster whose spawn point and every fallback after it (three points in a chain) lie on
+		// hidden tiles is not spawned, and the story goes on past the spawn.
+		[Fact]
+		public void SpawnWithOnlyHiddenFallbacksIsSkipped()
+		{
+			InGameSceneHelper.ResetWorld();
+			var scene = InGameSceneHelper.Build(@"{'name':'Story','states':[
+				{'name':'Idle','transitions':[{'event':'BEGIN SCENARIO','to':'Spawn'}]},
+				{'name':'Spawn','actions':[{'type':'SpawnMonster','fields':{'SpawnPoint':'Map/Tile_Library/Spawn_Library'}}],'transitions':[{'event':'NEXT','to':'Done'}]},
+				{'name':'Done'}]}",
+				s => s.SpawnPoint("Hall").FallbackPoint = Child(s.Map.transform.Find("Tile_Library").gameObject, "Spawn_Corner").AddComponent<MoM_SpawnPoint>());
+			InGameSceneHelper.StartGame(scene);
+
+			Assert.Equal("Done", scene.Story.ActiveStateName);
+			Assert.Equal(0, GlobalInt("MonsterCount"));
+			Assert.Equal(0, Manager<MoM_NodeMonster>.Count);
+		}
+
+		// Opening the discard dialogue from the Discard button on an undamaged monster and
+		// cancelling it leaves the damage at 0 and the damage-down button disabled.
+		[Fact]
+		public void CancellingDiscardOfUndamagedMonsterKeepsItsDamage()
+		{
+			InGameSceneHelper.ResetWorld();
+			new GameObject("PersistantGameObject").AddComponent<PersistantGameObject>().DBReference = MoMDBManager.DB;
+			var scene = InGameSceneHelper.Build(@"{'name':'Story','states':[
+				{'name':'Idle','transitions':[{'event':'BEGIN SCENARIO','to':'Setup'}]},
+				{'name':'Setup','actions':[{'type':'RevealTile','fields':{'Tile':'Map/Tile_Hall','FocusCamera':false}}],'transitions':[{'event':'FINISHED','to':'Spawn'}]},
+				{'name':'Spawn','actions':[{'type':'SpawnMonster','fields':{'SpawnPoint':'Map/Tile_Hall/Spawn_Hall'}}]}]}");
+			GameObject discard = AddDiscardDialogue(scene.MonsterMenu);
+			InGameSceneHelper.StartGame(scene);
+			MoM_NodeMonster monster = MoM_MonsterManager.MostRecentMonster;
+
+			MenuViewManager<MoM_NodeMonster>.Show();
+			Engine.Run(20);
+			UICamera.Click(scene.MonsterMenu.GetComponentInChildren<MoM_MonsterMiniView>(false).gameObject);
+			UICamera.Click(discard);
+			Engine.Run(30);
+			UICamera.Click(scene.MonsterMenu.DiscardMonsterMessageView.transform.Find("Buttons/Cancel").gameObject);
+
+			Assert.False(scene.MonsterMenu.DiscardMonsterMessageView.IsVisible);
+			Assert.Equal(0, monster.DamageCount);
+			Assert.False(scene.MonsterMenu.DamageDecreaseButton.isEnabled);
+		}
+
+		// A RevealTile whose tile is a variable of the FSM reveals the tile the variable holds on
+		// each entry: first the hall, then the library.
+		[Fact]
+		public void RevealTileRevealsTheTileItsVariableHoldsOnEachEntry()
+		{
+			InGameSceneHelper.ResetWorld();
+			var scene = InGameSceneHelper.Build(@"{'name':'Story','variables':[{'name':'Target','type':'GameObject'}],'states':[
+				{'name':'Idle','transitions':[{'event':'BEGIN SCENARIO','to':'Wait'}]},
+				{'name':'Wait','transitions':[{'event':'REVEAL','to':'Reveal'}]},
+				{'name':'Reveal','actions':[{'type':'RevealTile','fields':{'Tile':{'var':'Target'},'FocusCamera':false}}],'transitions':[{'event':'FINISHED','to':'Wait'}]}]}");
+			InGameSceneHelper.StartGame(scene);
+			FsmGameObject target = (FsmGameObject)scene.Story.FsmVariables.GetVariable("Target");
+
+			target.Value = scene.Tile("Hall").gameObject;
+			scene.Story.SendEvent("REVEAL");
+			Engine.Step();
+			Assert.True(scene.Tile("Hall").IsVisible);
+			Assert.False(scene.Tile("Library").IsVisible);
+
+			target.Value = scene.Tile("Library").gameObject;
+			scene.Story.SendEvent("REVEAL");
+			Engine.Step();
+			Assert.True(scene.Tile("Library").IsVisible);
+			Assert.Equal(2, MoM_MapTileManager.GetRevealedTileCount());
 		}
 	}
 }
