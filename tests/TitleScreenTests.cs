@@ -200,6 +200,32 @@ namespace Tests
 			Assert.Equal(1f, background.volume);
 		}
 
+		// Over the title screen's loop, a track started while a cross-fade is still running ends
+		// as the only one playing, and a track asked for without looping does not loop.
+		[Fact]
+		public void BackgroundTrackStartedDuringAFadeEndsAloneAndKeepsItsLooping()
+		{
+			StartupTests.ResetWorld();
+			StartupTests.RunStartUp();
+			TitleScreen t = BuildTitleScreen();
+			Assert.True(Engine.RunUntil(() => t.Menu.CompanionAlpha.gameObject.activeSelf, 300));
+			Assert.Equal("MainMenu_01", Assert.Single(StartupTests.PlayingBackground()).clip.name);
+
+			AudioController.PlayAmbient(LoopID.Ambient_Setup);
+			Engine.Step();
+			AudioController.PlayAmbient(LoopID.Ambient_GameViewAtmosphere);
+			Engine.Run(30);
+			AudioSource background = Assert.Single(StartupTests.PlayingBackground());
+			Assert.Equal("GameViewAtmosphere_01", background.clip.name);
+
+			AudioController.PlayAmbient(LoopID.Ambient_Setup, false);
+			Engine.Run(30);
+			background = Assert.Single(StartupTests.PlayingBackground());
+			Assert.Equal("Setup_01", background.clip.name);
+			Assert.False(background.loop);
+			Assert.False(AudioController.IsBGLooping);
+		}
+
 		// ---- job 2: options ----
 
 		/// <summary>The options widgets MenuOptions.Show reads (language and text-size popups with their labels).</summary>
