@@ -217,6 +217,7 @@ namespace Tests
 			Engine.Run(30);
 			AudioSource background = Assert.Single(StartupTests.PlayingBackground());
 			Assert.Equal("GameViewAtmosphere_01", background.clip.name);
+			Assert.Equal(1f, background.volume);
 
 			AudioController.PlayAmbient(LoopID.Ambient_Setup, false);
 			Engine.Run(30);

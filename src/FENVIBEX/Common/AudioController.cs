@@ -361,7 +361,7 @@ public class AudioController : SingletonBehaviour<AudioController>
 	/// stopped.
 	/// </summary>
 	private IEnumerator CrossFade() {
-		while (_currBG.volume > 0.0f) {
+		while (_currBG.volume > 0.0f || _nextBG.volume < _BGVolume) {
 			if (_currBG.volume > 0.1f) {
 				_currBG.volume -= 0.1f;
 			} else {
