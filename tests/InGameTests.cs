@@ -8,7 +8,7 @@ using Xunit;
 namespace Tests
 {
 	/// <summary>
-	/// Issue 8: rounds and phases, map and exploration, monsters, items, mythos, in a scenario scene
+	/// Rounds and phases, map and exploration, monsters, items, mythos, in a scenario scene
 	/// built by InGameSceneHelper and driven by FSMs of the game's actions, frames and clicks.
 	/// Popups (MessageViewManager) are not part of these scenes: where an action waits for the
 	/// player's OK, the FSM has a global "OK" transition that the test sends in the player's place.
@@ -88,7 +88,7 @@ namespace Tests
 			return discard;
 		}
 
-		// Job 1: StartGame plays the game's ambience and sends BEGIN SCENARIO; the story adds
+		// StartGame plays the game's ambience and sends BEGIN SCENARIO; the story adds
 		// threat and ends Setup (round 1).
 		// Ending the investigator phase shows the mythos banner and label and runs the mythos FSM
 		// (one event, which adds a threat), whose ForceEndCurrentPhase starts round 2 with
@@ -128,7 +128,7 @@ namespace Tests
 			Assert.Equal("Idle", scene.Mythos.ActiveStateName);
 		}
 
-		// Job 2: the story reveals the hall and the door node (highlighted while the story stays in
+		// The story reveals the hall and the door node (highlighted while the story stays in
 		// that state). The mouse clicks the screen's centre, where the camera sees the door: through
 		// InputController, the camera's ray and the door's collider. During Setup the click is
 		// ignored; in the investigator phase it sends NODE CLICKED to the door's FSM, which reveals
@@ -185,7 +185,7 @@ namespace Tests
 			Assert.True(MoM_RoomManager.CheckCurrentRoom(library, false));
 		}
 
-		// Job 3: a monster is spawned from the collection at the library's spawn point, which is on
+		// A monster is spawned from the collection at the library's spawn point, which is on
 		// a hidden tile, so its fallback in the hall is used; the activation template runs once as
 		// an FSM (adding a threat). In the monster menu its view is selected, two damage clicks
 		// count up, and the attack, evade and horror buttons run their templates as FSMs.
@@ -247,7 +247,7 @@ namespace Tests
 			Assert.True(monster == null);
 		}
 
-		// Job 4: the story collects the chest (a lantern) and spawns a random item from the
+		// The story collects the chest (a lantern) and spawns a random item from the
 		// collection; only the chest gets a view in the item menu. An interaction index with no
 		// event does nothing; a click on the chest's view sends ACTIVATE_ITEM to its FSM, whose
 		// RemoveItem takes it out of play and out of the menu.
@@ -300,7 +300,7 @@ namespace Tests
 			Assert.Empty(scene.ItemMenu.GetComponentsInChildren<MoM_ItemMiniView>(true));
 		}
 
-		// Job 5: the story queues its own mythos event (priority 5) and the deck adds the only
+		// The story queues its own mythos event (priority 5) and the deck adds the only
 		// event valid in round 1, Whispers. The story event's data forgets FinishMythosEvent and
 		// sticks in a state with no way out: ending the phase then is refused as an error, the
 		// event is skipped, Whispers runs after it, and the phase ends. Whispers is discarded.
@@ -336,7 +336,7 @@ namespace Tests
 			Assert.Equal(0, MoM_MythosManager.Count);
 		}
 
-		// Fault (MythosEventDeckManager): an event that requires a monster to be free in the
+		// MythosEventDeckManager: an event that requires a monster to be free in the
 		// collection is picked only while that monster is free. The Hunt (cost 3, needs a free
 		// Ghoul) is the only cost-matched event at aggression 3.
 		[Fact]
@@ -358,7 +358,7 @@ namespace Tests
 			Assert.Equal(hunt, MoM_MythosManager.GetRandomMythos());
 		}
 
-		// Fault (MythosEventDeckManager): picked events return to the draw pile once it is empty,
+		// MythosEventDeckManager: picked events return to the draw pile once it is empty,
 		// but blacklisted ones do not. Archive's deck is Whispers and Cold Draft, the latter
 		// blacklisted.
 		[Fact]
@@ -374,7 +374,7 @@ namespace Tests
 			}
 		}
 
-		// Job 7, carried into the game: an Archive game places every starting item the items page
+		// An Archive game places every starting item the items page
 		// listed (its Ward was also reserved, which took the only copy before the spawn).
 		[Fact]
 		public void ArchiveGamePlacesEveryStartingItemShown()

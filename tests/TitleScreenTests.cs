@@ -9,7 +9,7 @@ using Xunit;
 namespace Tests
 {
 	/// <summary>
-	/// The title screen's jobs after the real start-up: the TitleScreen objects a scene would hold
+	/// The title screen after the real start-up: the TitleScreen objects a scene would hold
 	/// (controllers with their NGUI widgets as children, fields set as the inspector would) are built
 	/// here and driven by clicks, keys and frames.
 	/// </summary>
@@ -118,7 +118,7 @@ namespace Tests
 			Engine.Step();
 		}
 
-		// ---- job 1: main menu ----
+		// ---- Main menu ----
 
 		// Start: the logo comes from the language's bundle, the first-start reminder shows, then the
 		// account intro, each closed by a key; then the menu is revealed and the version stored.
@@ -227,7 +227,7 @@ namespace Tests
 			Assert.False(AudioController.IsBGLooping);
 		}
 
-		// ---- job 2: options ----
+		// ---- Options ----
 
 		/// <summary>The options widgets MenuOptions.Show reads (language and text-size popups with their labels).</summary>
 		static FENVIBEX_UIPopupList OptionsPopups(MenuOptions options)
