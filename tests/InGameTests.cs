@@ -406,10 +406,10 @@ namespace Tests
 			Assert.Equal(0, Manager<MoM_NodeMonster>.Count);
 		}
 
-		// Opening the discard dialogue from the Discard button on an undamaged monster and
-		// cancelling it leaves the damage at 0 and the damage-down button disabled.
+		// Opening the discard dialogue from the Discard button on a monster below its toughness and
+		// cancelling it keeps its damage; at 0 damage the damage-down button stays disabled.
 		[Fact]
-		public void CancellingDiscardOfUndamagedMonsterKeepsItsDamage()
+		public void CancellingDiscardBelowToughnessKeepsTheDamage()
 		{
 			InGameSceneHelper.ResetWorld();
 			new GameObject("PersistantGameObject").AddComponent<PersistantGameObject>().DBReference = MoMDBManager.DB;
@@ -421,15 +421,19 @@ namespace Tests
 			InGameSceneHelper.StartGame(scene);
 			MoM_NodeMonster monster = MoM_MonsterManager.MostRecentMonster;
 
+			monster.DamageCount = 1;
 			MenuViewManager<MoM_NodeMonster>.Show();
 			Engine.Run(20);
 			UICamera.Click(scene.MonsterMenu.GetComponentInChildren<MoM_MonsterMiniView>(false).gameObject);
-			UICamera.Click(discard);
-			Engine.Run(30);
-			UICamera.Click(scene.MonsterMenu.DiscardMonsterMessageView.transform.Find("Buttons/Cancel").gameObject);
-
-			Assert.False(scene.MonsterMenu.DiscardMonsterMessageView.IsVisible);
-			Assert.Equal(0, monster.DamageCount);
+			foreach (int damage in new[] { 1, 0 })
+			{
+				monster.DamageCount = damage;
+				UICamera.Click(discard);
+				Engine.Run(30);
+				UICamera.Click(scene.MonsterMenu.DiscardMonsterMessageView.transform.Find("Buttons/Cancel").gameObject);
+				Assert.False(scene.MonsterMenu.DiscardMonsterMessageView.IsVisible);
+				Assert.Equal(damage, monster.DamageCount);
+			}
 			Assert.False(scene.MonsterMenu.DamageDecreaseButton.isEnabled);
 		}
 
