@@ -64,18 +64,18 @@ public class ProductModel : ScriptableObject, IComparable
   {
     get
     {
-      string str = "Textures/CollectionManager/";
+      string path = "Textures/CollectionManager/";
       switch (this.Line)
       {
         case ProductLine.BaseGame:
-          str += "Product_BoardGame/";
-          return str + this.ProductCode;
+          path += "Product_BoardGame/";
+          return path + this.ProductCode;
         case ProductLine.Contributor:
-          str += "Product_BoardGame/";
-          return str + this.ProductCode;
+          path += "Product_BoardGame/";
+          return path + this.ProductCode;
         case ProductLine.Figures:
-          str += "Product_Figures/";
-          return str + this.ProductCode + "_main";
+          path += "Product_Figures/";
+          return path + this.ProductCode + "_main";
         default:
           return (string) null;
       }

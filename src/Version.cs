@@ -38,13 +38,13 @@ public static class Version
 	
 	public static void ReadVersion()
 	{
-		TextAsset text = Resources.Load<TextAsset>(kFileName);
-		if(text == null)
+		TextAsset versionAsset = Resources.Load<TextAsset>(kFileName);
+		if(versionAsset == null)
 		{
 			_version = "err";
 			return;
 		}
-		string verFileText = text.text;
+		string verFileText = versionAsset.text;
 		string[] strings = verFileText.Split('#');
 		// Expects exactly one '#', as in "1.2#45"; any other shape leaves _version and _build
 		// unchanged.
@@ -55,6 +55,6 @@ public static class Version
 		}
 		// Example: "1.2" and "45" give "v1.2(45)".
 		_versionApp = "v" + _version + "(" + _build +")";
-		Resources.UnloadAsset(text);
+		Resources.UnloadAsset(versionAsset);
 	}
 }

@@ -244,18 +244,18 @@ namespace FENVIBEX.MoM
             AudioController.PlaySound(SoundID.Puzzles_Click);
             
             // Saved before the swap, because the selected piece's Index is overwritten below.
-            int temp = _curSelectedPiece.Index;
+            int selectedIndex = _curSelectedPiece.Index;
             // The dragged piece is the selected one, so this is the selected piece's slot
             // position.
             Vector3 tempPos = puzzlePiece.RestPosition;
 
             // Swap Matrix values
-            int curPuzzleLayout = _puzzleData.PuzzleLayout[temp];
+            int selectedLayoutValue = _puzzleData.PuzzleLayout[selectedIndex];
             _puzzleData.PuzzleLayout[_curSelectedPiece.Index] = _puzzleData.PuzzleLayout[_curHighlightedPiece.Index];
-            _puzzleData.PuzzleLayout[_curHighlightedPiece.Index] = curPuzzleLayout;
+            _puzzleData.PuzzleLayout[_curHighlightedPiece.Index] = selectedLayoutValue;
             
             _curSelectedPiece.Index = _curHighlightedPiece.Index;
-            _curHighlightedPiece.Index = temp;
+            _curHighlightedPiece.Index = selectedIndex;
 
             _curSelectedPiece.RestPosition = _curHighlightedPiece.RestPosition;
             _curHighlightedPiece.RestPosition = tempPos;

@@ -135,9 +135,9 @@ namespace FENVIBEX.MoM
 
 		protected virtual void OnDragOut(GameObject obj)
 		{
-			TowerPuzzleZone temp = UICamera.hoveredObject != null ? UICamera.hoveredObject.GetComponent<TowerPuzzleZone>() : null;
-			if (temp == null) { HoverPiece(null); }
-			else { HoverPiece(temp); }
+			TowerPuzzleZone hoveredZone = UICamera.hoveredObject != null ? UICamera.hoveredObject.GetComponent<TowerPuzzleZone>() : null;
+			if (hoveredZone == null) { HoverPiece(null); }
+			else { HoverPiece(hoveredZone); }
 			SetHighlight(false);
 		}
 	}
