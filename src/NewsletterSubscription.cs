@@ -27,7 +27,7 @@ public class NewsletterSubscription : MonoBehaviour
         _RefreshNewsletterList("en");
     }
 
-    private void _RefreshNewsletterList(string p_Lang = "en")
+    private void _RefreshNewsletterList(string p_Lang = "en", System.Action p_OnListed = null)
     {
         if (null != m_NewslettersList)
         {
@@ -44,6 +44,7 @@ public class NewsletterSubscription : MonoBehaviour
                 {
                     Debug.LogError($"Error {webError.status} while gathering the list of available subscription newsletter : {webError.error}");
                 }
+                p_OnListed?.Invoke();
             });
         }
     }
@@ -58,19 +59,7 @@ public class NewsletterSubscription : MonoBehaviour
             // The list is cleared and rebuilt first; the user's subscriptions are fetched
             // once the rebuilt list is in place so FindItemByName can find the items.
             m_NewslettersList.ClearList();
-            SubscriptionsGetListEndpoint ListRequest = new SubscriptionsGetListEndpoint("en", CoreApplication.Instance.OAuthGate);
-            ListRequest.Execute((UserSubscriptionGetSubscriptionData listData, WebError listError) =>
-            {
-                if (null == listError)
-                {
-                    m_NewslettersList.InitList(listData.Subscriptions);
-                }
-                else
-                {
-                    Debug.LogError($"Error {listError.status} while gathering the list of available subscription newsletter : {listError.error}");
-                }
-                _GetUserSubscriptions();
-            });
+            _RefreshNewsletterList("en", _GetUserSubscriptions);
         }
     }
 
