@@ -105,6 +105,19 @@ namespace Tests
 			Engine.Run(20);
 		}
 
+		// A new game on the persistent level loader, moved on from setup to round 1's investigator
+		// phase.
+		static void StartNewGame()
+		{
+			ResetWorld();
+			var levelLoader = new GameObject("PersistantGameObject");
+			levelLoader.AddComponent<MoM_LevelLoader>();
+			UnityEngine.Object.DontDestroyOnLoad(levelLoader);
+			GameData.Initialize(NewGameModel());
+			EnterScenario();
+			GameController.EndCurrentPhase(true); // Setup -> Investigator, round 1
+		}
+
 		static PlayMakerFSM DoorFsm() { return GameObject.Find("Door").GetComponent<PlayMakerFSM>(); }
 
 		static DisplayLockPuzzle LockAction()
@@ -115,14 +128,7 @@ namespace Tests
 		[Fact]
 		public void GameInProgressIsSavedAndContinued()
 		{
-			ResetWorld();
-			var levelLoader = new GameObject("PersistantGameObject");
-			levelLoader.AddComponent<MoM_LevelLoader>();
-			UnityEngine.Object.DontDestroyOnLoad(levelLoader);
-
-			GameData.Initialize(NewGameModel());
-			EnterScenario();
-			GameController.EndCurrentPhase(true); // Setup -> Investigator, round 1
+			StartNewGame();
 
 			// Round 1: a tile revealed, a monster spawned and hurt, the door searched and its lock
 			// puzzle moved once, threat, a mythos card drawn, log lines.
@@ -193,13 +199,7 @@ namespace Tests
 		[Fact]
 		public void ClearedObjectiveStaysClearedAfterContinue()
 		{
-			ResetWorld();
-			var levelLoader = new GameObject("PersistantGameObject");
-			levelLoader.AddComponent<MoM_LevelLoader>();
-			UnityEngine.Object.DontDestroyOnLoad(levelLoader);
-			GameData.Initialize(NewGameModel());
-			EnterScenario();
-			GameController.EndCurrentPhase(true); // Setup -> Investigator, round 1
+			StartNewGame();
 
 			GameController.CurrentObjective = new LocalizationPacket("VIGIL_GOAL");
 			GameController.Save();
