@@ -421,7 +421,6 @@ namespace Tests
 			InGameSceneHelper.StartGame(scene);
 			MoM_NodeMonster monster = MoM_MonsterManager.MostRecentMonster;
 
-			monster.DamageCount = 1;
 			MenuViewManager<MoM_NodeMonster>.Show();
 			Engine.Run(20);
 			UICamera.Click(scene.MonsterMenu.GetComponentInChildren<MoM_MonsterMiniView>(false).gameObject);
