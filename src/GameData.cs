@@ -680,7 +680,7 @@ public class GameData : SingletonBehaviour<GameData>
 	{
 		if (s_binaryFormatter == null)
 		{
-			s_binaryFormatter = new BinaryFormatter();
+			s_binaryFormatter = new BinaryFormatter { Binder = new SavedGameBinder() };
 		}
 
 		using (FileStream stream = File.OpenRead(filepath))
@@ -693,7 +693,7 @@ public class GameData : SingletonBehaviour<GameData>
 	{
 		if (s_binaryFormatter == null)
 		{
-			s_binaryFormatter = new BinaryFormatter();
+			s_binaryFormatter = new BinaryFormatter { Binder = new SavedGameBinder() };
 		}
 
 		using (FileStream stream = new FileStream(GameDataPath, FileMode.Create, FileAccess.Write, FileShare.None))

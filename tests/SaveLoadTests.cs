@@ -233,6 +233,15 @@ namespace Tests
 			File.WriteAllText(GameSerializer.GetSaveFilePath(), "not a saved game");
 			Assert.False(GameSerializer.CheckBinarySaveData());
 
+			// A game data file holding a type that is not part of a save is refused before that
+			// type is built.
+			using (FileStream stream = File.Create(GameData.GameDataPath))
+			{
+				new BinaryFormatter().Serialize(stream, new NotASave());
+			}
+			Assert.Throws<System.Runtime.Serialization.SerializationException>(() => GameData.ReadGameDataFromDisk(GameData.GameDataPath));
+			Assert.False(NotASave.Built);
+
 			// Game data naming a scenario the database lacks: logged, and Continue is refused.
 			GameDataModel model = NewGameModel();
 			model.GameScenario = null;
@@ -241,6 +250,15 @@ namespace Tests
 			GameData.SaveGameData();
 			Assert.Equal(ErrorCode.LOAD_ERROR, transitioner.TransitionToSavedGameScreen());
 			Assert.Contains("Error: Unable to find scenario with id: 99", Debug.Lines);
+		}
+
+		[Serializable]
+		class NotASave
+		{
+			public static bool Built;
+
+			[System.Runtime.Serialization.OnDeserialized]
+			void OnBuilt(System.Runtime.Serialization.StreamingContext context) { Built = true; }
 		}
 
 		const string kPuzzleFsm = @"{""name"":""Puzzles"",""startState"":""Idle"",""states"":[

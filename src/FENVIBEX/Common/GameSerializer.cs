@@ -258,7 +258,7 @@ namespace FENVIBEX.Common
 			kFileGameDataPathJSON = FENVIBEXTools.GetWorkingDirectory() + "/SavedGames/0/MoM_GameDataJSON.json";
 			if (!Directory.Exists(kSavedGameDirectory))
 				Directory.CreateDirectory(kSavedGameDirectory);
-			s_binaryFormatter = new BinaryFormatter();
+			s_binaryFormatter = new BinaryFormatter { Binder = new SavedGameBinder() };
 			s_serializedGame = new GameSerializer.SerializedGame();
 			s_dictFsmSerializers = new Dictionary<GameObject, FsmSerializer>(256);
 			s_dictNodeSerializers = new Dictionary<GameObject, NodeSerializer>(256);
