@@ -247,6 +247,28 @@ namespace Tests
 			Assert.True(monster == null);
 		}
 
+		// A monster whose object is destroyed while the manager still lists it is taken off the
+		// list by DefeatAllMonsters, which then ends.
+		[Fact]
+		public void DefeatAllMonstersEndsWhenAListedMonsterWasDestroyed()
+		{
+			InGameSceneHelper.ResetWorld();
+			var scene = InGameSceneHelper.Build(@"{'name':'Story','states':[
+				{'name':'Idle','transitions':[{'event':'BEGIN SCENARIO','to':'Setup'}]},
+				{'name':'Setup','actions':[{'type':'RevealTile','fields':{'Tile':'Map/Tile_Hall','FocusCamera':false}},{'type':'ForceEndCurrentPhase'}],'transitions':[{'event':'FINISHED','to':'Spawn'}]},
+				{'name':'Spawn','actions':[{'type':'SpawnMonster','fields':{'SpawnPoint':'Map/Tile_Hall/Spawn_Hall','Health':4}}],'transitions':[{'event':'DEFEAT','to':'Defeat'}]},
+				{'name':'Defeat','actions':[{'type':'DefeatAllMonsters'}],'transitions':[{'event':'FINISHED','to':'Done'}]},
+				{'name':'Done'}]}");
+			InGameSceneHelper.StartGame(scene);
+			Object.Destroy(MoM_MonsterManager.MostRecentMonster.gameObject);
+			Engine.Step();
+			Assert.Equal(1, Manager<MoM_NodeMonster>.Count);
+
+			Assert.True(System.Threading.Tasks.Task.Run(() => scene.Story.SendEvent("DEFEAT")).Wait(5000));
+			Assert.True(Engine.RunUntil(() => scene.Story.ActiveStateName == "Done", 30));
+			Assert.Equal(0, Manager<MoM_NodeMonster>.Count);
+		}
+
 		// The story collects the chest (a lantern) and spawns a random item from the
 		// collection; only the chest gets a view in the item menu. An interaction index with no
 		// event does nothing; a click on the chest's view sends ACTIVATE_ITEM to its FSM, whose

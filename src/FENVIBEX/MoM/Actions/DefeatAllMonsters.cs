@@ -25,12 +25,12 @@ namespace FENVIBEX.MoM.Actions
 		{
 			while(Manager<MoM_NodeMonster>.Count > 0)
 			{
-				// Always takes index zero because RemoveItem shrinks the list; the loop ends only
-				// when the manager is empty.
+				// Always takes index zero because RemoveItem shrinks the list, a destroyed entry
+				// too; the loop ends only when the manager is empty.
 				MoM_NodeMonster curMonster = Manager<MoM_NodeMonster>.GetItemAtIndex(0);
+				Manager<MoM_NodeMonster>.RemoveItem(curMonster);
 				if(curMonster != null)
 				{
-					Manager<MoM_NodeMonster>.RemoveItem(curMonster);
 					// Waits for one monster's death sequence before removing the next, so deaths
 					// play one at a time.
 					while(curMonster != null && curMonster.IsExecutingDeathSequence)
