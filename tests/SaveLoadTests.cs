@@ -219,6 +219,36 @@ namespace Tests
 			Assert.Null(GameController.CurrentObjective);
 		}
 
+		// A load that meets a saved tile on an object that is no tile, or finds no save file, still
+		// ends: a later save is written.
+		[Fact]
+		public void LoadOfAStrayTileOrAMissingFileStillLetsTheGameSave()
+		{
+			StartNewGame();
+			GameController.Save();
+			Engine.Run(10);
+			string path = GameSerializer.GetSaveFilePath();
+			GameSerializer.SerializedGame game = GameSerializer.getSaveDataFromFile(path);
+			game.TileSaveData["Door"] = new SavedTile();
+			WriteSave(path, game);
+			GameController controller = UnityEngine.Object.FindObjectOfType<GameController>();
+
+			controller.Load();
+			Engine.Run(10);
+			Assert.Contains("Error: Unabled to find object Door", Debug.Lines);
+			File.Delete(path);
+			GameController.Save();
+			Engine.Run(10);
+			Assert.True(File.Exists(path));
+
+			File.Delete(path);
+			controller.Load();
+			Engine.Run(10);
+			GameController.Save();
+			Engine.Run(10);
+			Assert.True(File.Exists(path));
+		}
+
 		[Fact]
 		public void MissingOrDamagedSaveGivesTheLoadError()
 		{

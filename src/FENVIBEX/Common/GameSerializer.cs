@@ -789,9 +789,18 @@ namespace FENVIBEX.Common
 
 			GameObject obj = null;
 			GameSerializer.SerializedGame loadedGame;
-			using (FileStream fileStream = File.OpenRead(GameSerializer.kFilePath))
+			try
 			{
-				loadedGame = (GameSerializer.SerializedGame)GameSerializer.s_binaryFormatter.Deserialize(fileStream);
+				using (FileStream fileStream = File.OpenRead(GameSerializer.kFilePath))
+				{
+					loadedGame = (GameSerializer.SerializedGame)GameSerializer.s_binaryFormatter.Deserialize(fileStream);
+				}
+			}
+			catch (Exception e)
+			{
+				Debug.LogException(e);
+				s_isLoading = false;
+				yield break;
 			}
 			yield return null;
 
@@ -832,7 +841,7 @@ namespace FENVIBEX.Common
 			foreach (KeyValuePair<string, SavedTile> keyValue in loadedGame.TileSaveData)
 			{
 				obj = FindGameObject(keyValue.Key, keyValue.Value);
-				if (obj != null)
+				if (obj != null && s_dictTileSerializers.ContainsKey(obj))
 				{
 					s_dictTileSerializers[obj].Load(keyValue.Value);
 					s_serializedGame.TileSaveData.Add(FENVIBEXTools.GetFullName(obj), keyValue.Value);
