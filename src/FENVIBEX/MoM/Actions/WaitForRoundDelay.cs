@@ -35,6 +35,7 @@ namespace FENVIBEX.MoM.Actions
                 }
                 else
                 {
+                    _currentRound = 0;
                     RegisterHandler();
                 }
             }
@@ -52,11 +53,10 @@ namespace FENVIBEX.MoM.Actions
         {
             if (Delay != null)
             {
-                // Each round change decrements the shared FsmInt itself, so a Delay bound to a
-                // variable ends at 0 after the wait. For example, a Delay of 2 fires on the second
-                // round change.
-                Delay.Value--;
-                if (Delay.Value <= 0)
+                // Round changes are counted in _currentRound, so Delay keeps its value for the
+                // next entry. For example, a Delay of 2 fires on the second round change.
+                _currentRound++;
+                if (_currentRound >= Delay.Value)
                 {
                     UnregisterHandler();
 
